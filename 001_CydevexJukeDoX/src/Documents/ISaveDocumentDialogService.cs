@@ -1,0 +1,7 @@
+namespace Cydevex.JukeDoX.Documents
+{
+    public interface ISaveDocumentDialogService
+    {
+        string ShowSaveDocument(string origName);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Cydevex.JukeDoX.FileList
+{
+    public interface IFileListReader
+    {
+        PlaylistData GetItems(string playlistFile);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows.Documents;
+
+namespace Cydevex.JukeDoX.Playback
+{
+    public interface IParagraphDataFactory
+    {
+        IParagraphData Cteate(Paragraph p);
+    }
+}

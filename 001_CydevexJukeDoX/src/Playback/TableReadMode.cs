@@ -1,0 +1,8 @@
+namespace Cydevex.JukeDoX.Playback
+{
+    public enum TableReadMode
+    {
+        Horizontal,
+        Vertical,
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Cydevex.JukeDoX.UpdateCheck
+{
+    public interface IUpdateChekerService
+    {
+        Task ShowUpdateCheck();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Cydevex.JukeDoX.WindowManaging
+{
+    public interface INotificator
+    {
+        event EventHandler<Notification> Notified;
+    }
+}

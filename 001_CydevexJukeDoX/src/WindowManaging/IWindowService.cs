@@ -1,0 +1,8 @@
+namespace Cydevex.JukeDoX.WindowManaging
+{
+    public interface IWindowService
+    {
+        void FixWindowSize();
+        void CloseMainWindow();
+    }
+}

@@ -1,0 +1,186 @@
+using Cydevex.IO;
+using Cydevex.JukeDoX.Documents.EBook;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+
+namespace Cydevex.JukeDoX.Documents.DAISY2
+{
+    /// <summary>
+    /// Loads a book in order: index file, optional master sync file, section sync files from
+    /// whichever is present, then the text files they refer to.
+    /// </summary>
+    internal class DAISY2Package
+    {
+ 
+        /// <summary>
+        /// Fixed base under which package files get absolute URIs built from their paths relative
+        /// to the copy folder; the host is never fetched.
+        /// </summary>
+        static readonly Uri root = new Uri("http://example.com");
+
+        private readonly string origFolder;
+        private readonly object setting;
+        private readonly IDocumentReadCacheService readcache;
+        private readonly string copyFolder;
+
+        public DAISY2Package(string origFolder,  object setting, IDocumentReadCacheService readcache)
+        {
+            this.setting = setting;
+            this.readcache = readcache;
+            this.origFolder = origFolder;
+            this.copyFolder = readcache.GetCopyFolder();
+            var date = new Initializer(origFolder, copyFolder, readcache);
+            NCC = date.OpenNcc();
+            MasterSmil = date.OpenMasterSmil();
+            Smils = date.OpenSmils(NCC, MasterSmil);
+            XHtmls = date.OpenXHtmls(Smils);
+
+        }
+
+
+        public NccDocument NCC { get; }
+
+        public MasterSmilDocument MasterSmil { get; }
+
+        public KeyedCollection<Uri,  DAISY2SmilDocument> Smils { get;}
+
+        public Dictionary<Uri, DAISY2XHTML> XHtmls { get; }
+
+        public Uri GetImage(Uri uri)
+        {
+            var path = GetPath(uri);
+            using (var st = File.OpenRead(path))
+            {
+                return readcache.WriteImageCache(st);
+            }
+        }
+
+        /// <summary>
+        /// Maps a package URI back onto the source folder by its path, dropping the leading slash.
+        /// </summary>
+        private string GetPath(Uri uri)
+        {
+            var re = uri.LocalPath;
+            re = re.TrimStart('/');
+            var path = Path.Combine(this.origFolder, re);
+            return path;
+        }
+
+        class Initializer
+        {
+            private readonly string origFolder;
+            private readonly string copyFolder;
+            private readonly IDocumentReadCacheService readCache;
+
+            public Initializer(string origFolder, string copyFolder, IDocumentReadCacheService readcache)
+            {
+                this.origFolder = origFolder;
+                this.copyFolder = copyFolder;
+                this.readCache = readcache;
+            }
+
+            private string CopyFile(string relPath)
+            {
+                return readCache.CopyFile(relPath, origFolder, copyFolder);
+            }
+
+            private string GetCopiedPath(Uri uri)
+            {
+                var re = uri.LocalPath;
+                re = re.TrimStart('/');
+                var ccc = this.CopyFile(re);
+                return ccc;
+            }
+
+            public NccDocument OpenNcc()
+            {
+                var ncc = this.CopyFile("ncc.html");
+                var nccc = new Uri(ncc);
+                // The trailing slash makes MakeRelativeUri treat the copy folder as a directory,
+                // giving e.g. "ncc.html" rather than a path starting with the folder name.
+                var cop= new Uri(copyFolder + "/");
+                var r = cop.MakeRelativeUri(nccc);
+                var dnc = new Uri(root, r);
+                using (var st = File.OpenRead(ncc))
+                {
+                    return new Documents.DAISY2.NccDocument(st.ReadAsText(), dnc);
+                }
+            }
+
+            public MasterSmilDocument OpenMasterSmil()
+            {
+                var msfn = this.CopyFile("master.smil");
+                // A book may have no master sync file; a null copy result is taken to mean the
+                // file was not copied.
+                if (msfn == null) return null;
+                var msff = new Uri(msfn);
+                var cop = new Uri(copyFolder + "/");
+                var r = cop.MakeRelativeUri(msff);
+                var dnc = new Uri(root, r);
+                using (var st = File.OpenRead(msfn))
+                {
+                    return new MasterSmilDocument(st.ReadAsText(), dnc);
+                }
+            }
+
+            public KeyedCollection<Uri,DAISY2SmilDocument> OpenSmils(NccDocument ncc, MasterSmilDocument masterSmil)
+            {
+                var result = new DAISY2SmilCollection();
+                var uris = GetSmilUris(ncc, masterSmil);
+                foreach (var u in uris)
+                {
+                    var sf = GetCopiedPath(u);
+                    using (var st = File.OpenRead(sf))
+                    {
+                        var smil = new DAISY2SmilDocument(st.ReadAsText(), u);
+                        result.Add(smil);
+                    }
+                }
+                return result;
+            }
+
+            private IEnumerable<Uri> GetSmilUris(NccDocument ncc, MasterSmilDocument masterSmil)
+            {
+                if (masterSmil != null)
+                {
+                    return masterSmil.GetSmilRefs().Distinct();
+                }
+                else
+                {
+                    return ncc.GetSmilRefs().Select(u => u.ToDocumentUri()).Distinct();
+                }
+            }
+
+            public Dictionary<Uri, DAISY2XHTML> OpenXHtmls(KeyedCollection<Uri,DAISY2SmilDocument> smils)
+            {
+                var xh = new Dictionary<Uri, DAISY2XHTML>();
+                var uris = GetXHtmlUris(smils);
+                foreach (var u in uris)
+                {
+                    // Every referenced text file is copied, but each is parsed only once, keyed by
+                    // its URI without fragment.
+                    var path = GetCopiedPath(u);
+                    var dnc = u.ToDocumentUri();
+                    if (!xh.ContainsKey(dnc))
+                    {
+                        using (var st = File.OpenRead(path))
+                        {
+                            var xhtml = new DAISY2XHTML(st.ReadAsText(), dnc);
+                            xh.Add(xhtml.Uri, xhtml);
+                        }
+                    }
+                }
+                return xh;
+            }
+
+
+            private IEnumerable<Uri> GetXHtmlUris(IEnumerable<DAISY2SmilDocument> smil)
+            {
+                return smil.SelectMany(s => s.Sequense).Where(e => e.Text != null).Select(e => e.Text);
+            }
+        }
+    }
+}

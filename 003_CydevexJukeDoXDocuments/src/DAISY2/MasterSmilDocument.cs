@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace Cydevex.JukeDoX.Documents.DAISY2
+{
+    /// <summary>
+    /// Master sync file listing the per-section sync files in body order.
+    /// </summary>
+    internal class MasterSmilDocument : IDaisy2SmilPresenter
+    {
+        readonly XNamespace nameSpace;
+
+        public MasterSmilDocument(string src, Uri smilUri)
+        {
+            this.Document = XDocument.Parse(src);
+            this.Uri = smilUri;
+            this.nameSpace = Document.Root.GetDefaultNamespace();
+        }
+
+        public Uri Uri { get; }
+
+        public XDocument Document { get; }
+
+        /// <summary>
+        /// Throws NullReferenceException when the root has no body in the default namespace, and
+        /// when a ref lacks src.
+        /// </summary>
+        public IEnumerable<Uri> GetSmilRefs()
+        {
+            var body = nameSpace.GetName("body");
+            var bodyElem = Document.Root.Element(body);
+            var reff = nameSpace.GetName("ref");
+            var conts = bodyElem.Elements(reff);
+            foreach (var xe in conts)
+            {
+                var r = Parse(xe);
+                yield return r;
+            }
+        }
+
+        private Uri Parse(XElement item)
+        {
+
+            // src resolves against this file's URI, so refs are relative to the master file's
+            // location.
+            var vvv = item.Attribute(nameSpace.GetName("src")).Value;
+            return new Uri(this.Uri, vvv);
+        }
+    }
+}

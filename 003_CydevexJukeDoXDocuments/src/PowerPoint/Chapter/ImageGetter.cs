@@ -1,0 +1,63 @@
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Presentation;
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+
+
+
+namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
+{
+	class ImageGetter
+	{
+		private readonly IPptxReaderSetting setting;
+		private readonly IDocumentReadCacheService readcache;
+		private readonly SlidePart sp;
+		public ImageGetter(SlidePart _sp, IPptxReaderSetting setting, IDocumentReadCacheService readcache)
+		{
+			this.setting = setting;
+			this.readcache = readcache;
+			this.sp = _sp;
+		}
+
+		/// <summary>
+		/// Yields one cached image URI per picture inside the shape that has a blip embed
+		/// relationship id.
+		/// </summary>
+		public IEnumerable<Uri> GetPP(Shape shape)
+		{
+			var pics = shape.Descendants<Picture>();
+			foreach (var pic in pics)
+			{
+				var imgRefPart = pic.BlipFill?.Blip?.Embed?.Value;
+				if (string.IsNullOrWhiteSpace(imgRefPart))
+					continue;
+				// GetImage returns null for non-image or unresolvable ids, and that null is passed
+				// on to WriteImageCache.
+				using (var sr = this.GetImage(imgRefPart))
+				{
+					yield return this.readcache.WriteImageCache(sr);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Any failure resolving the relationship id is swallowed and reported as null.
+		/// </summary>
+		private Stream GetImage(string s)
+		{
+			try
+			{
+				var p = sp.GetPartById(s);
+				if (!(p is ImagePart))
+					return null;
+				return p.GetStream();
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,99 @@
+using DocumentFormat.OpenXml.Drawing;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Presentation;
+using Cydevex.JukeDoX.Documents.Chapter;
+using System.Collections.Generic;
+using System.Linq;
+using Shape = DocumentFormat.OpenXml.Presentation.Shape;
+using Text = DocumentFormat.OpenXml.Drawing.Text;
+
+
+namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
+{
+	class SlideReader
+	{
+		private readonly SlidePart slidePart;
+		private readonly NotesSlidePart notePart;
+		private readonly int index;
+		private readonly IPptxReaderSetting setting;
+		private readonly IDocumentReadCacheService readcache;
+		private readonly ImageGetter img;
+
+		public SlideReader(SlidePart slidePart, int index, IPptxReaderSetting setting, IDocumentReadCacheService readcache)
+		{
+			this.slidePart = slidePart;
+			this.notePart = slidePart.NotesSlidePart;
+			this.index = index;
+			this.setting = setting;
+			this.readcache = readcache;
+			this.img = new ImageGetter(slidePart, setting, readcache);
+		}
+
+		/// <summary>
+		/// Chapters are built from the speaker notes; GetShapeChapter, which reads the slide
+		/// shapes, is not called.
+		/// </summary>
+		public IChapter Read()
+		{
+			var p = this.GetNoteChapter();
+			return p;
+		}
+		private IChapter GetShapeChapter()
+		{
+			return new DocumentChapter()
+			{
+				Name = $"スライド {this.index}",
+				Level = 0,
+				HasParagraphs = true,
+				HasTables = false,
+
+				Paragraphs = this.GetSlideShapeContent()
+			};
+		}
+		private Paragraphs GetSlideShapeContent()
+		{
+			return new Paragraphs(this.slidePart.Slide.CommonSlideData.ShapeTree.Elements<Shape>().Select(this.CreateContents).ToList());
+		}
+
+		private IChapter GetNoteChapter()
+		{
+			return new DocumentChapter()
+			{
+				Name = $"スライド {this.index}",
+				Level = 0,
+				HasParagraphs = true,
+				HasTables = false,
+
+				Paragraphs = this.GetSlideNoteContent()
+			};
+		}
+
+		private Paragraphs GetSlideNoteContent()
+		{
+			// A slide without a notes part gives a chapter with no paragraphs rather than an
+			// error.
+			var shapes = this.notePart?.NotesSlide?.CommonSlideData?.ShapeTree?.Elements<Shape>() ?? Enumerable.Empty<Shape>();
+			return new Paragraphs(shapes.Select(this.CreateContents).ToList());
+		}
+
+		/// <summary>
+		/// Each shape becomes one Contents entry: all its text runs, then its pictures.
+		/// </summary>
+		private Contents CreateContents(Shape item)
+		{
+			var con = new Contents();
+			con.AppendText(GetText(item).ToArray());
+			con.AppendImage(this.img.GetPP(item).ToArray());
+			return con;
+		}
+
+		private IEnumerable<string> GetText(Shape s)
+		{
+			// Every text run is yielded separately, with no separator between runs or paragraphs.
+			return s.Descendants<Text>().Select(e=>e.Text);
+		}
+
+
+
+	}
+}
