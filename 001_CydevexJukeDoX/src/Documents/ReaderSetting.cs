@@ -58,10 +58,10 @@ namespace Cydevex.JukeDoX.Documents
             this._MinRowCount = 5;
             this._XlsxReplaceRuby = false;
             this._PdfOutlineMode = true;
-            this._EPUB3RubyMode = EPUB3RubyMode.Normal;
+            this._EPUB3RubyMode = EPUB3RubyMode.DoNothing;
             this._CSVDelimiters = new[] { ",", };
             this._TextAozoraRubyStyle = new[] { new AozoraRubyEnclosure() { RubyStart = "《", RubyEnd = "》" } };
-            this._TextAozoraRubyMode = TextAozoraRubyMode.Read_Write;
+            this._TextAozoraRubyMode = TextAozoraRubyMode.OverWrite;
             this._TextDeleteNewLine = false;
             this._TextParagraphSplitSign = new[] { Environment.NewLine };
         }
@@ -141,10 +141,10 @@ namespace Cydevex.JukeDoX.Documents
             this.MinRowCount = 5;
             this.XlsxReplaceRuby = false;
             this.PdfOutlineMode = true;
-            this.EPUB3RubyMode = EPUB3RubyMode.Normal;
+            this.EPUB3RubyMode = EPUB3RubyMode.DoNothing;
             this.CSVDelimiters = new[] { ",", };
             this.TextAozoraRubyStyle = new[] { new AozoraRubyEnclosure() { RubyStart = "《", RubyEnd = "》" } };
-            this.TextAozoraRubyMode = TextAozoraRubyMode.Read_Write;
+            this.TextAozoraRubyMode = TextAozoraRubyMode.OverWrite;
             this.TextDeleteNewLine = false;
             this.TextParagraphSplitSign = new[] { Environment.NewLine };
         }

@@ -1,10 +1,10 @@
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Parser;
 using Cydevex.JukeDoX.Documents.Chapter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
+using AngleSharp.Html.Dom;
 using AngleSharp.Html;
 
 namespace Cydevex.JukeDoX.Documents.DAISY2
@@ -20,7 +20,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
         public DAISY2XHTML(string s, Uri uri)
         {
-            html = htmlPatser.Parse(s);
+            html = htmlPatser.ParseDocument(s);
             // The base URL is set to the document's own URI so relative image sources resolve
             // against the book rather than the parser's default.
             html.BaseUrl.Href = uri.ToString();

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Extensions;
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Dom;
+using AngleSharp.Html.Parser;
 using Cydevex.JukeDoX.Documents.MetaData;
 
 namespace Cydevex.JukeDoX.Documents.DAISY2
@@ -24,7 +23,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
         public NccDocument(string s, Uri uri)
         {
             Uri = uri;
-            var html = htmlPatser.Parse(s);
+            var html = htmlPatser.ParseDocument(s);
             // Anchor Href values now resolve against the NCC file's own location. GetSmilRefs and
             // the level-taking NccElement constructor depend on this, because new Uri(string)
             // needs an absolute address.

@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Extensions;
+using AngleSharp.Html.Dom;
 
 namespace Cydevex.JukeDoX.Documents.DAISY2
 {

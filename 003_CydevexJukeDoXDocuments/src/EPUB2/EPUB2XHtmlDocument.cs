@@ -1,8 +1,7 @@
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Extensions;
+using AngleSharp.Html.Dom;
 using AngleSharp.Html;
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Parser;
 using Cydevex.JukeDoX.Documents.EPUB;
 using Cydevex.JukeDoX.Documents.Ruby;
 using System;
@@ -22,7 +21,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
         /// </summary>
         public EPUB2XHtmlDocument(string s, Uri uri, IEPUBReaderSetting setting)
         {
-            this.html = htmlPatser.Parse(s);
+            this.html = htmlPatser.ParseDocument(s);
 
             // The base URL is set to the document's own location so relative image sources resolve
             // to absolute URIs; the `new Uri(img.Source)` call in the parser needs an absolute
@@ -310,7 +309,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
             {
                 // Ruby text is returned without FixText, so tabs and newlines inside ruby are left
                 // as they are.
-                if (setting.EPUB3RubyMode != EPUB3RubyMode.None && IsInRuby(t))
+                if (setting.EPUB3RubyMode != EPUB3RubyMode.DoNothing && IsInRuby(t))
                 {
                     return GetRubyText(t, setting);
                 }

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AngleSharp.Dom.Html;
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Dom;
+using AngleSharp.Html.Parser;
 using AngleSharp.Dom;
 using AngleSharp.Html;
 using Cydevex.JukeDoX.Documents.Ruby;
 using Cydevex.JukeDoX.Documents.Chapter;
 using Cydevex.JukeDoX.Documents.EPUB;
-using AngleSharp.Extensions;
 
 namespace Cydevex.JukeDoX.Documents.EPUB3
 {
@@ -187,7 +186,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
 
             private static string GetTexts(IText t, IEPUBReaderSetting setting)
             {
-                if (setting.EPUB3RubyMode == EPUB3RubyMode.None)
+                if (setting.EPUB3RubyMode == EPUB3RubyMode.DoNothing)
                 {
                     //  ルビを無視する
                 }
@@ -283,7 +282,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
         
         public EPUB3XHtmlDocument(string s, Uri uri, IEPUBReaderSetting setting)
         {
-            html = htmlPatser.Parse(s);
+            html = htmlPatser.ParseDocument(s);
             // Set before parsing the body so relative image sources resolve to Uris inside the
             // package.
             html.BaseUrl.Href = uri.ToString();

@@ -1,6 +1,6 @@
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Dom;
+using AngleSharp.Html.Parser;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
         public EPUB3NavigationDocument(string text, Uri naviUri)
         {
             this.parser = new HtmlParser();
-            this.html = parser.Parse(text);
+            this.html = parser.ParseDocument(text);
             // Setting the base URL makes anchor Href values resolve against the navigation
             // document's URI, so Ref is always absolute.
             html.BaseUrl.Href = naviUri.ToString();

@@ -10,6 +10,7 @@ namespace Cydevex.JukeDoX.Documents.Excel
     using _SharedStringItem = DocumentFormat.OpenXml.Spreadsheet.SharedStringItem;
     using _SharedStringTable = DocumentFormat.OpenXml.Spreadsheet.SharedStringTable;
     using _Text = DocumentFormat.OpenXml.Spreadsheet.Text;
+    using Tuple = System.Tuple;
     using _Run = DocumentFormat.OpenXml.Spreadsheet.Run;
     using _Spreadsheet = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument;
 

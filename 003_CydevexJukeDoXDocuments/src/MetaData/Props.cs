@@ -76,9 +76,7 @@ namespace Cydevex.JukeDoX.Documents.MetaData
                 case PropertyType.DsDate: return "発行日";
                 // dcterms
                 case PropertyType.DcTermsCreated: return "作成日";
-                // This label is the same one DcContributor returns, so the two can't be told apart
-                // by label alone.
-                case PropertyType.DcTermsMpdified: return "貢献者";
+                case PropertyType.DcTermsMpdified: return "更新日";
                 case PropertyType.EpubOption: return "EPUB追加情報";
 
                 // The cases from here on cover file system details, DAISY NCC metadata, OPF

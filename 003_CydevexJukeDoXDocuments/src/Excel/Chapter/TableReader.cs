@@ -5,6 +5,7 @@ using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Cydevex.JukeDoX.Documents.Chapter;
+using Table = Cydevex.JukeDoX.Documents.Chapter.Table;
 
 namespace Cydevex.JukeDoX.Documents.Excel.Chapter
 {
