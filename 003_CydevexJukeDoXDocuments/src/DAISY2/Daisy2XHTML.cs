@@ -156,7 +156,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
                         // URL set in the constructor.
                         var uu = new Uri(img.Source);
                         ct.Add(uu);
-                        ct.Add(img.AlternativeText);
+                        if (img.AlternativeText != null) ct.Add(img.AlternativeText);
                     }
                 }
                 yield return ct;

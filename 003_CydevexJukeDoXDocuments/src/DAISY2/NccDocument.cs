@@ -57,14 +57,13 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
         public IEnumerable<NccElement> GetNavigation()
         {
-            // Headings of every rank are taken. The two-argument NccElement constructor always
-            // sets Level to 1, so rank is not carried over.
+            // Headings of every rank are taken, and the rank (h1 to h6) becomes the level.
             var navigations = this.html.Body.Descendents<IHtmlElement>()
                 .Where(e => e is IHtmlHeadingElement);
             foreach (var navigation in navigations)
             {
                 // create NccElement
-                var item = new NccElement(navigation, this.Uri);
+                var item = new NccElement(navigation, this.Uri, int.Parse(navigation.LocalName.Substring(1)));
                 // Each heading must contain an anchor, because NccElement reads its first one.
                 yield return item;
             }

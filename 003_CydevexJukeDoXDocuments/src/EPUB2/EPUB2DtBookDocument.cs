@@ -104,7 +104,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 			{
 				XElement headElement = GetHeadElement(doc);
 				XName epubName = doc.Root.Name.Namespace.GetName(metaName);
-				return headElement.Elements(epubName).FirstOrDefault(m => m.Attribute(XNamespace.None.GetName("dc:title")) != null)?.Attribute(XNamespace.None.GetName("content"))?.Value;
+				return headElement.Elements(epubName).FirstOrDefault(m => string.Equals(m.Attribute(XNamespace.None.GetName("name"))?.Value, "dc:title", StringComparison.OrdinalIgnoreCase))?.Attribute(XNamespace.None.GetName("content"))?.Value;
 			}
 
 			public static DTBookTextCollection Parse(XDocument doc)

@@ -40,7 +40,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 var body = GetTocNavElement(doc.Body);
                 // Only the first ol under the toc nav is read.
                 var ol = body.QuerySelector("ol");
-                foreach (var li in ol.QuerySelectorAll("li"))
+                foreach (var li in ol.Children.OfType<IHtmlListItemElement>())
                 {
                     yield return CreateNav(li as IHtmlListItemElement, docUri);
                 }
@@ -100,7 +100,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 var ol = li.QuerySelector("ol");
                 if (ol == null) yield break;
 
-                var children = ol.QuerySelectorAll("li");
+                var children = ol.Children.OfType<IHtmlListItemElement>();
                 foreach (var c in children)
                 {
                     var child = c as IHtmlListItemElement;

@@ -54,10 +54,10 @@ namespace Cydevex.JukeDoX.Documents.Excel
                 var m = a.FromMarker;
                 var uri = this.GetUri(img);
                 // The marker column and row are zero-based. A one-cell anchor keeps only its start
-                // cell, so the rectangle has zero width and height.
+                // cell, so the rectangle covers that one cell.
                 var c = int.Parse(m.ColumnId.Text);
                 var r = int.Parse(m.RowId.Text);
-                var rect = new Rectangle(c, r, 0, 0);
+                var rect = new Rectangle(c, r, 1, 1);
                 return new XlsxImageSource(uri, rect);
             }
             catch (Exception)

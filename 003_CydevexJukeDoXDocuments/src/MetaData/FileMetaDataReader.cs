@@ -47,7 +47,22 @@ namespace Cydevex.JukeDoX.Documents.MetaData
 			yield return new Property("LastWriteTime", PropertyType.FileLastModifiedTime, fileinfo.LastWriteTime.ToString());
 			// The owner is given as an account name. Translating the owner SID throws if it cannot
 			// be mapped to an account.
-			yield return new Property("Owner", PropertyType.FileOwner, fileinfo.GetAccessControl().GetOwner(typeof(NTAccount)).Value);
+			yield return new Property("Owner", PropertyType.FileOwner, this.GetOwner());
+		}
+
+		/// <summary>
+		/// Windows ACL で所有者を読む。ACL のない環境(Mono on Unix)では null。
+		/// </summary>
+		private string GetOwner()
+		{
+			try
+			{
+				return fileinfo.GetAccessControl().GetOwner(typeof(NTAccount)).Value;
+			}
+			catch (PlatformNotSupportedException)
+			{
+				return null;
+			}
 		}
 	}
 

@@ -20,8 +20,8 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 		}
 		public IEnumerable<IChapter> Read()
 		{
-			// Index is zero-based, so the first slide is named "スライド 0".
-			foreach (var p in this.GetSlideParts().Select((sp, i) => new { SlidePart = sp, Index = i }))
+			// Slides are numbered from 1, so the first slide is named "スライド 1".
+			foreach (var p in this.GetSlideParts().Select((sp, i) => new { SlidePart = sp, Index = i + 1 }))
 			{
 				var sr = new SlideReader(p.SlidePart, p.Index, this.setting, this.readcache);
 				yield return sr.Read();

@@ -30,12 +30,15 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 		}
 
 		/// <summary>
-		/// Chapters are built from the speaker notes; GetShapeChapter, which reads the slide
-		/// shapes, is not called.
+		/// The chapter holds the slide's shapes, followed by its speaker notes.
 		/// </summary>
 		public IChapter Read()
 		{
-			var p = this.GetNoteChapter();
+			var p = this.GetShapeChapter();
+			foreach (var c in this.GetSlideNoteContent())
+			{
+				p.Paragraphs.Add(c);
+			}
 			return p;
 		}
 		private IChapter GetShapeChapter()

@@ -1,0 +1,32 @@
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.Texts.Text;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace Cydevex.Tests
+{
+    public class TextReaderTests
+    {
+        [Theory]
+        [InlineData(TextAozoraRubyMode.DoNothing, "漢字《かんじ》を読む。")]
+        [InlineData(TextAozoraRubyMode.OverWrite, "かんじを読む。")]
+        [InlineData(TextAozoraRubyMode.Delete, "漢字を読む。")]
+        public void ReadsShiftJisTextWithAozoraRubyUnderEachMode(TextAozoraRubyMode mode, string first)
+        {
+            var path = Path.Combine(ReaderTestHelper.NewFolder(), "本.txt");
+            File.WriteAllBytes(path, Encoding.GetEncoding("shift_jis").GetBytes("漢字《かんじ》を読む。次の文。"));
+            var setting = new ReaderSetting { TextAozoraRubyMode = mode };
+
+            var doc = ReaderTestHelper.Read(new Cydevex.JukeDoX.Documents.Texts.Text.TextReader(path, setting, ReaderTestHelper.Cache()));
+
+            var chapter = doc.ChapterTree.Children.Single();
+            Assert.Equal("本", chapter.Name);
+            Assert.Equal(new[] { first, "次の文。" }, chapter.Paragraphs.Select(p => p.Text));
+            Assert.Equal("漢字", doc.Rubies.Single().Word);
+            Assert.Equal("かんじ", doc.Rubies.Single().Reading);
+            Assert.Contains(doc.Properties, p => p.Value == "本.txt");
+        }
+    }
+}
