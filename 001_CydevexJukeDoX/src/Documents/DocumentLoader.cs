@@ -59,6 +59,7 @@ namespace Cydevex.JukeDoX.Documents
                 file.HasLoadingInfo = saved.Any();
                 file.HasLoadingError = false;
                 file.Info = str;
+                notify.RaiseDocumentLoaded(this.file.FilePath, str);
 
                 return true;
             }
@@ -83,7 +84,7 @@ namespace Cydevex.JukeDoX.Documents
             }
         }
 
-        private string GetInfoStr(System.Collections.Generic.IList<Voices.Dictionary.VoiceDictionaryEntry> saved)
+        private string GetInfoStr(System.Collections.Generic.IList<Cydevex.Voices.Dictionary.VoiceDictionaryEntry> saved)
         {
             StringBuilder sb = new StringBuilder();
 

@@ -156,13 +156,13 @@ namespace Cydevex.JukeDoX.FileList
     public static class DocumentFileExtension
     {
         /// <summary>
-        /// Prefers TITLE, then BOOK_NAME, from the loaded properties. With no document, or neither
+        /// Prefers Title, then DcTitle (the book's title), from the loaded properties. With no document, or neither
         /// property present, it uses the file name without extension, so "story.txt" gives "story".
         /// </summary>
         public static string GetTitle(this DocumentFile file)
         {
             var props = file.Document?.Properties;
-            var types = new[] { PropertyType.TITLE, PropertyType.BOOK_NAME };
+            var types = new[] { PropertyType.Title, PropertyType.DcTitle };
 
             foreach (var item in types)
             {

@@ -67,7 +67,7 @@ namespace Cydevex.JukeDoX.Playback
             if (!this.PrevAvailable())
             {
                 // The new piece is built backward so that it ends at the current StartIndex.
-                this.AddBefore(this.Current.StartIndex - 1);
+                this.AddBefore(this.Current.StartIndex);
             }
 
             this.CurrentNode = this.CurrentNode.Previous;

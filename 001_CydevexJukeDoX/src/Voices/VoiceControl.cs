@@ -141,21 +141,20 @@ namespace Cydevex.JukeDoX.Voices
     }
 
     /// <summary>
-    /// Mute and dictionary paths are set to null here, so the mute reader and writer receive a null
-    /// path.
+    /// The mute file and the dictionary folder are in the per-user roaming folder.
     /// </summary>
     public class VoiceControlInitInfo : IVoiceInitInfo, IMSVoiceInitInfo
     {
         public VoiceControlInitInfo(IAppFolderService fol)
         {
             this.MuteExtension = ".mute";
-            this.MutePath = null;
+            this.MutePath = System.IO.Path.Combine(fol.UserRomingFolder, "Default" + this.MuteExtension);
 
             this.ExportDescription = "JukeDoX3辞書エクスポートファイル";
 
             this.ExportExtension = ".txt";
 
-            this.DictFolder = null;
+            this.DictFolder = fol.UserRomingFolder;
             this.DictPrefix = "sapi_";
             this.DictExtension = ".dic";
 
