@@ -1,7 +1,5 @@
-using Cydevex.JukeDoX;
 using Cydevex.JukeDoX.Documents;
 using Cydevex.JukeDoX.Documents.Reader;
-using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -15,10 +13,9 @@ namespace Cydevex.Tests
     /// </summary>
     static class ReaderTestHelper
     {
-        public static IDocumentReadCacheService Cache() => new DocumentReadCacheService(new AppFolderService());
+        public static IDocumentReadCacheService Cache() => new DocumentReadCacheService(new TempAppFolders());
 
-        public static string NewFolder() =>
-            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jdxtests", Guid.NewGuid().ToString("N"))).FullName;
+        public static string NewFolder() => TempAppFolders.NewFolder();
 
         public static DocumentPackage Read(IDocumentReader reader) => reader.Read(CancellationToken.None).Result;
 

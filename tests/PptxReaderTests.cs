@@ -1,0 +1,69 @@
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.MetaData;
+using Cydevex.JukeDoX.Documents.PowerPoint;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Presentation;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+using A = DocumentFormat.OpenXml.Drawing;
+
+namespace Cydevex.Tests
+{
+    public class PptxReaderTests
+    {
+        private static Shape TextShape(string text) => new Shape(
+            new NonVisualShapeProperties(new NonVisualDrawingProperties { Id = 2, Name = "文" }, new NonVisualShapeDrawingProperties(), new ApplicationNonVisualDrawingProperties()),
+            new ShapeProperties(),
+            new TextBody(new A.BodyProperties(), new A.Paragraph(new A.Run(new A.Text(text)))));
+
+        private static CommonSlideData SlideData(string text) => new CommonSlideData(new ShapeTree(
+            new NonVisualGroupShapeProperties(new NonVisualDrawingProperties { Id = 1, Name = "" }, new NonVisualGroupShapeDrawingProperties(), new ApplicationNonVisualDrawingProperties()),
+            new GroupShapeProperties(),
+            TextShape(text)));
+
+        /// <summary>
+        /// Slide 1 has only its own text; slide 2 has its text and speaker notes.
+        /// </summary>
+        private static string CreatePptx()
+        {
+            var path = Path.Combine(ReaderTestHelper.NewFolder(), "発表.pptx");
+            using (var doc = PresentationDocument.Create(path, DocumentFormat.OpenXml.PresentationDocumentType.Presentation))
+            {
+                var pp = doc.AddPresentationPart();
+                var ids = new SlideIdList();
+                uint id = 256;
+                foreach (var (text, note) in new[] { ("表紙", null), ("本文", "メモ") })
+                {
+                    var sp = pp.AddNewPart<SlidePart>();
+                    sp.Slide = new Slide(SlideData(text));
+                    if (note != null)
+                    {
+                        sp.AddNewPart<NotesSlidePart>().NotesSlide = new NotesSlide(SlideData(note));
+                    }
+                    ids.Append(new SlideId { Id = id++, RelationshipId = pp.GetIdOfPart(sp) });
+                }
+                pp.Presentation = new Presentation(ids);
+                using (var w = new StreamWriter(doc.AddCoreFilePropertiesPart().GetStream(), new UTF8Encoding(false)))
+                {
+                    w.Write("<cp:coreProperties xmlns:cp=\"http://schemas.openxmlformats.org/package/2006/metadata/core-properties\" " +
+                        "xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:creator>著者</dc:creator></cp:coreProperties>");
+                }
+            }
+            return path;
+        }
+
+        [Fact]
+        public void ReadsEachSlideWithItsShapesAndNotesNumberedFromOne()
+        {
+            var doc = ReaderTestHelper.Read(new PptxReader(CreatePptx(), new ReaderSetting(), ReaderTestHelper.Cache()));
+
+            var slides = doc.ChapterTree.Children;
+            Assert.Equal(new[] { "スライド 1", "スライド 2" }, slides.Select(s => s.Name));
+            Assert.Equal(new[] { "表紙" }, slides[0].Paragraphs.Select(p => p.Text));
+            Assert.Equal(new[] { "本文", "メモ" }, slides[1].Paragraphs.Select(p => p.Text));
+            Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcCreator && p.Value == "著者");
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.Excel;
+using Cydevex.JukeDoX.Documents.MetaData;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+using A = DocumentFormat.OpenXml.Drawing;
+using Xdr = DocumentFormat.OpenXml.Drawing.Spreadsheet;
+
+namespace Cydevex.Tests
+{
+    public class XlsxReaderTests
+    {
+        /// <summary>
+        /// A sheet with a ruby word in A1 (shared string with a phonetic run), and 7 in B2 with a
+        /// picture anchored on its one cell.
+        /// </summary>
+        private static string CreateXlsx()
+        {
+            var path = Path.Combine(ReaderTestHelper.NewFolder(), "表.xlsx");
+            using (var doc = SpreadsheetDocument.Create(path, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
+            {
+                var wb = doc.AddWorkbookPart();
+                var sst = wb.AddNewPart<SharedStringTablePart>();
+                sst.SharedStringTable = new SharedStringTable(new SharedStringItem(
+                    new Text("漢字"), new PhoneticRun(new Text("かんじ")) { BaseTextStartIndex = 0, EndingBaseIndex = 2 }));
+                var ws = wb.AddNewPart<WorksheetPart>();
+                var drawing = ws.AddNewPart<DrawingsPart>();
+                var image = drawing.AddImagePart(ImagePartType.Png);
+                image.FeedData(new MemoryStream(new byte[] { 1, 2, 3 }));
+                drawing.WorksheetDrawing = new Xdr.WorksheetDrawing(new Xdr.OneCellAnchor(
+                    new Xdr.FromMarker(new Xdr.ColumnId("1"), new Xdr.ColumnOffset("0"), new Xdr.RowId("1"), new Xdr.RowOffset("0")),
+                    new Xdr.Extent { Cx = 100, Cy = 100 },
+                    new Xdr.Picture(
+                        new Xdr.NonVisualPictureProperties(new Xdr.NonVisualDrawingProperties { Id = 2, Name = "図" }, new Xdr.NonVisualPictureDrawingProperties()),
+                        new Xdr.BlipFill(new A.Blip { Embed = drawing.GetIdOfPart(image) }),
+                        new Xdr.ShapeProperties()),
+                    new Xdr.ClientData()));
+                ws.Worksheet = new Worksheet(
+                    new SheetDimension { Reference = "A1:B2" },
+                    new SheetData(new Row(new Cell { CellReference = "A1", DataType = CellValues.SharedString, ShowPhonetic = true, CellValue = new CellValue("0") }) { RowIndex = 1 },
+                        new Row(new Cell { CellReference = "B2", CellValue = new CellValue("7") }) { RowIndex = 2 }),
+                    new Drawing { Id = ws.GetIdOfPart(drawing) });
+                wb.Workbook = new Workbook(new Sheets(new Sheet { Name = "名簿", SheetId = 1, Id = wb.GetIdOfPart(ws) }));
+                using (var w = new StreamWriter(doc.AddCoreFilePropertiesPart().GetStream(), new UTF8Encoding(false)))
+                {
+                    w.Write("<cp:coreProperties xmlns:cp=\"http://schemas.openxmlformats.org/package/2006/metadata/core-properties\" " +
+                        "xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>題</dc:title><cp:keywords>鍵</cp:keywords></cp:coreProperties>");
+                }
+            }
+            return path;
+        }
+
+        [Fact]
+        public void ReadsSheetsAsTablesWithRubyImagesAndCoreProperties()
+        {
+            var setting = new ReaderSetting { XlsxReplaceRuby = true };
+
+            var doc = ReaderTestHelper.Read(new XlsxReader(CreateXlsx(), setting, ReaderTestHelper.Cache()));
+
+            var sheet = doc.ChapterTree.Children.Single();
+            Assert.Equal("名簿", sheet.Name);
+            Assert.Equal(0, sheet.Level);
+            Assert.Equal(5, sheet.Table.Count);
+            Assert.Equal("かんじ", sheet.Table[0][0].Text);
+            Assert.Equal(("漢字", "かんじ"), (doc.Rubies.Single().Word, doc.Rubies.Single().Reading));
+            Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcTitle && p.Value == "題");
+            Assert.Contains(doc.Properties, p => p.Type == PropertyType.CorePropertyKeywords && p.Value == "鍵");
+            // the one-cell anchor on B2 places its image in that cell only
+            Assert.Equal("7", sheet.Table[1][1].Text);
+            var image = sheet.Table[1][1].Single(c => c.Image != null).Image;
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(image.LocalPath));
+            Assert.DoesNotContain(sheet.Table[0][0], c => c.Image != null);
+        }
+    }
+}
