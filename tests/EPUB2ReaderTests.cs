@@ -1,0 +1,59 @@
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.EPUB;
+using Cydevex.JukeDoX.Documents.EPUB2;
+using Cydevex.JukeDoX.Documents.EPUB3;
+using Cydevex.JukeDoX.Documents.MetaData;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Cydevex.Tests
+{
+    public class EPUB2ReaderTests
+    {
+        /// <summary>
+        /// An XHTML document split by the NCX (前書き, holding 詳細), and a DTBook without doctitle
+        /// that no navPoint names, titled only by its head meta.
+        /// </summary>
+        private static string CreateEpub()
+        {
+            var opf = "<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\" unique-identifier=\"id\">" +
+                "<metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>本</dc:title><dc:language>ja</dc:language></metadata>" +
+                "<manifest><item id=\"ncx\" href=\"toc.ncx\" media-type=\"application/x-dtbncx+xml\"/>" +
+                "<item id=\"c1\" href=\"c1.xhtml\" media-type=\"application/xhtml+xml\"/><item id=\"b\" href=\"book.xml\" media-type=\"application/x-dtbook+xml\"/></manifest>" +
+                "<spine toc=\"ncx\"><itemref idref=\"c1\"/><itemref idref=\"b\"/></spine></package>";
+            var ncx = "<ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\" version=\"2005-1\"><head/><docTitle><text>本</text></docTitle><navMap>" +
+                "<navPoint id=\"n1\" playOrder=\"1\"><navLabel><text>前書き</text></navLabel><content src=\"c1.xhtml#s1\"/>" +
+                "<navPoint id=\"n2\" playOrder=\"2\"><navLabel><text>詳細</text></navLabel><content src=\"c1.xhtml#s2\"/></navPoint></navPoint></navMap></ncx>";
+            var c1 = "<html><head><title>前</title></head><body><h1 id=\"s1\">前書き</h1><p>はじめ。</p>" +
+                "<h2 id=\"s2\">詳細</h2><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p></body></html>";
+            var book = "<dtbook xmlns=\"http://www.daisy.org/z3986/2005/dtbook/\" version=\"2005-3\"><head><meta name=\"dc:Title\" content=\"本編\"/></head>" +
+                "<book><bodymatter><level1 id=\"l1\"><p>本文です。</p></level1></bodymatter></book></dtbook>";
+            return ReaderTestHelper.WriteZip(Path.Combine(ReaderTestHelper.NewFolder(), "本.epub"),
+                ("mimetype", "application/epub+zip"), ("META-INF/container.xml", EPUB3ReaderTests.Container), ("OEBPS/content.opf", opf),
+                ("OEBPS/toc.ncx", ncx), ("OEBPS/c1.xhtml", c1), ("OEBPS/book.xml", book));
+        }
+
+        [Fact]
+        public void ReadsNcxChaptersAndDtBookTitledByItsMeta()
+        {
+            var path = CreateEpub();
+            Assert.True(new EPUB2DocumentType().IsSupported(path));
+            Assert.False(new EPUB3DocumentType().IsSupported(path));
+            var setting = new ReaderSetting { EPUB3RubyMode = EPUB3RubyMode.Word };
+
+            var doc = ReaderTestHelper.Read(new EPUB2Reader(path, setting, ReaderTestHelper.Cache()));
+
+            var chapters = doc.ChapterTree.Children;
+            Assert.Equal(new[] { "前書き", "本編" }, chapters.Select(c => c.Name));
+            Assert.Equal(0, chapters[0].Level);
+            Assert.Equal(new[] { "前書き", "はじめ。" }, chapters[0].Paragraphs.Select(p => p.Text));
+            var section = chapters[0].Children.Single();
+            Assert.Equal("詳細", section.Name);
+            Assert.True(section.Level > chapters[0].Level);
+            Assert.Equal(new[] { "詳細", "漢字です。" }, section.Paragraphs.Select(p => p.Text));
+            Assert.Equal(new[] { "本文です。" }, chapters[1].Paragraphs.Select(p => p.Text));
+            Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcLanguage && p.Value == "ja");
+        }
+    }
+}

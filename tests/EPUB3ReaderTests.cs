@@ -1,0 +1,63 @@
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.EPUB;
+using Cydevex.JukeDoX.Documents.EPUB2;
+using Cydevex.JukeDoX.Documents.EPUB3;
+using Cydevex.JukeDoX.Documents.MetaData;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Cydevex.Tests
+{
+    public class EPUB3ReaderTests
+    {
+        internal const string Container =
+            "<?xml version=\"1.0\"?><container version=\"1.0\" xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\">" +
+            "<rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>";
+
+        /// <summary>
+        /// 第一部 (c1) holds 第一章 (c2#a), which holds 第一節 (c2#b): a nested table of contents.
+        /// </summary>
+        private static string CreateEpub()
+        {
+            var opf = "<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"3.0\" unique-identifier=\"id\">" +
+                "<metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>本</dc:title><dc:creator>著者</dc:creator></metadata>" +
+                "<manifest><item id=\"nav\" href=\"nav.xhtml\" media-type=\"application/xhtml+xml\" properties=\"nav\"/>" +
+                "<item id=\"c1\" href=\"c1.xhtml\" media-type=\"application/xhtml+xml\"/><item id=\"c2\" href=\"c2.xhtml\" media-type=\"application/xhtml+xml\"/></manifest>" +
+                "<spine><itemref idref=\"c1\"/><itemref idref=\"c2\"/></spine></package>";
+            var nav = "<html xmlns=\"http://www.w3.org/1999/xhtml\" xmlns:epub=\"http://www.idpf.org/2007/ops\"><head><title>目次</title></head><body>" +
+                "<nav epub:type=\"toc\"><ol><li><a href=\"c1.xhtml\">第一部</a><ol><li><a href=\"c2.xhtml#a\">第一章</a>" +
+                "<ol><li><a href=\"c2.xhtml#b\">第一節</a></li></ol></li></ol></li></ol></nav></body></html>";
+            var c1 = "<html><head><title>扉</title></head><body><h1 id=\"p\">第一部</h1></body></html>";
+            var c2 = "<html><head><title>本文</title></head><body><h2 id=\"a\">第一章</h2><p>はじめ。</p>" +
+                "<h3 id=\"b\">第一節</h3><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p></body></html>";
+            return ReaderTestHelper.WriteZip(Path.Combine(ReaderTestHelper.NewFolder(), "本.epub"),
+                ("mimetype", "application/epub+zip"), ("META-INF/container.xml", Container), ("OEBPS/content.opf", opf),
+                ("OEBPS/nav.xhtml", nav), ("OEBPS/c1.xhtml", c1), ("OEBPS/c2.xhtml", c2));
+        }
+
+        [Fact]
+        public void ReadsNestedNavigationIntoChapters()
+        {
+            var path = CreateEpub();
+            Assert.True(new EPUB3DocumentType().IsSupported(path));
+            Assert.False(new EPUB2DocumentType().IsSupported(path));
+            var setting = new ReaderSetting { EPUB3RubyMode = EPUB3RubyMode.Reading };
+
+            var doc = ReaderTestHelper.Read(new EPUB3Reader(path, setting, ReaderTestHelper.Cache()));
+
+            var chapters = doc.ChapterTree.Children;
+            Assert.Equal("本", doc.ChapterTree.Name);
+            Assert.Equal(new[] { "第一部", "第一章" }, chapters.Select(c => c.Name));
+            Assert.Equal(new[] { "第一部" }, chapters[0].Paragraphs.Select(p => p.Text));
+            Assert.Equal(new[] { "第一章", "はじめ。" }, chapters[1].Paragraphs.Select(p => p.Text));
+            var section = chapters[1].Children.Single();
+            Assert.Equal(new[] { "第一節", "かんじです。" }, section.Paragraphs.Select(p => p.Text));
+            // a nested entry stays below its parent's level
+            Assert.Equal(0, chapters[0].Level);
+            Assert.True(chapters[1].Level > chapters[0].Level && section.Level > chapters[1].Level);
+            Assert.Equal(("漢字", "かんじ"), (doc.Rubies.Single().Word, doc.Rubies.Single().Reading));
+            Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcCreator && p.Value == "著者");
+        }
+    }
+}
