@@ -1,7 +1,7 @@
 namespace Cydevex.JukeDoX.Documents.Texts.EML
 {
     /// <summary>
-    /// EMLファイルの読み取り設定。今のところ項目はありません
+    /// メールの読み取り設定。いまは項目がない。
     /// </summary>
     public interface IEMLReaderSetting
     {
