@@ -54,7 +54,7 @@ namespace Cydevex.JukeDoX.Documents
 
             int result = 0;
             int multiple = 0;
-            foreach (var c in cs.Reverse())
+            foreach (var c in Enumerable.Reverse(cs))
             {
                 // "AB" is 1*26 + 2 = 28, and less one gives 27, the inverse of ToExcelColumn.
                 int first = ((int)c - (int)'A' + 1) * (int)Math.Pow(26, multiple);

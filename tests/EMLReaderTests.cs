@@ -1,0 +1,33 @@
+using Cydevex.JukeDoX;
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.Texts.EML;
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Cydevex.Tests
+{
+    public class EMLReaderTests
+    {
+        // R3: ISO-2022-JP の件名が章の名前に、quoted-printable の本文が行ごとの段落になる
+        [Fact]
+        public void ReadsSubjectAsChapterAndBodyAsParagraphs()
+        {
+            var subject = Convert.ToBase64String(Encoding.GetEncoding("iso-2022-jp").GetBytes("会議のお知らせ"));
+            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".eml");
+            File.WriteAllText(path,
+                "From: a@example.com\r\nSubject: =?ISO-2022-JP?B?" + subject + "?=\r\nMIME-Version: 1.0\r\n" +
+                "Content-Type: text/plain; charset=utf-8\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\n" +
+                "=E6=98=8E=E6=97=A5=E3=80=82\r\n\r\nsee you=\r\n soon\r\n");
+
+            var package = new EMLReader(path, new ReaderSetting(), new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None).Result;
+
+            var chapter = package.ChapterTree.Children.Single();
+            Assert.Equal("会議のお知らせ", chapter.Name);
+            Assert.Equal(new[] { "明日。", "see you soon" }, chapter.Paragraphs.Select(p => p.Text));
+        }
+    }
+}
