@@ -1,0 +1,28 @@
+using Cydevex.JukeDoX;
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.xdoc2txt;
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace Cydevex.Tests
+{
+    public class Xdoc2txtReaderTests
+    {
+        // R12: xdoc2txt で読む形式（ここでは RTF）は、その本文を持つ一つの章になる
+        [Fact]
+        public void ReadsRtfTextIntoOneChapter()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".rtf");
+            File.WriteAllText(path, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Hello RTF.\par \u26085?\u26412?\u-30050?\par}");
+
+            var package = new Xdoc2txtReader(path, new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None).Result;
+
+            var chapter = package.ChapterTree.Children.Single();
+            Assert.Equal(Path.GetFileNameWithoutExtension(path), chapter.Name);
+            Assert.Equal(new[] { "Hello RTF.", "日本語" }, chapter.Paragraphs.Single().Text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+    }
+}
