@@ -24,8 +24,8 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 		private PDDocument pdf;
 
 		/// <summary>
-		/// GetNextSibling climbs to a parent's sibling only for items that have an entry here; with
-		/// no entry the walk stops at the last sibling.
+		/// Each child's parent, filled by GetNextBlock as the outline is walked, so that GetNextSibling
+		/// climbs from a last child to its parent's next sibling.
 		/// </summary>
 		private readonly Dictionary<PDOutlineItem,PDOutlineItem> parentCache = new Dictionary<PDOutlineItem, PDOutlineItem>();
 		private readonly Dictionary<int,string> pageCache = new Dictionary<int, string>();
@@ -144,7 +144,11 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 				return null;
 
 			if (c.hasChildren())
+			{
+				foreach (var child in new IterableWrapper(c.children()).OfType<PDOutlineItem>())
+					parentCache[child] = c;
 				return c.getFirstChild();
+			}
 
 			return GetNextSibling(c);
 		}

@@ -16,75 +16,41 @@ using System.Threading;
 
 namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 {
-	class PDFChapterReader
+	/// <summary>
+	/// Chooses how a PDF is split into chapters: by bookmarks or page by page.
+	/// </summary>
+	internal class PDFChapterReader
 	{
-		private org.apache.pdfbox.pdmodel.PDDocument pdf;
-		private IPDFReaderSetting setting;
+		private readonly PDDocument pdf;
+		private readonly IPDFReaderSetting setting;
 		private readonly IDocumentReadCacheService readcache;
+		private readonly PDDocumentCatalog catalog;
+		private readonly PDDocumentOutline outline;
+		private readonly org.apache.pdfbox.pdmodel.PDPageTree pages;
+		private readonly DerivPDFTextStripper textstripper;
 
-		public PDFChapterReader(org.apache.pdfbox.pdmodel.PDDocument pdf, IPDFReaderSetting setting, IDocumentReadCacheService readcache)
+		public PDFChapterReader(PDDocument document, IPDFReaderSetting setting, IDocumentReadCacheService readcache)
 		{
-			this.pdf = pdf;
+			this.pdf = document;
 			this.setting = setting;
 			this.readcache = readcache;
+			this.catalog = this.pdf.getDocumentCatalog();
+			this.outline = this.catalog.getDocumentOutline();
+			this.pages = this.catalog.getPages();
+			this.textstripper = new DerivPDFTextStripper();
 		}
-
-		/// <summary>
-		/// Uses bookmarks when present, but falls back to per-page chapters if the outline produced
-		/// nothing useful.
-		/// </summary>
 		public ChapterTree Read(CancellationToken token)
 		{
-			var o = this.pdf.getDocumentCatalog().getDocumentOutline();
-			if (o == null)
-				return this.Read2(token);
-			var r = new OutlineReader(this.pdf, o, this.setting, this.readcache);
-			var t = r.Read(token);
-			var n = this.IsNudeText(t.Children.FirstOrDefault());
-			if (n)
-				return this.Read2(token);
-			return t;
-		}
-
-		/// <summary>
-		/// True when there is no first chapter, or it holds exactly one paragraph with non-null
-		/// text. The first child is always the preamble chapter, so an outline with no text before
-		/// its first bookmark usually triggers the fallback.
-		/// </summary>
-		private bool IsNudeText(IChapter firstchild)
-		{
-			if (firstchild == null)
-				return true;
-			if (firstchild.Paragraphs.Count != 1)
-				return false;
-			var c = firstchild.Paragraphs[0];
-			if (c.Text == null)
-				return false;
-			return true;
-		}
-
-		public ChapterTree Read2(CancellationToken token)
-		{
-			var tcw = new DerivPDFTextStripper();
-			var t = tcw.getText(this.pdf);
-			token.ThrowIfCancellationRequested();
-			// Form-feed characters separate pages in the stripper output, so each element is one
-			// page; "Name" is the page number starting at 1.
-			var by = t.Split('\x0C');
-			return new ChapterTree()
+			// Bookmark splitting is used only when the setting is on and the outline has at least
+			// one item. An empty or missing outline falls back to one chapter per page.
+			if (setting.PdfOutlineMode)
 			{
-				Name = this.pdf.getDocumentInformation().getTitle(),
-				Children =
-					new ChapterCollection(by.Select((s, num) => new DocumentChapter()
-					{
-						Name = (num + 1).ToString(),
-						Level = 0,
-						HasParagraphs = true,
-						HasTables = false,
-						Paragraphs = new Paragraphs(new Contents().AppendText(s))
-					})),
+				var outline = this.pdf.getDocumentCatalog()?.getDocumentOutline();
+				if (outline != null && outline.hasChildren())
+					return new OutlineReader(this.pdf, outline, this.setting, this.readcache).Read(token);
+			}
 
-			};
+			return new PageReader(this.pdf, this.setting, this.readcache).Read(token);
 		}
 	}
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using org.apache.pdfbox.pdmodel;
-using org.apache.pdfbox.tools;
 using Cydevex.JukeDoX.Documents.Chapter;
 using org.apache.pdfbox.pdmodel.graphics.image;
 using org.apache.pdfbox.text;
@@ -83,18 +82,6 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 			return new[] { cnt };
 		}
 
-		[Conditional("DEBUG")]
-		private void Test(PDDocument pdoc, int pageIndex)
-		{
-			var ts = new PDFText2HTML();
-			var page = pageIndex + 1;
-
-			ts.setSortByPosition(true);
-			ts.setStartPage(page);
-			ts.setEndPage(page);
-
-			var txt = ts.getText(pdoc);
-		}
 		private System.Collections.Generic.IEnumerable<Uri> GetImages(PDDocument pdoc, int pageIndex)
 		{
 			// getPage takes the 0-based index directly, unlike the text stripper above.
