@@ -1,9 +1,7 @@
-using Cydevex.JukeDoX;
 using Cydevex.JukeDoX.Documents;
 using Cydevex.JukeDoX.Documents.Texts.CSV;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 
 namespace Cydevex.Tests
@@ -16,7 +14,7 @@ namespace Cydevex.Tests
         [InlineData("\t", "名前\t\"東京\t大阪\"\r\n一,二\t三\r\n", "名前/東京\t大阪|一,二/三")]
         public void ReadsRowsAndCellsOnTheSetDelimiters(string delimiter, string csv, string expected)
         {
-            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".csv");
+            var path = Path.Combine(ReaderTestHelper.NewFolder(), "表.csv");
             File.WriteAllText(path, csv);
             var setting = new ReaderSetting();
             if (delimiter != ",")
@@ -24,12 +22,12 @@ namespace Cydevex.Tests
                 setting.CSVDelimiters = new[] { delimiter };
             }
 
-            var package = new CSVReader(path, setting, new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None).Result;
+            var doc = ReaderTestHelper.Read(new CSVReader(path, setting, ReaderTestHelper.Cache()));
 
-            var chapter = package.ChapterTree.Children.Single();
+            var chapter = doc.ChapterTree.Children.Single();
             Assert.True(chapter.HasTables);
             Assert.Equal(expected, string.Join("|", chapter.Table.Select(r => string.Join("/", r.Select(c => c.Text)))));
-            Assert.Contains(package.Properties, p => p.Value == Path.GetFileName(path));
+            Assert.Contains(doc.Properties, p => p.Value == "表.csv");
         }
     }
 }

@@ -1,10 +1,7 @@
-using Cydevex.JukeDoX;
-using Cydevex.JukeDoX.Documents;
 using Cydevex.JukeDoX.Documents.xdoc2txt;
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 
 namespace Cydevex.Tests
@@ -15,13 +12,13 @@ namespace Cydevex.Tests
         [Fact]
         public void ReadsRtfTextIntoOneChapter()
         {
-            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".rtf");
+            var path = Path.Combine(ReaderTestHelper.NewFolder(), "memo.rtf");
             File.WriteAllText(path, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Hello RTF.\par \u26085?\u26412?\u-30050?\par}");
 
-            var package = new Xdoc2txtReader(path, new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None).Result;
+            var doc = ReaderTestHelper.Read(new Xdoc2txtReader(path, ReaderTestHelper.Cache()));
 
-            var chapter = package.ChapterTree.Children.Single();
-            Assert.Equal(Path.GetFileNameWithoutExtension(path), chapter.Name);
+            var chapter = doc.ChapterTree.Children.Single();
+            Assert.Equal("memo", chapter.Name);
             Assert.Equal(new[] { "Hello RTF.", "日本語" }, chapter.Paragraphs.Single().Text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
         }
     }
