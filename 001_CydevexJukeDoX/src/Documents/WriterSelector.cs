@@ -37,14 +37,14 @@ namespace Cydevex.JukeDoX.Documents
         }
 
         /// <summary>
-        /// Docx is checked first. A path neither type supports throws ArgumentException. Each call
-        /// returns a new writer.
+        /// Docx is checked first. A path neither type supports gives null. Each call returns a new
+        /// writer.
         /// </summary>
         public IDocumentWriter Select(string path)
         {
             if (this.docx.IsSupported(path)) return new DocxWriter();
             if (this.text.IsSupported(path)) return new TextWriter();
-            throw new ArgumentException();
+            return null;
         }
 
     }

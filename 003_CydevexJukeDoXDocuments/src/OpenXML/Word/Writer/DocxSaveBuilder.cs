@@ -10,6 +10,7 @@ using Cydevex.JukeDoX.Documents.Chapter;
 using Cydevex.JukeDoX.Documents.MetaData;
 using Cydevex.JukeDoX.Documents.Properties;
 using Cydevex.JukeDoX.Documents.Ruby;
+using Cydevex.JukeDoX.Documents.Word;
 using Paragraph = DocumentFormat.OpenXml.Wordprocessing.Paragraph;
 using Table = DocumentFormat.OpenXml.Wordprocessing.Table;
 using TableProperties = DocumentFormat.OpenXml.Wordprocessing.TableProperties;
@@ -369,7 +370,7 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word.Writer
         {
             // The image file is read from disk while the document is being built, and a missing
             // file throws, which aborts the save.
-            using (FileStream fs = File.OpenRead(content.Image.AbsolutePath))
+            using (FileStream fs = File.OpenRead(content.Image.LocalPath))
             using (var iw = new ImageWriter(fs, doc))
             {
                 p.AppendChild(iw.GetImage());
