@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Cydevex.JukeDoX;
 using Cydevex.JukeDoX.Documents;
 using Cydevex.JukeDoX.Documents.Chapter;
@@ -31,9 +32,9 @@ namespace Cydevex.Tests
         static string NewFolder() =>
             Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jdx word " + Guid.NewGuid().ToString("N"))).FullName;
 
-        static DocumentPackage ReadDocx(string path, bool tableAsTable, bool replaceRuby) =>
+        static Task<DocumentPackage> ReadDocx(string path, bool tableAsTable, bool replaceRuby) =>
             new DocxReader(path, new ReaderSetting() { DocxTableAsTable = tableAsTable, DocxReplaceRuby = replaceRuby },
-                new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None).Result;
+                new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None);
 
         static W.Paragraph Para(string style, params OpenXmlElement[] runs) =>
             new W.Paragraph(new[] { new W.ParagraphProperties(new W.ParagraphStyleId() { Val = style }) }.Concat(runs));
@@ -107,18 +108,18 @@ namespace Cydevex.Tests
             return tree;
         }
 
-        static string Save(ChapterTree tree, string path)
+        static async Task<string> Save(ChapterTree tree, string path)
         {
-            new WriterSelector().Select(path).Save(path, tree, new List<Property>(), new List<RubyInfo>(), null).Wait();
+            await new WriterSelector().Select(path).Save(path, tree, new List<Property>(), new List<RubyInfo>(), null);
             return path;
         }
 
         [Fact]
-        public void R4_DocxIsReadIntoNestedChapters()
+        public async Task R4_DocxIsReadIntoNestedChapters()
         {
             var path = CreateDocx();
 
-            var flow = ReadDocx(path, false, false);
+            var flow = await ReadDocx(path, false, false);
             Assert.Equal("文書.docx", flow.ChapterTree.Name);
             var c1 = Assert.Single(flow.ChapterTree.Children);
             Assert.Equal(("第一章", (int?)0), (c1.Name, c1.Level));
@@ -132,7 +133,7 @@ namespace Cydevex.Tests
             Assert.Contains(flow.Rubies, r => r.Word == "漢字" && r.Reading == "かんじ");
             Assert.Contains(flow.Properties, p => p.Type == PropertyType.CorePropertyKeywords && p.Value == "語");
 
-            var tables = ReadDocx(path, true, true).ChapterTree;
+            var tables = (await ReadDocx(path, true, true)).ChapterTree;
             Assert.Equal(2, tables.Children.Count);
             Assert.Equal("本文かんじ", tables.Children[0].Paragraphs[1].Text);
             Assert.Equal(new[] { "第一節", "節の本文" }, tables.Children[0].Children[0].Paragraphs.Select(p => p.Text));
@@ -142,12 +143,12 @@ namespace Cydevex.Tests
         }
 
         [Fact]
-        public void W1_TreeIsSavedAsDocxAndReadBack()
+        public async Task W1_TreeIsSavedAsDocxAndReadBack()
         {
             var folder = NewFolder();
-            var path = Save(CreateTree(folder), Path.Combine(folder, "保存.docx"));
+            var path = await Save(CreateTree(folder), Path.Combine(folder, "保存.docx"));
 
-            var tree = ReadDocx(path, true, false).ChapterTree;
+            var tree = (await ReadDocx(path, true, false)).ChapterTree;
             Assert.Equal(2, tree.Children.Count);
             var c1 = tree.Children[0];
             Assert.Equal(("第一章", (int?)0), (c1.Name, c1.Level));
@@ -160,13 +161,13 @@ namespace Cydevex.Tests
         }
 
         [Fact]
-        public void W2_TreeIsSavedAsTextAndReadBack()
+        public async Task W2_TreeIsSavedAsTextAndReadBack()
         {
             var folder = NewFolder();
-            var path = Save(CreateTree(folder), Path.Combine(folder, "保存.txt"));
+            var path = await Save(CreateTree(folder), Path.Combine(folder, "保存.txt"));
 
-            var read = new Cydevex.JukeDoX.Documents.Texts.Text.TextReader(path, new ReaderSetting(),
-                new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None).Result;
+            var read = await new Cydevex.JukeDoX.Documents.Texts.Text.TextReader(path, new ReaderSetting(),
+                new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None);
             var lines = new[] { "第一章", "本文です。", "第一節", "節の本文。", "A", "B", "C", "D" };
             Assert.Equal(string.Join(Environment.NewLine, lines), Assert.Single(read.ChapterTree.Children).Paragraphs.ToString());
             // 保存できる形式でなければ、書き手はない
