@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Cydevex.JukeDoX;
 using Cydevex.JukeDoX.Documents;
 using Cydevex.JukeDoX.Documents.Chapter;
 using Cydevex.JukeDoX.Documents.MetaData;
@@ -34,7 +33,7 @@ namespace Cydevex.Tests
 
         static Task<DocumentPackage> ReadDocx(string path, bool tableAsTable, bool replaceRuby) =>
             new DocxReader(path, new ReaderSetting() { DocxTableAsTable = tableAsTable, DocxReplaceRuby = replaceRuby },
-                new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None);
+                ReaderTestHelper.Cache()).Read(CancellationToken.None);
 
         static W.Paragraph Para(string style, params OpenXmlElement[] runs) =>
             new W.Paragraph(new[] { new W.ParagraphProperties(new W.ParagraphStyleId() { Val = style }) }.Concat(runs));
@@ -167,7 +166,7 @@ namespace Cydevex.Tests
             var path = await Save(CreateTree(folder), Path.Combine(folder, "保存.txt"));
 
             var read = await new Cydevex.JukeDoX.Documents.Texts.Text.TextReader(path, new ReaderSetting(),
-                new DocumentReadCacheService(new AppFolderService())).Read(CancellationToken.None);
+                ReaderTestHelper.Cache()).Read(CancellationToken.None);
             var lines = new[] { "第一章", "本文です。", "第一節", "節の本文。", "A", "B", "C", "D" };
             Assert.Equal(string.Join(Environment.NewLine, lines), Assert.Single(read.ChapterTree.Children).Paragraphs.ToString());
             // 保存できる形式でなければ、書き手はない
