@@ -28,8 +28,8 @@ namespace Cydevex.Tests
         // 2x2 PNG
         static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEUlEQVR4nGP4z8AARAxg8j8AG/ID/fPnS7EAAAAASUVORK5CYII=");
 
-        static string NewFolder() =>
-            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jdx word " + Guid.NewGuid().ToString("N"))).FullName;
+        // 空白を含むフォルダ
+        static string NewFolder() => Directory.CreateDirectory(Path.Combine(ReaderTestHelper.NewFolder(), "word files")).FullName;
 
         static Task<DocumentPackage> ReadDocx(string path, bool tableAsTable, bool replaceRuby) =>
             new DocxReader(path, new ReaderSetting() { DocxTableAsTable = tableAsTable, DocxReplaceRuby = replaceRuby },
