@@ -48,7 +48,8 @@ namespace Cydevex.Tests
                 using (var w = new StreamWriter(doc.AddCoreFilePropertiesPart().GetStream(), new UTF8Encoding(false)))
                 {
                     w.Write("<cp:coreProperties xmlns:cp=\"http://schemas.openxmlformats.org/package/2006/metadata/core-properties\" " +
-                        "xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>題</dc:title><cp:keywords>鍵</cp:keywords></cp:coreProperties>");
+                        "xmlns:dc=\"http://purl.org/dc/elements/1.1/\" xmlns:dcterms=\"http://purl.org/dc/terms/\"><dc:title>題</dc:title>" +
+                        "<cp:keywords>鍵</cp:keywords><dcterms:modified>2020-01-02T00:00:00Z</dcterms:modified></cp:coreProperties>");
                 }
             }
             return path;
@@ -69,6 +70,7 @@ namespace Cydevex.Tests
             Assert.Equal(("漢字", "かんじ"), (doc.Rubies.Single().Word, doc.Rubies.Single().Reading));
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcTitle && p.Value == "題");
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.CorePropertyKeywords && p.Value == "鍵");
+            Assert.Equal("更新日", doc.Properties.Single(p => p.Type == PropertyType.DcTermsMpdified).Description);
             // the one-cell anchor on B2 places its image in that cell only
             Assert.Equal("7", sheet.Table[1][1].Text);
             var image = sheet.Table[1][1].Single(c => c.Image != null).Image;

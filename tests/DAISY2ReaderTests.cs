@@ -1,0 +1,50 @@
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.DAISY2;
+using Cydevex.JukeDoX.Documents.MetaData;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Cydevex.Tests
+{
+    public class DAISY2ReaderTests
+    {
+        /// <summary>
+        /// An h1 and an h2 heading in ncc.html, one SMIL file, and a text file whose last paragraph
+        /// holds an image without alt.
+        /// </summary>
+        private static string CreateBook()
+        {
+            var folder = ReaderTestHelper.NewFolder();
+            ReaderTestHelper.WriteFiles(folder,
+                ("ncc.html", "<html><head><title>本</title><meta name=\"dc:creator\" content=\"著者\"/></head><body>" +
+                    "<h1 id=\"n1\"><a href=\"s1.smil#p1\">第一章</a></h1><h2 id=\"n2\"><a href=\"s1.smil#p2\">第一節</a></h2></body></html>"),
+                ("s1.smil", "<smil><head/><body><seq><par id=\"p1\"><text src=\"text.html#t1\"/></par>" +
+                    "<par id=\"p2\"><text src=\"text.html#t2\"/></par><par id=\"p3\"><text src=\"text.html#t3\"/></par></seq></body></smil>"),
+                ("text.html", "<html><head><title>本</title></head><body><h1 id=\"t1\">第一章</h1><h2 id=\"t2\">第一節</h2>" +
+                    "<p><span id=\"t3\">本文。</span><img src=\"fig.png\"/></p></body></html>"));
+            File.WriteAllBytes(Path.Combine(folder, "fig.png"), new byte[] { 1, 2, 3 });
+            return folder;
+        }
+
+        [Fact]
+        public void ReadsHeadingsAsNestedChaptersWithTextAndImages()
+        {
+            var folder = CreateBook();
+            Assert.True(new DAISY2DocumentType().IsSupported(folder));
+
+            var doc = ReaderTestHelper.Read(new DAISY2Reader(Path.Combine(folder, "ncc.html"), new ReaderSetting(), ReaderTestHelper.Cache()));
+
+            Assert.Equal("本", doc.ChapterTree.Name);
+            var chapter = doc.ChapterTree.Children.Single();
+            Assert.Equal(("第一章", 1), (chapter.Name, chapter.Level));
+            Assert.Equal(new[] { "第一章" }, chapter.Paragraphs.Select(p => p.Text));
+            var section = chapter.Children.Single();
+            Assert.Equal(("第一節", 2), (section.Name, section.Level));
+            Assert.Equal(new[] { "第一節", "本文。" }, section.Paragraphs.Select(p => p.Text));
+            var image = section.Paragraphs.Last().Single(c => c.Image != null).Image;
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(image.LocalPath));
+            Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcCreator && p.Value == "著者");
+        }
+    }
+}
