@@ -6,6 +6,7 @@ using Cydevex.JukeDoX.Voices;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -99,7 +100,7 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 					IProgress.Report("DAISY出力終了。");
 				});
 			}
-			catch (TaskCanceledException)
+			catch (OperationCanceledException)
 			{
 				IProgress.Report("DAISY出力がキャンセルされました。");
 			}
@@ -165,6 +166,101 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 		protected virtual void RaisePropertyChanged([CallerMemberName] string name = "")
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+		}
+	}
+
+	/// <summary>
+	/// Collects the book in memory and writes it on Save. Audio is saved at once, one file per
+	/// text piece, each clip running from 0 to the length of its speech; the NCC's total time is
+	/// the sum of those lengths.
+	/// </summary>
+	class DaisyPackage : IDaisyPackage
+	{
+		/// <summary>
+		/// The voice service's buffers are 22050 Hz, 16-bit, mono.
+		/// </summary>
+		private const int BytesPerSecond = 22050 * 2;
+
+		private readonly string destFolder;
+		private readonly DaisyInfo info;
+		private readonly IVoiceService voice;
+		private readonly VoiceEncoder encoder;
+		private readonly ElementIdGenerator idgen = new ElementIdGenerator();
+		private readonly List<DaisyXHtml> xhtmls = new List<DaisyXHtml>();
+		private readonly List<DaisySmil> smils = new List<DaisySmil>();
+		private int audioCount;
+		private int resourceCount;
+		private TimeSpan totalTime = TimeSpan.Zero;
+
+		public DaisyPackage(string destFolder, DaisyInfo info, IVoiceService voice, VoiceEncoder encoder)
+		{
+			this.destFolder = destFolder;
+			this.info = info;
+			this.voice = voice;
+			this.encoder = encoder;
+			Ncc = new DaisyNcc(idgen);
+			Ncc.SetMetaData(info);
+		}
+
+		public DaisyNcc Ncc { get; }
+
+		public Cydevex.Voices.ITextSplitter Splitter => voice.Splitter;
+
+		public DaisyXHtml AddXHtml(ChapterList.JDXChapter topChapter)
+		{
+			var x = new DaisyXHtml($"text{xhtmls.Count + 1:0000}.html", topChapter.Name, idgen);
+			xhtmls.Add(x);
+			return x;
+		}
+
+		public DaisySmil AddSmil(ChapterList.JDXChapter chapter)
+		{
+			var smil = new DaisySmil($"smil{smils.Count + 1:0000}.smil", idgen);
+			smil.SetTitle(chapter.Name);
+			smil.SetIdentifier(info.Identifier);
+			smils.Add(smil);
+			return smil;
+		}
+
+		/// <summary>
+		/// The voice service chooses its dictionary without the preceding text, so it is not used.
+		/// </summary>
+		public AudioInfo SaveAudio(string text, string precedingText)
+		{
+			var data = voice.Synth(text);
+			audioCount++;
+			var name = $"audio{audioCount:00000}";
+			encoder.Save(data.WaveBuffer, Path.Combine(destFolder, name));
+			var length = TimeSpan.FromSeconds(data.WaveBuffer.Length / (double)BytesPerSecond);
+			totalTime += length;
+			return new AudioInfo(name + encoder.Setting.Codec.GetExtension(), ToNpt(TimeSpan.Zero), ToNpt(length));
+		}
+
+		private static string ToNpt(TimeSpan t)
+		{
+			return string.Format(CultureInfo.InvariantCulture, "npt={0:0.000}s", t.TotalSeconds);
+		}
+
+		public string SaveResource(Uri image)
+		{
+			resourceCount++;
+			var name = $"image{resourceCount:0000}{Path.GetExtension(image.LocalPath)}";
+			File.Copy(image.LocalPath, Path.Combine(destFolder, name), true);
+			return name;
+		}
+
+		public void Save()
+		{
+			Ncc.FillMetaData($"{(int)totalTime.TotalHours:00}:{totalTime.Minutes:00}:{totalTime.Seconds:00}");
+			Ncc.Document.Save(Path.Combine(destFolder, "ncc.html"));
+			foreach (var smil in smils)
+			{
+				smil.Document.Save(Path.Combine(destFolder, smil.FileName));
+			}
+			foreach (var x in xhtmls)
+			{
+				x.Document.Save(Path.Combine(destFolder, x.FileName));
+			}
 		}
 	}
 }

@@ -88,7 +88,7 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 					token.ThrowIfCancellationRequested();
 					var a = s[0];
 					var tmp = AddHeadding(a);
-					this.Ncc.AddChapter(chapter.Level.Value, chapter.Name, Smil.FileName + "#" + tmp);
+					this.Ncc.AddChapter(chapter.Level ?? 0, chapter.Name, Smil.FileName + "#" + tmp);
 				}
 				else
 				{

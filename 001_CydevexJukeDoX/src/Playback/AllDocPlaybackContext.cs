@@ -107,7 +107,7 @@ namespace Cydevex.JukeDoX.Playback
                 return true;
             }
 
-            if (this.setting.RepeatMode != RepeatMode.None)
+            if (this.setting.RepeatMode == RepeatMode.On)
             {
                 this.MoveNextFile(true);
                 this.MoveStartChapter();

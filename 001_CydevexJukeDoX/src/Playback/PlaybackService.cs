@@ -250,6 +250,7 @@ namespace Cydevex.JukeDoX.Playback
 
             if (this.PlaybackContext.MoveNextChapter())
             {
+                this.PlaybackContext.MoveStartPosition();
                 this.RestoreState();
                 return;
             }

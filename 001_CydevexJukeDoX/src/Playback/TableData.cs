@@ -30,10 +30,9 @@ namespace Cydevex.JukeDoX.Playback
             var table = chapter.Table;
             var range = table.SelectedRange;
 
-            // ByColumn walks the range with the horizontal getter and every other mode uses the
-            // vertical one. The names are crossed, so keep them paired as they are when adding
-            // modes.
-            if (setting.TableReadMode == TableReadMode.ByColumn)
+            // Horizontal walks the range with the horizontal getter, as JDXTable shows the cells,
+            // and Vertical with the vertical one.
+            if (setting.TableReadMode == TableReadMode.Horizontal)
             {
                 return table.GetByRangeHorizontal(range)
                             .Select(c => chapter.ChapterSync.Get(c));
