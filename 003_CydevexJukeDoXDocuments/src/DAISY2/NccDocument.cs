@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Extensions;
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Dom;
+using AngleSharp.Html.Parser;
 using Cydevex.JukeDoX.Documents.MetaData;
 
 namespace Cydevex.JukeDoX.Documents.DAISY2
@@ -24,7 +23,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
         public NccDocument(string s, Uri uri)
         {
             Uri = uri;
-            var html = htmlPatser.Parse(s);
+            var html = htmlPatser.ParseDocument(s);
             // Anchor Href values now resolve against the NCC file's own location. GetSmilRefs and
             // the level-taking NccElement constructor depend on this, because new Uri(string)
             // needs an absolute address.
@@ -58,14 +57,13 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
         public IEnumerable<NccElement> GetNavigation()
         {
-            // Headings of every rank are taken. The two-argument NccElement constructor always
-            // sets Level to 1, so rank is not carried over.
+            // Headings of every rank are taken, and the rank (h1 to h6) becomes the level.
             var navigations = this.html.Body.Descendents<IHtmlElement>()
                 .Where(e => e is IHtmlHeadingElement);
             foreach (var navigation in navigations)
             {
                 // create NccElement
-                var item = new NccElement(navigation, this.Uri);
+                var item = new NccElement(navigation, this.Uri, int.Parse(navigation.LocalName.Substring(1)));
                 // Each heading must contain an anchor, because NccElement reads its first one.
                 yield return item;
             }

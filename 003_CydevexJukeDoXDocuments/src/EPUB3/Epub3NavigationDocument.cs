@@ -1,6 +1,6 @@
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Dom;
+using AngleSharp.Html.Parser;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
         public EPUB3NavigationDocument(string text, Uri naviUri)
         {
             this.parser = new HtmlParser();
-            this.html = parser.Parse(text);
+            this.html = parser.ParseDocument(text);
             // Setting the base URL makes anchor Href values resolve against the navigation
             // document's URI, so Ref is always absolute.
             html.BaseUrl.Href = naviUri.ToString();
@@ -40,7 +40,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 var body = GetTocNavElement(doc.Body);
                 // Only the first ol under the toc nav is read.
                 var ol = body.QuerySelector("ol");
-                foreach (var li in ol.QuerySelectorAll("li"))
+                foreach (var li in ol.Children.OfType<IHtmlListItemElement>())
                 {
                     yield return CreateNav(li as IHtmlListItemElement, docUri);
                 }
@@ -100,7 +100,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 var ol = li.QuerySelector("ol");
                 if (ol == null) yield break;
 
-                var children = ol.QuerySelectorAll("li");
+                var children = ol.Children.OfType<IHtmlListItemElement>();
                 foreach (var c in children)
                 {
                     var child = c as IHtmlListItemElement;
