@@ -1,5 +1,4 @@
 using Cydevex.JukeDoX.Documents;
-using Cydevex.JukeDoX.Documents.Texts.CSV;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -22,7 +21,7 @@ namespace Cydevex.Tests
                 setting.CSVDelimiters = new[] { delimiter };
             }
 
-            var doc = ReaderTestHelper.Read(new CSVReader(path, setting, ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(setting, ReaderTestHelper.Cache()).Select(path));
 
             var chapter = doc.ChapterTree.Children.Single();
             Assert.True(chapter.HasTables);

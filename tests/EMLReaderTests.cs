@@ -1,5 +1,4 @@
 using Cydevex.JukeDoX.Documents;
-using Cydevex.JukeDoX.Documents.Texts.EML;
 using System;
 using System.IO;
 using System.Linq;
@@ -21,7 +20,7 @@ namespace Cydevex.Tests
                 "Content-Type: text/plain; charset=utf-8\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\n" +
                 "=E6=98=8E=E6=97=A5=E3=80=82\r\n\r\nsee you=\r\n soon\r\n");
 
-            var doc = ReaderTestHelper.Read(new EMLReader(path, new ReaderSetting(), ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(path));
 
             var chapter = doc.ChapterTree.Children.Single();
             Assert.Equal("会議のお知らせ", chapter.Name);

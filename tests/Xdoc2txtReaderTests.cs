@@ -1,4 +1,4 @@
-using Cydevex.JukeDoX.Documents.xdoc2txt;
+using Cydevex.JukeDoX.Documents;
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace Cydevex.Tests
             var path = Path.Combine(ReaderTestHelper.NewFolder(), "memo.rtf");
             File.WriteAllText(path, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Hello RTF.\par \u26085?\u26412?\u-30050?\par}");
 
-            var doc = ReaderTestHelper.Read(new Xdoc2txtReader(path, ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(path));
 
             var chapter = doc.ChapterTree.Children.Single();
             Assert.Equal("memo", chapter.Name);
