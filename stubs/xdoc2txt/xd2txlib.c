@@ -10,6 +10,7 @@
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <dlfcn.h>
+#include <errno.h>
 #include <fcntl.h>
 #include <ftw.h>
 #include <iconv.h>
@@ -96,9 +97,11 @@ static char *soffice_convert(const char *file, const char *dir, const char *filt
         _exit(127);
     }
     free(profile);
-    int status;
-    if (pid < 0 || waitpid(pid, &status, 0) < 0)
+    if (pid < 0)
         return NULL;
+    /* Mono's signals may interrupt the wait */
+    while (waitpid(pid, NULL, 0) < 0 && errno == EINTR)
+        ;
     char *out = NULL;
     DIR *d = opendir(dir);
     struct dirent *e;
