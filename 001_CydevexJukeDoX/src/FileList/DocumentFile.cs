@@ -156,7 +156,7 @@ namespace Cydevex.JukeDoX.FileList
     public static class DocumentFileExtension
     {
         /// <summary>
-        /// Prefers Title, then DcTitle (the book's title), from the loaded properties. With no document, or neither
+        /// Prefers Title, then DcTitle, from the loaded properties. With no document, or neither
         /// property present, it uses the file name without extension, so "story.txt" gives "story".
         /// </summary>
         public static string GetTitle(this DocumentFile file)
