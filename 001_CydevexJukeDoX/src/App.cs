@@ -1,0 +1,96 @@
+using Cydevex.Audio;
+using Cydevex.JukeDoX.Dialog;
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Playback;
+using Cydevex.JukeDoX.UpdateCheck;
+using Cydevex.JukeDoX.Voices;
+using System;
+using System.Configuration;
+using System.Reactive.Disposables;
+using System.Reflection;
+using System.Windows;
+
+// 辞書のエクスポート名 "JukeDoX3" に合わせた版。更新の確認はこの版と比べる。
+[assembly: AssemblyVersion("3.0.0.0")]
+
+namespace Cydevex.JukeDoX
+{
+    /// <summary>
+    /// プログラムの開始。本物のクラスを一度だけ作り、コマンド ラインのファイルを開いて、
+    /// メイン ウィンドウを表示する。終了時に一時ファイルを消し、作ったものを破棄する。
+    /// </summary>
+    public class App : Application
+    {
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run();
+        }
+
+        private readonly CompositeDisposable trash = new CompositeDisposable();
+
+        public IAppFolderService Folder { get; private set; }
+        public ReaderSetting ReaderSetting { get; private set; }
+        public ViewSetting ViewSetting { get; private set; }
+        public VoiceSetting VoiceSetting { get; private set; }
+        public PlaybackSetting PlaybackSetting { get; private set; }
+        public EncodeSetting EncodeSetting { get; private set; }
+        public DocumentConfig DocumentConfig { get; private set; }
+        public VoiceControl Voice { get; private set; }
+        public DocumentNotifier Notifier { get; private set; }
+        public IDocumentReadCacheService ReadCache { get; private set; }
+        public ReaderSelector Readers { get; private set; }
+        public WriterSelector Writers { get; private set; }
+        public AutoRubySaver RubySaver { get; private set; }
+        public DocumentDialogService Dialogs { get; private set; }
+        public DocumentManager DocumentManager { get; private set; }
+        public ViewerService Viewer { get; private set; }
+        public VoiceEncoder Encoder { get; private set; }
+        public IUpdateChekerService UpdateCheck { get; private set; }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            this.Folder = new AppFolderService();
+            // 設定はすべて既定値から始める
+            this.ReaderSetting = new ReaderSetting();
+            this.ViewSetting = new ViewSetting();
+            this.VoiceSetting = new VoiceSetting();
+            this.PlaybackSetting = new PlaybackSetting();
+            this.EncodeSetting = new EncodeSetting();
+            this.DocumentConfig = new DocumentConfig(this.Folder);
+
+            this.Voice = new VoiceControl(new VoiceControlInitInfo(this.Folder), this.VoiceSetting);
+            this.trash.Add(this.Voice);
+            this.Notifier = new DocumentNotifier();
+            this.ReadCache = new DocumentReadCacheService(this.Folder);
+            this.Readers = new ReaderSelector(this.ReaderSetting, this.ReadCache);
+            this.Writers = new WriterSelector();
+            this.RubySaver = new AutoRubySaver(this.ReaderSetting, this.Voice);
+            this.Dialogs = new DocumentDialogService(this.Readers, this.Writers, this.DocumentConfig);
+            this.DocumentManager = new DocumentManager(this.Readers, this.Writers, this.Notifier, this.RubySaver, this.PlaybackSetting, this.DocumentConfig, this.Dialogs);
+            this.Viewer = new ViewerService(this.DocumentManager, this.ViewSetting);
+            this.Encoder = new VoiceEncoder(this.EncodeSetting);
+
+            var url = ConfigurationManager.AppSettings["UpdateCheckUrl"];
+            this.UpdateCheck = new UpdateChekerService(new UpdateCheker(url), Assembly.GetExecutingAssembly().GetName().Version);
+
+            var window = new MainWindow(this);
+            this.MainWindow = window;
+            window.Show();
+
+            foreach (var path in e.Args)
+            {
+                this.DocumentManager.Open(path);
+            }
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            this.DocumentManager?.DeleteTempFiles();
+            this.trash.Dispose();
+            base.OnExit(e);
+        }
+    }
+}

@@ -1,0 +1,241 @@
+using Cydevex.JukeDoX.ChapterList;
+using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.FileList;
+using Cydevex.JukeDoX.WindowManaging;
+using Reactive.Bindings.Extensions;
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Documents;
+using System.Windows.Media;
+
+namespace Cydevex.JukeDoX
+{
+    /// <summary>
+    /// メイン ウィンドウ(XAML なし)。左にファイル一覧、中央にチャプター、右に文書を表示する。
+    /// メニューは分野ごとに一つ。Each menu item runs one job through the classes App created.
+    /// </summary>
+    public class MainWindow : Window
+    {
+        private readonly App app;
+        private readonly Menu menu = new Menu();
+        private readonly ListBox fileList = new ListBox() { SelectionMode = SelectionMode.Extended };
+        private readonly TreeView chapters = new TreeView();
+        private readonly RichTextBox view = new RichTextBox() { VerticalScrollBarVisibility = ScrollBarVisibility.Auto, AcceptsTab = true };
+        private readonly TextBlock status = new TextBlock();
+
+        public MainWindow(App app)
+        {
+            this.app = app;
+            this.Title = "JukeDoX";
+            this.Width = 1000;
+            this.Height = 700;
+
+            this.menu.Items.Add(this.CreateFileMenu());
+            this.menu.Items.Add(this.CreateFileListMenu());
+            this.menu.Items.Add(this.CreateViewMenu());
+            this.menu.Items.Add(this.CreateHelpMenu());
+
+            var docman = app.DocumentManager;
+
+            // ファイル一覧: 選んだファイルが現在のファイルになる
+            this.fileList.ItemsSource = docman.FileList;
+            this.fileList.SelectionChanged += (s, e) =>
+                docman.SetCurrentFiles(this.fileList.SelectedItem as DocumentFile, this.fileList.SelectedItems.Cast<DocumentFile>().ToList());
+            docman.ObserveProperty(d => d.CurrentFile).Subscribe(f =>
+            {
+                if (this.fileList.SelectedItem != f) this.fileList.SelectedItem = f;
+            });
+
+            // チャプター: 先頭の「全てのチャプター」と文書のチャプター
+            var template = new HierarchicalDataTemplate() { ItemsSource = new Binding(nameof(JDXChapter.Children)) };
+            var name = new FrameworkElementFactory(typeof(TextBlock));
+            name.SetBinding(TextBlock.TextProperty, new Binding(nameof(JDXChapter.Name)));
+            template.VisualTree = name;
+            this.chapters.ItemTemplate = template;
+            this.chapters.SelectedItemChanged += (s, e) =>
+            {
+                if (this.chapters.SelectedItem is JDXChapter c) docman.SetCurrentChapter(c);
+            };
+            docman.ObserveProperty(d => d.CurrentDocument).Subscribe(d =>
+                this.chapters.ItemsSource = d == null ? null : new[] { d.DummyRootChapter }.Concat(d.ChapterTree.Children).ToList());
+
+            // 文書: 現在の文書の FlowDocument を表示する
+            app.Viewer.SetRichTextBox(this.view);
+            app.Viewer.DocumentSync.Subscribe(sync => this.view.Document = sync?.Document ?? new FlowDocument());
+            app.Viewer.Setting.PropertyChanged += (s, e) => this.ApplyViewSetting();
+            this.ApplyViewSetting();
+
+            // 文書の通知: エラーはメッセージ ボックス、それ以外はステータス行
+            app.Notifier.Notified += (s, n) => this.Dispatcher.BeginInvoke(new Action(() => this.ShowNotification(n)));
+
+            var grid = new Grid();
+            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(200) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(200) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            AddColumn(grid, this.fileList, 0);
+            AddColumn(grid, this.chapters, 1);
+            AddColumn(grid, this.view, 2);
+            AddColumn(grid, new GridSplitter() { Width = 4, HorizontalAlignment = HorizontalAlignment.Right }, 0);
+            AddColumn(grid, new GridSplitter() { Width = 4, HorizontalAlignment = HorizontalAlignment.Right }, 1);
+
+            var statusBar = new StatusBar();
+            statusBar.Items.Add(this.status);
+            var dock = new DockPanel();
+            DockPanel.SetDock(this.menu, Dock.Top);
+            DockPanel.SetDock(statusBar, Dock.Bottom);
+            dock.Children.Add(this.menu);
+            dock.Children.Add(statusBar);
+            dock.Children.Add(grid);
+            this.Content = dock;
+        }
+
+        private static void AddColumn(Grid grid, UIElement element, int column)
+        {
+            Grid.SetColumn(element, column);
+            grid.Children.Add(element);
+        }
+
+        private MenuItem CreateFileMenu()
+        {
+            var docman = this.app.DocumentManager;
+            var dialogs = this.app.Dialogs;
+            return Menu("ファイル(_F)",
+                Item("開く(_O)...", () => Open(dialogs.ShowDocumentFile())),
+                Item("DAISYフォルダを開く(_D)...", () => Open(dialogs.ShowDocumentFolder())),
+                Item("新規作成(_N)", () => docman.CreateNew()),
+                Item("貼り付けて新規作成(_P)", () => docman.CreatePaste(Clipboard.GetText())),
+                null,
+                Item("上書き保存(_S)", () => docman.Save(docman.CurrentFile)),
+                Item("名前を付けて保存(_A)...", () => docman.SaveAs(docman.CurrentFile)),
+                Item("閉じる(_C)", () => { if (this.ConfirmDiscard(docman.CurrentFile)) docman.Close(docman.CurrentFile); }),
+                null,
+                Item("終了(_X)", () => this.Close()));
+
+            Task Open(string path) => path == null ? Task.CompletedTask : docman.Open(path);
+        }
+
+        private MenuItem CreateFileListMenu()
+        {
+            var docman = this.app.DocumentManager;
+            var dialogs = this.app.Dialogs;
+            return Menu("ファイル一覧(_L)",
+                Item("先頭へ", () => docman.FileList.MoveTop(docman.CurrentFile)),
+                Item("上へ(_U)", () => docman.FileList.MoveUp(docman.CurrentFile)),
+                Item("下へ(_D)", () => docman.FileList.MoveDown(docman.CurrentFile)),
+                Item("末尾へ", () => docman.FileList.MoveBottom(docman.CurrentFile)),
+                null,
+                Item("一覧を開く(_O)...", () =>
+                {
+                    var path = dialogs.ShowLoadPlaylistDialog();
+                    if (path != null) docman.LoadFileList(path);
+                }),
+                Item("一覧を保存(_S)...", () =>
+                {
+                    var path = dialogs.ShowSaveLoadPlaylistDialog();
+                    if (path != null) docman.SaveFileList(path);
+                }));
+        }
+
+        private MenuItem CreateViewMenu()
+        {
+            var viewer = this.app.Viewer;
+            return Menu("表示(_V)",
+                Item("拡大(_I)", () => viewer.ZoomIn()),
+                Item("縮小(_O)", () => viewer.ZoomOut()),
+                null,
+                ColorMenu("文字の色", c => viewer.Setting.TextForeColor = c),
+                ColorMenu("背景の色", c => viewer.Setting.TextBackColor = c),
+                ColorMenu("強調の色", c => viewer.Setting.TextHighlightBackColor = c));
+        }
+
+        private MenuItem CreateHelpMenu()
+        {
+            return Menu("ヘルプ(_H)",
+                Item("更新の確認(_U)", () => this.app.UpdateCheck.ShowUpdateCheck()));
+        }
+
+        private MenuItem ColorMenu(string header, Action<JDXColor> set)
+        {
+            return Menu(header, this.app.Viewer.JDXColors.Select(c => Item(c.DisplayValue, () => set(c.Value))).ToArray());
+        }
+
+        /// <summary>
+        /// A null item becomes a separator.
+        /// </summary>
+        protected static MenuItem Menu(string header, params MenuItem[] items)
+        {
+            var menu = new MenuItem() { Header = header };
+            foreach (var item in items)
+            {
+                menu.Items.Add(item ?? (object)new Separator());
+            }
+            return menu;
+        }
+
+        protected MenuItem Item(string header, Action run)
+        {
+            return Item(header, () => { run(); return Task.CompletedTask; });
+        }
+
+        /// <summary>
+        /// Runs the job on click; an exception is shown to the user instead of ending the program.
+        /// </summary>
+        protected MenuItem Item(string header, Func<Task> run)
+        {
+            var item = new MenuItem() { Header = header };
+            item.Click += async (s, e) =>
+            {
+                try
+                {
+                    await run();
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(this, ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+            };
+            return item;
+        }
+
+        private void ApplyViewSetting()
+        {
+            var setting = this.app.Viewer.Setting;
+            this.view.FontSize = setting.TextFontSize;
+            this.view.FontFamily = new FontFamily(setting.FontFamily);
+            this.view.Foreground = setting.TextForeColor.GetColorBrush();
+            this.view.Background = setting.TextBackColor.GetColorBrush();
+            this.view.SelectionBrush = setting.TextHighlightBackColor.GetColorBrush();
+        }
+
+        private void ShowNotification(Notification n)
+        {
+            if (n.Type == Notification.NotificationType.Error)
+            {
+                MessageBox.Show(this, n.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            this.status.Text = n.Message;
+        }
+
+        /// <summary>
+        /// 変更のある文書なら、保存せずに閉じてよいか尋ねる
+        /// </summary>
+        private bool ConfirmDiscard(DocumentFile file)
+        {
+            if (file?.Document == null || !file.Document.IsDirty()) return true;
+            var text = string.Format("{0}は変更されています。保存せずに閉じますか?", file.FileName);
+            return MessageBox.Show(this, text, this.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            e.Cancel = !this.app.DocumentManager.FileList.All(this.ConfirmDiscard);
+            base.OnClosing(e);
+        }
+    }
+}
