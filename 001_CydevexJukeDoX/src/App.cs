@@ -1,6 +1,7 @@
 using Cydevex.Audio;
 using Cydevex.JukeDoX.Dialog;
 using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.FileList;
 using Cydevex.JukeDoX.Playback;
 using Cydevex.JukeDoX.UpdateCheck;
 using Cydevex.JukeDoX.Voices;
@@ -48,7 +49,7 @@ namespace Cydevex.JukeDoX
         public VoiceEncoder Encoder { get; private set; }
         public IUpdateChekerService UpdateCheck { get; private set; }
 
-        protected override void OnStartup(StartupEventArgs e)
+        protected override async void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
 
@@ -69,7 +70,8 @@ namespace Cydevex.JukeDoX
             this.Writers = new WriterSelector();
             this.RubySaver = new AutoRubySaver(this.ReaderSetting, this.Voice);
             this.Dialogs = new DocumentDialogService(this.Readers, this.Writers, this.DocumentConfig);
-            this.DocumentManager = new DocumentManager(this.Readers, this.Writers, this.Notifier, this.RubySaver, this.PlaybackSetting, this.DocumentConfig, this.Dialogs);
+            this.DocumentManager = new DocumentManager(this.Readers, this.Writers, this.Notifier, this.RubySaver, this.PlaybackSetting,
+                this.Dialogs, this.DocumentConfig, new FileListReader(), new FileListWriter());
             this.Viewer = new ViewerService(this.DocumentManager, this.ViewSetting);
             this.Encoder = new VoiceEncoder(this.EncodeSetting);
 
@@ -80,14 +82,14 @@ namespace Cydevex.JukeDoX
             this.MainWindow = window;
             window.Show();
 
-            foreach (var path in e.Args)
-            {
-                this.DocumentManager.Open(path);
-            }
+            // 前回のファイル一覧 (既定のファイルリスト) に続けて、コマンド ラインのファイルを開く
+            await this.DocumentManager.LoadFileList();
+            await this.DocumentManager.Open(e.Args);
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
+            this.DocumentManager?.SaveFileList();
             this.DocumentManager?.DeleteTempFiles();
             this.trash.Dispose();
             base.OnExit(e);

@@ -109,15 +109,17 @@ namespace Cydevex.JukeDoX
                 Item("開く(_O)...", () => Open(dialogs.ShowDocumentFile())),
                 Item("DAISYフォルダを開く(_D)...", () => Open(dialogs.ShowDocumentFolder())),
                 Item("新規作成(_N)", () => docman.CreateNew()),
-                Item("貼り付けて新規作成(_P)", () => docman.CreatePaste(Clipboard.GetText())),
+                Item("貼り付けて新規作成(_P)", () => docman.CreateNew(Clipboard.GetText())),
                 null,
-                Item("上書き保存(_S)", () => docman.Save(docman.CurrentFile)),
-                Item("名前を付けて保存(_A)...", () => docman.SaveAs(docman.CurrentFile)),
+                Item("上書き保存(_S)", () => WithDocument(f => docman.Save(f))),
+                Item("名前を付けて保存(_A)...", () => WithDocument(f => docman.SaveAs(f))),
                 Item("閉じる(_C)", () => { if (this.ConfirmDiscard(docman.CurrentFile)) docman.Close(docman.CurrentFile); }),
                 null,
                 Item("終了(_X)", () => this.Close()));
 
-            Task Open(string path) => path == null ? Task.CompletedTask : docman.Open(path);
+            Task Open(string path) => path == null ? Task.CompletedTask : docman.Open(new[] { path });
+            // 保存は読み込み済みの現在の文書だけ
+            Task WithDocument(Func<DocumentFile, Task> save) => docman.CurrentDocument == null ? Task.CompletedTask : save(docman.CurrentFile);
         }
 
         private MenuItem CreateFileListMenu()
@@ -133,7 +135,7 @@ namespace Cydevex.JukeDoX
                 Item("一覧を開く(_O)...", () =>
                 {
                     var path = dialogs.ShowLoadPlaylistDialog();
-                    if (path != null) docman.LoadFileList(path);
+                    return path == null ? Task.CompletedTask : docman.LoadFileList(path);
                 }),
                 Item("一覧を保存(_S)...", () =>
                 {
