@@ -110,6 +110,7 @@ namespace Cydevex.JukeDoX
                 Item("DAISYフォルダを開く(_D)...", () => Open(dialogs.ShowDocumentFolder())),
                 Item("新規作成(_N)", () => docman.CreateNew()),
                 Item("貼り付けて新規作成(_P)", () => docman.CreateNew(Clipboard.GetText())),
+                Item("読み込みを取り消す", () => docman.CancelLoading()),
                 null,
                 Item("上書き保存(_S)", () => WithDocument(f => docman.Save(f))),
                 Item("名前を付けて保存(_A)...", () => WithDocument(f => docman.SaveAs(f))),
