@@ -1,5 +1,4 @@
 using Cydevex.JukeDoX.Documents;
-using Cydevex.JukeDoX.Documents.DAISY2;
 using Cydevex.JukeDoX.Documents.MetaData;
 using System.IO;
 using System.Linq;
@@ -30,10 +29,8 @@ namespace Cydevex.Tests
         [Fact]
         public void ReadsHeadingsAsNestedChaptersWithTextAndImages()
         {
-            var folder = CreateBook();
-            Assert.True(new DAISY2DocumentType().IsSupported(folder));
 
-            var doc = ReaderTestHelper.Read(new DAISY2Reader(Path.Combine(folder, "ncc.html"), new ReaderSetting(), ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(Path.Combine(CreateBook(), "ncc.html")));
 
             Assert.Equal("本", doc.ChapterTree.Name);
             var chapter = doc.ChapterTree.Children.Single();

@@ -1,5 +1,4 @@
 using Cydevex.JukeDoX.Documents;
-using Cydevex.JukeDoX.Documents.DAISY3;
 using Cydevex.JukeDoX.Documents.MetaData;
 using System.IO;
 using System.Linq;
@@ -35,10 +34,8 @@ namespace Cydevex.Tests
         [Fact]
         public void ReadsNcxChaptersWithDtBookText()
         {
-            var folder = CreateBook();
-            Assert.True(new DAISY3DocumentType().IsSupported(Path.Combine(folder, "book.opf")));
 
-            var doc = ReaderTestHelper.Read(new DAISY3Reader(folder, new ReaderSetting(), ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(CreateBook()));
 
             Assert.Equal("本", doc.ChapterTree.Name);
             var chapter = doc.ChapterTree.Children.Single();

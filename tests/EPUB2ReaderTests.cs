@@ -1,7 +1,5 @@
 using Cydevex.JukeDoX.Documents;
 using Cydevex.JukeDoX.Documents.EPUB;
-using Cydevex.JukeDoX.Documents.EPUB2;
-using Cydevex.JukeDoX.Documents.EPUB3;
 using Cydevex.JukeDoX.Documents.MetaData;
 using System.IO;
 using System.Linq;
@@ -37,12 +35,9 @@ namespace Cydevex.Tests
         [Fact]
         public void ReadsNcxChaptersAndDtBookTitledByItsMeta()
         {
-            var path = CreateEpub();
-            Assert.True(new EPUB2DocumentType().IsSupported(path));
-            Assert.False(new EPUB3DocumentType().IsSupported(path));
             var setting = new ReaderSetting { EPUB3RubyMode = EPUB3RubyMode.Word };
 
-            var doc = ReaderTestHelper.Read(new EPUB2Reader(path, setting, ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(setting, ReaderTestHelper.Cache()).Select(CreateEpub()));
 
             var chapters = doc.ChapterTree.Children;
             Assert.Equal(new[] { "前書き", "本編" }, chapters.Select(c => c.Name));

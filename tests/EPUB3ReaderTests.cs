@@ -1,7 +1,5 @@
 using Cydevex.JukeDoX.Documents;
 using Cydevex.JukeDoX.Documents.EPUB;
-using Cydevex.JukeDoX.Documents.EPUB2;
-using Cydevex.JukeDoX.Documents.EPUB3;
 using Cydevex.JukeDoX.Documents.MetaData;
 using System.IO;
 using System.Linq;
@@ -39,12 +37,9 @@ namespace Cydevex.Tests
         [Fact]
         public void ReadsNestedNavigationIntoChapters()
         {
-            var path = CreateEpub();
-            Assert.True(new EPUB3DocumentType().IsSupported(path));
-            Assert.False(new EPUB2DocumentType().IsSupported(path));
             var setting = new ReaderSetting { EPUB3RubyMode = EPUB3RubyMode.Reading };
 
-            var doc = ReaderTestHelper.Read(new EPUB3Reader(path, setting, ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(setting, ReaderTestHelper.Cache()).Select(CreateEpub()));
 
             var chapters = doc.ChapterTree.Children;
             Assert.Equal("本", doc.ChapterTree.Name);

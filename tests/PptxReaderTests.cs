@@ -1,6 +1,5 @@
 using Cydevex.JukeDoX.Documents;
 using Cydevex.JukeDoX.Documents.MetaData;
-using Cydevex.JukeDoX.Documents.PowerPoint;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Presentation;
 using System.IO;
@@ -57,7 +56,7 @@ namespace Cydevex.Tests
         [Fact]
         public void ReadsEachSlideWithItsShapesAndNotesNumberedFromOne()
         {
-            var doc = ReaderTestHelper.Read(new PptxReader(CreatePptx(), new ReaderSetting(), ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(CreatePptx()));
 
             var slides = doc.ChapterTree.Children;
             Assert.Equal(new[] { "スライド 1", "スライド 2" }, slides.Select(s => s.Name));

@@ -19,7 +19,7 @@ namespace Cydevex.Tests
             File.WriteAllBytes(path, Encoding.GetEncoding("shift_jis").GetBytes("漢字《かんじ》を読む。次の文。"));
             var setting = new ReaderSetting { TextAozoraRubyMode = mode };
 
-            var doc = ReaderTestHelper.Read(new Cydevex.JukeDoX.Documents.Texts.Text.TextReader(path, setting, ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(setting, ReaderTestHelper.Cache()).Select(path));
 
             var chapter = doc.ChapterTree.Children.Single();
             Assert.Equal("本", chapter.Name);

@@ -1,5 +1,4 @@
 using Cydevex.JukeDoX.Documents;
-using Cydevex.JukeDoX.Documents.Excel;
 using Cydevex.JukeDoX.Documents.MetaData;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -60,7 +59,7 @@ namespace Cydevex.Tests
         {
             var setting = new ReaderSetting { XlsxReplaceRuby = true };
 
-            var doc = ReaderTestHelper.Read(new XlsxReader(CreateXlsx(), setting, ReaderTestHelper.Cache()));
+            var doc = ReaderTestHelper.Read(new ReaderSelector(setting, ReaderTestHelper.Cache()).Select(CreateXlsx()));
 
             var sheet = doc.ChapterTree.Children.Single();
             Assert.Equal("名簿", sheet.Name);
