@@ -21,7 +21,7 @@ namespace Cydevex.Tests
                 ("s1.smil", "<smil><head/><body><seq><par id=\"p1\"><text src=\"text.html#t1\"/></par>" +
                     "<par id=\"p2\"><text src=\"text.html#t2\"/></par><par id=\"p3\"><text src=\"text.html#t3\"/></par></seq></body></smil>"),
                 ("text.html", "<html><head><title>本</title></head><body><h1 id=\"t1\">第一章</h1><h2 id=\"t2\">第一節</h2>" +
-                    "<p><span id=\"t3\">本文。</span><img src=\"fig.png\"/></p></body></html>"));
+                    "<p id=\"t3\">本文。<img src=\"fig.png\"/></p></body></html>"));
             File.WriteAllBytes(Path.Combine(folder, "fig.png"), new byte[] { 1, 2, 3 });
             return folder;
         }

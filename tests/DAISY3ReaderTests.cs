@@ -45,6 +45,7 @@ namespace Cydevex.Tests
             Assert.Equal(("第一節", 1), (section.Name, section.Level));
             Assert.Equal(new[] { "第一節", "本文。" }, section.Paragraphs.Select(p => p.Text));
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.OpfNarrator && p.Value == "読み手");
+            Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcTitle && p.Value == "本");
         }
     }
 }

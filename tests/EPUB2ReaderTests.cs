@@ -23,7 +23,7 @@ namespace Cydevex.Tests
             var ncx = "<ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\" version=\"2005-1\"><head/><docTitle><text>本</text></docTitle><navMap>" +
                 "<navPoint id=\"n1\" playOrder=\"1\"><navLabel><text>前書き</text></navLabel><content src=\"c1.xhtml#s1\"/>" +
                 "<navPoint id=\"n2\" playOrder=\"2\"><navLabel><text>詳細</text></navLabel><content src=\"c1.xhtml#s2\"/></navPoint></navPoint></navMap></ncx>";
-            var c1 = "<html><head><title>前</title></head><body><h1 id=\"s1\">前書き</h1><p>はじめ。</p>" +
+            var c1 = "<html><head><title>前</title></head><body><h1 id=\"s1\">前書き</h1><p id=\"p1\">はじめ。</p>" +
                 "<h2 id=\"s2\">詳細</h2><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p></body></html>";
             var book = "<dtbook xmlns=\"http://www.daisy.org/z3986/2005/dtbook/\" version=\"2005-3\"><head><meta name=\"dc:Title\" content=\"本編\"/></head>" +
                 "<book><bodymatter><level1 id=\"l1\"><p>本文です。</p></level1></bodymatter></book></dtbook>";

@@ -14,9 +14,11 @@ namespace Cydevex.Tests
             "<rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>";
 
         /// <summary>
-        /// 第一部 (c1) holds 第一章 (c2#a), which holds 第一節 (c2#b): a nested table of contents.
+        /// 第一部 (c1) holds 第一章 (c2#a), which holds 第一節 (c2#b): a nested table of contents,
+        /// unless another toc is given.
         /// </summary>
-        private static string CreateEpub()
+        private static string CreateEpub(string toc = "<li><a href=\"c1.xhtml\">第一部</a><ol><li><a href=\"c2.xhtml#a\">第一章</a>" +
+            "<ol><li><a href=\"c2.xhtml#b\">第一節</a></li></ol></li></ol></li>")
         {
             var opf = "<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"3.0\" unique-identifier=\"id\">" +
                 "<metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>本</dc:title><dc:creator>著者</dc:creator></metadata>" +
@@ -24,10 +26,9 @@ namespace Cydevex.Tests
                 "<item id=\"c1\" href=\"c1.xhtml\" media-type=\"application/xhtml+xml\"/><item id=\"c2\" href=\"c2.xhtml\" media-type=\"application/xhtml+xml\"/></manifest>" +
                 "<spine><itemref idref=\"c1\"/><itemref idref=\"c2\"/></spine></package>";
             var nav = "<html xmlns=\"http://www.w3.org/1999/xhtml\" xmlns:epub=\"http://www.idpf.org/2007/ops\"><head><title>目次</title></head><body>" +
-                "<nav epub:type=\"toc\"><ol><li><a href=\"c1.xhtml\">第一部</a><ol><li><a href=\"c2.xhtml#a\">第一章</a>" +
-                "<ol><li><a href=\"c2.xhtml#b\">第一節</a></li></ol></li></ol></li></ol></nav></body></html>";
+                "<nav epub:type=\"toc\"><ol>" + toc + "</ol></nav></body></html>";
             var c1 = "<html><head><title>扉</title></head><body><h1 id=\"p\">第一部</h1></body></html>";
-            var c2 = "<html><head><title>本文</title></head><body><h2 id=\"a\">第一章</h2><p>はじめ。</p>" +
+            var c2 = "<html><head><title>本文</title></head><body><h2 id=\"a\">第一章</h2><p id=\"p1\">はじめ。</p>" +
                 "<h3 id=\"b\">第一節</h3><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p></body></html>";
             return ReaderTestHelper.WriteZip(Path.Combine(ReaderTestHelper.NewFolder(), "本.epub"),
                 ("mimetype", "application/epub+zip"), ("META-INF/container.xml", Container), ("OEBPS/content.opf", opf),
@@ -53,6 +54,19 @@ namespace Cydevex.Tests
             Assert.True(chapters[1].Level > chapters[0].Level && section.Level > chapters[1].Level);
             Assert.Equal(("漢字", "かんじ"), (doc.Rubies.Single().Word, doc.Rubies.Single().Reading));
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcCreator && p.Value == "著者");
+        }
+
+        [Fact]
+        public void LabelOnlyEntryTakesNoLinkFromTheEntriesItHolds()
+        {
+            var toc = "<li><span>第一部</span><ol><li><a href=\"c2.xhtml#a\">第一章</a></li><li><a href=\"c2.xhtml#b\">第一節</a></li></ol></li>";
+
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(CreateEpub(toc)));
+
+            // the label points nowhere, so c2's chapter takes its document's title and holds both entries
+            var chapter = doc.ChapterTree.Children[1];
+            Assert.Equal("本文", chapter.Name);
+            Assert.Equal(new[] { "第一章", "第一節" }, chapter.Children.Select(c => c.Name));
         }
     }
 }

@@ -27,6 +27,10 @@ namespace Cydevex.Tests
             Assert.Equal(new[] { files[0].FilePath, files[2].FilePath }, data.Entries.Select(e => e.Path));
             Assert.Equal(new[] { false, true }, data.Entries.Select(e => e.SaveFlag));
             Assert.Equal(1, data.LastIndex);
+            // a file gone since the list was saved is left out, and the last index still names b.docx
+            File.Delete(files[0].FilePath);
+            data = new FileListReader().GetItems(list);
+            Assert.Equal(files[2].FilePath, data.Entries[data.LastIndex].Path);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Cydevex.Tests
             TextShape(text)));
 
         /// <summary>
-        /// Slide 1 has only its own text; slide 2 has its text and speaker notes.
+        /// Slide 1 has its text and a picture; slide 2 has its text and speaker notes.
         /// </summary>
         private static string CreatePptx()
         {
@@ -40,6 +40,13 @@ namespace Cydevex.Tests
                     if (note != null)
                     {
                         sp.AddNewPart<NotesSlidePart>().NotesSlide = new NotesSlide(SlideData(note));
+                    }
+                    else
+                    {
+                        var image = sp.AddImagePart(ImagePartType.Png);
+                        image.FeedData(new MemoryStream(new byte[] { 1, 2, 3 }));
+                        sp.Slide.CommonSlideData.ShapeTree.Append(new Picture(new NonVisualPictureProperties(new NonVisualDrawingProperties { Id = 3, Name = "図" },
+                            new NonVisualPictureDrawingProperties(), new ApplicationNonVisualDrawingProperties()), new BlipFill(new A.Blip { Embed = sp.GetIdOfPart(image) }), new ShapeProperties()));
                     }
                     ids.Append(new SlideId { Id = id++, RelationshipId = pp.GetIdOfPart(sp) });
                 }
@@ -60,7 +67,9 @@ namespace Cydevex.Tests
 
             var slides = doc.ChapterTree.Children;
             Assert.Equal(new[] { "スライド 1", "スライド 2" }, slides.Select(s => s.Name));
-            Assert.Equal(new[] { "表紙" }, slides[0].Paragraphs.Select(p => p.Text));
+            Assert.Equal(new[] { "表紙", "" }, slides[0].Paragraphs.Select(p => p.Text));
+            var picture = slides[0].Paragraphs.Last().Single(c => c.Image != null).Image;
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(picture.LocalPath));
             Assert.Equal(new[] { "本文", "メモ" }, slides[1].Paragraphs.Select(p => p.Text));
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcCreator && p.Value == "著者");
         }

@@ -25,6 +25,8 @@ namespace Cydevex.Tests
             var a = enc.SaveWave(pcm, Path.Combine(folder, "a"));
             var b = enc.SaveWave(pcm, Path.Combine(folder, "b"));
             enc.MergeAndSave(new[] { a, b }, Path.Combine(folder, "ab"));
+            // pieces shorter than 1024 samples in all are padded with silence in their own format
+            enc.MergeAndSave(new[] { enc.SaveWave(new byte[200], Path.Combine(folder, "c")) }, Path.Combine(folder, "short"));
 
             foreach (var (name, seconds) in new[] { ("one.wav", 1.0), ("a.wav", 1.0), ("ab.wav", 2.0) })
             {

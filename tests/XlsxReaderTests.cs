@@ -14,8 +14,8 @@ namespace Cydevex.Tests
     public class XlsxReaderTests
     {
         /// <summary>
-        /// A sheet with a ruby word in A1 (shared string with a phonetic run), and 7 in B2 with a
-        /// picture anchored on its one cell.
+        /// A sheet with a ruby word in A1 (shared string with a phonetic run), 7 in B2, and a
+        /// picture anchored on the one empty cell A2.
         /// </summary>
         private static string CreateXlsx()
         {
@@ -31,7 +31,7 @@ namespace Cydevex.Tests
                 var image = drawing.AddImagePart(ImagePartType.Png);
                 image.FeedData(new MemoryStream(new byte[] { 1, 2, 3 }));
                 drawing.WorksheetDrawing = new Xdr.WorksheetDrawing(new Xdr.OneCellAnchor(
-                    new Xdr.FromMarker(new Xdr.ColumnId("1"), new Xdr.ColumnOffset("0"), new Xdr.RowId("1"), new Xdr.RowOffset("0")),
+                    new Xdr.FromMarker(new Xdr.ColumnId("0"), new Xdr.ColumnOffset("0"), new Xdr.RowId("1"), new Xdr.RowOffset("0")),
                     new Xdr.Extent { Cx = 100, Cy = 100 },
                     new Xdr.Picture(
                         new Xdr.NonVisualPictureProperties(new Xdr.NonVisualDrawingProperties { Id = 2, Name = "図" }, new Xdr.NonVisualPictureDrawingProperties()),
@@ -70,11 +70,11 @@ namespace Cydevex.Tests
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcTitle && p.Value == "題");
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.CorePropertyKeywords && p.Value == "鍵");
             Assert.Equal("更新日", doc.Properties.Single(p => p.Type == PropertyType.DcTermsMpdified).Description);
-            // the one-cell anchor on B2 places its image in that cell only
+            // the one-cell anchor on A2 places its image in that cell only, though the cell has no data
             Assert.Equal("7", sheet.Table[1][1].Text);
-            var image = sheet.Table[1][1].Single(c => c.Image != null).Image;
+            var image = sheet.Table[1][0].Single(c => c.Image != null).Image;
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(image.LocalPath));
-            Assert.DoesNotContain(sheet.Table[0][0], c => c.Image != null);
+            Assert.DoesNotContain(sheet.Table[1][1], c => c.Image != null);
         }
     }
 }

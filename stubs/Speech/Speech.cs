@@ -205,13 +205,20 @@ namespace System.Speech.Synthesis
             return list.AsReadOnly();
         }
 
+        /// <summary>
+        /// espeak-ng names Mandarin and Cantonese by language alone (cmn, yue; its other code is the
+        /// neutral zh). Their voices get the specific cultures the engine speaks, as a Windows
+        /// engine's Chinese voices have.
+        /// </summary>
+        private static readonly Dictionary<string, string> ChineseCultures = new Dictionary<string, string> { { "cmn", "zh-CN" }, { "yue", "zh-HK" } };
+
         private static CultureInfo GetCulture(string code)
         {
             for (; ; )
             {
                 try
                 {
-                    return new CultureInfo(code);
+                    return new CultureInfo(ChineseCultures.TryGetValue(code, out var specific) ? specific : code);
                 }
                 catch (CultureNotFoundException)
                 {

@@ -30,10 +30,13 @@ namespace Cydevex.JukeDoX.FileList
     {
         public PlaylistData GetItems(string playlistFile)
         {
+            // Lines whose file no longer exists are dropped, and the last index counts only those kept.
+            var entries = GetEntries(playlistFile).ToArray();
+            var lastIndex = GetLastIndex(playlistFile);
             return new PlaylistData
             {
-                Entries = GetEntries(playlistFile).ToArray(),
-                LastIndex = GetLastIndex(playlistFile)
+                Entries = entries.Where(e => File.Exists(e.Path)).ToArray(),
+                LastIndex = lastIndex - entries.Take(lastIndex).Count(e => !File.Exists(e.Path))
             };
         }
 
@@ -89,18 +92,13 @@ namespace Cydevex.JukeDoX.FileList
                 {
                     return null;
                 }
-                // A header line such as "#3" has no comma, so it yields no entry. Lines whose file
-                // no longer exists are dropped too.
+                // A header line such as "#3" has no comma, so it yields no entry.
                 var spl = s.Split(delimiter);
                 if (spl.Length < 2)
                 {
                     return null;
                 }
                 var path = GetPath(spl[1]);
-                if (!File.Exists(path))
-                {
-                    return null;
-                }
                 return new FileListEntry
                 {
                     Title = spl[0],

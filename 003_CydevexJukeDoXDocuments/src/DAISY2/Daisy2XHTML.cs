@@ -133,10 +133,10 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
         private static IEnumerable<DAISY2ContentParagraph> GetContents(INode[] nodes, Uri uri)
         {
-            // Nodes are grouped by their nearest container ancestor, so each paragraph holds the
-            // text and images under one block element. Nodes with no container ancestor share the
-            // null group.
-            var query = nodes.ToLookup(SelectNodeParent);
+            // Text and image nodes are grouped by their nearest container ancestor, so each
+            // paragraph holds the text and images under one block element. Nodes with no container
+            // ancestor share the null group.
+            var query = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(SelectNodeParent);
             foreach (var n in query )
             {
                 var ct = new DAISY2ContentParagraph();
@@ -164,8 +164,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
         }
 
             /// <summary>
-            /// Walks up from the node's parent, so a container node itself is grouped under its
-            /// enclosing container, not under itself.
+            /// Walks up from the node's parent.
             /// </summary>
             private static INode SelectNodeParent(INode arg)
             {

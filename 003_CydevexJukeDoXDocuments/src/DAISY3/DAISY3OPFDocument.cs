@@ -138,7 +138,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
                     var name = child.Name;
                     var value = child.Value;
                     // Children whose name yields no template are dropped silently.
-                    var template = DublinCoreParser.GetTemplate(name);
+                    var template = DublinCoreParser.GetTemplate(name.Namespace + name.LocalName.ToLowerInvariant());
                     if(template != null)
                     {
                         // The value is the element's concatenated text, including any nested

@@ -244,10 +244,10 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
             static IEnumerable<EPUB2ContentParagraph> GetContents(INode[] nodes, Uri uri, IEPUBReaderSetting setting)
             {
-                // Groups nodes by nearest container ancestor, and the groups keep their
-                // first-appearance order. Nodes with no container ancestor all share the null key
+                // Groups text and image nodes by nearest container ancestor, and the groups keep
+                // their first-appearance order. Nodes with no container ancestor all share the null key
                 // and form one paragraph.
-                var enumrable = nodes.ToLookup(SelectNodeParent);
+                var enumrable = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(SelectNodeParent);
 
                 foreach (var item in enumrable)
                 {
@@ -255,8 +255,6 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
                     foreach (var item2 in item)
                     {
-                        // Only text nodes and images add content. Other elements are skipped
-                        // because their text nodes appear in the node list themselves.
                         if (item2 is IText)
                         {
                             var iText = item2 as IText;

@@ -131,9 +131,9 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
 
             private static IEnumerable<EPUB3ContentParagraph> GetContents(INode[] nodes, Uri uri, IEPUBReaderSetting setting)
             {
-                // Groups nodes by nearest container, so a container's text becomes one paragraph,
-                // with nodes outside any container grouped under null.
-                var a = nodes.ToLookup(t => SelectNodeParent(t));
+                // Groups text and image nodes by nearest container, so a container's text becomes
+                // one paragraph, with nodes outside any container grouped under null.
+                var a = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(t => SelectNodeParent(t));
 
                 foreach (var o in a)
                 {

@@ -54,7 +54,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
 
             private static EPUB3Navigation CreateNav(IHtmlListItemElement li, Uri docUri)
             {
-                var anchor = li.QuerySelector("a");
+                var anchor = li.Children.OfType<IHtmlAnchorElement>().FirstOrDefault();
                 // Entries with a link become anchors. Entries without one take their label from
                 // the first child element, usually a heading or span.
                 if (anchor != null)

@@ -124,7 +124,7 @@ namespace Cydevex.Audio
                 {
                     var remainingSize = MinumumSampleSize - samples;
                     var wz = new byte[wf.BitsPerSample * remainingSize];
-                    yield return new RawSourceWaveStream(wz, 0, wz.Length, wf);
+                    yield return new RawSourceWaveStream(wz, 0, wz.Length, waveReaders[0].WaveFormat);
                 }
             }
             else

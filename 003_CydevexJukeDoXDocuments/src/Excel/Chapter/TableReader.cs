@@ -130,7 +130,9 @@ namespace Cydevex.JukeDoX.Documents.Excel.Chapter
         // 空セル
         private Contents CreateEmptyCell(int col, int row)
         {
-            return new Contents();
+            var content = new Contents();
+            content.AppendImage(this.image.GetStream(col, row).ToArray());
+            return content;
         }
     }
 }

@@ -1,8 +1,10 @@
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Presentation;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 
 
@@ -22,12 +24,12 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 		}
 
 		/// <summary>
-		/// Yields one cached image URI per picture inside the shape that has a blip embed
+		/// Yields the cached image URI of the element when it is a picture that has a blip embed
 		/// relationship id.
 		/// </summary>
-		public IEnumerable<Uri> GetPP(Shape shape)
+		public IEnumerable<Uri> GetPP(OpenXmlElement shape)
 		{
-			var pics = shape.Descendants<Picture>();
+			var pics = new[] { shape }.OfType<Picture>();
 			foreach (var pic in pics)
 			{
 				var imgRefPart = pic.BlipFill?.Blip?.Embed?.Value;

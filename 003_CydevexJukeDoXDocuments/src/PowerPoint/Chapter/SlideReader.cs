@@ -1,9 +1,11 @@
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Drawing;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Presentation;
 using Cydevex.JukeDoX.Documents.Chapter;
 using System.Collections.Generic;
 using System.Linq;
+using Picture = DocumentFormat.OpenXml.Presentation.Picture;
 using Shape = DocumentFormat.OpenXml.Presentation.Shape;
 using Text = DocumentFormat.OpenXml.Drawing.Text;
 
@@ -55,7 +57,7 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 		}
 		private Paragraphs GetSlideShapeContent()
 		{
-			return new Paragraphs(this.slidePart.Slide.CommonSlideData.ShapeTree.Elements<Shape>().Select(this.CreateContents).ToList());
+			return new Paragraphs(this.slidePart.Slide.CommonSlideData.ShapeTree.Elements().Where(e => e is Shape || e is Picture).Select(this.CreateContents).ToList());
 		}
 
 		private IChapter GetNoteChapter()
@@ -80,9 +82,9 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 		}
 
 		/// <summary>
-		/// Each shape becomes one Contents entry: all its text runs, then its pictures.
+		/// Each shape or picture becomes one Contents entry: all its text runs, then its picture.
 		/// </summary>
-		private Contents CreateContents(Shape item)
+		private Contents CreateContents(OpenXmlElement item)
 		{
 			var con = new Contents();
 			con.AppendText(GetText(item).ToArray());
@@ -90,7 +92,7 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 			return con;
 		}
 
-		private IEnumerable<string> GetText(Shape s)
+		private IEnumerable<string> GetText(OpenXmlElement s)
 		{
 			// Every text run is yielded separately, with no separator between runs or paragraphs.
 			return s.Descendants<Text>().Select(e=>e.Text);
