@@ -1,6 +1,7 @@
 using Cydevex.Audio;
 using Cydevex.JukeDoX.Dialog;
 using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.EBookOut.DAISY;
 using Cydevex.JukeDoX.FileList;
 using Cydevex.JukeDoX.Playback;
 using Cydevex.JukeDoX.UpdateCheck;
@@ -48,6 +49,8 @@ namespace Cydevex.JukeDoX
         public ViewerService Viewer { get; private set; }
         public VoiceEncoder Encoder { get; private set; }
         public IUpdateChekerService UpdateCheck { get; private set; }
+        public PlaybackService Playback { get; private set; }
+        public DaisyWriter DaisyWriter { get; private set; }
 
         protected override async void OnStartup(StartupEventArgs e)
         {
@@ -74,6 +77,10 @@ namespace Cydevex.JukeDoX
                 this.Dialogs, this.DocumentConfig, new FileListReader(), new FileListWriter());
             this.Viewer = new ViewerService(this.DocumentManager, this.ViewSetting);
             this.Encoder = new VoiceEncoder(this.EncodeSetting);
+            this.Playback = new PlaybackService(this.PlaybackSetting, this.DocumentManager, this.Voice, this.Viewer);
+            this.trash.Add(this.Playback);
+            // UI スレッドで作るので、DaisyWriter の Progress はこのスレッドで報告する
+            this.DaisyWriter = new DaisyWriter(this.Voice, this.Encoder);
 
             var url = ConfigurationManager.AppSettings["UpdateCheckUrl"];
             this.UpdateCheck = new UpdateChekerService(new UpdateCheker(url), Assembly.GetExecutingAssembly().GetName().Version);

@@ -1,6 +1,9 @@
 using Cydevex.JukeDoX.ChapterList;
 using Cydevex.JukeDoX.Documents;
+using Cydevex.JukeDoX.Documents.MetaData;
+using Cydevex.JukeDoX.EBookOut.DAISY;
 using Cydevex.JukeDoX.FileList;
+using Cydevex.JukeDoX.Playback;
 using Cydevex.JukeDoX.WindowManaging;
 using Reactive.Bindings.Extensions;
 using System;
@@ -39,6 +42,8 @@ namespace Cydevex.JukeDoX
             this.menu.Items.Add(this.CreateFileMenu());
             this.menu.Items.Add(this.CreateFileListMenu());
             this.menu.Items.Add(this.CreateViewMenu());
+            this.menu.Items.Add(this.CreatePlayMenu());
+            this.menu.Items.Add(this.CreateExportMenu());
             this.menu.Items.Add(this.CreateHelpMenu());
 
             var docman = app.DocumentManager;
@@ -70,6 +75,19 @@ namespace Cydevex.JukeDoX
             app.Viewer.DocumentSync.Subscribe(sync => this.view.Document = sync?.Document ?? new FlowDocument());
             app.Viewer.Setting.PropertyChanged += (s, e) => this.ApplyViewSetting();
             this.ApplyViewSetting();
+
+            // 再生位置: 読み上げている範囲を選択する (表示中の文書にある範囲だけ)
+            this.view.IsInactiveSelectionHighlightEnabled = true;
+            app.Playback.PlaybackPositionChanged += (s, e) =>
+            {
+                var range = e.TextToRead?.DocumentRange.GetTextRange();
+                if (range == null || !range.Start.IsInSameDocument(this.view.Document.ContentStart)) return;
+                this.view.Selection.Select(range.Start, range.End);
+                range.Start.Paragraph?.BringIntoView();
+            };
+
+            // DAISY 出力の進み具合はステータス行
+            app.DaisyWriter.Progress.ProgressChanged += (s, message) => this.status.Text = message;
 
             // 文書の通知: エラーはメッセージ ボックス、それ以外はステータス行
             app.Notifier.Notified += (s, n) => this.Dispatcher.BeginInvoke(new Action(() => this.ShowNotification(n)));
@@ -155,6 +173,70 @@ namespace Cydevex.JukeDoX
                 ColorMenu("文字の色", c => viewer.Setting.TextForeColor = c),
                 ColorMenu("背景の色", c => viewer.Setting.TextBackColor = c),
                 ColorMenu("強調の色", c => viewer.Setting.TextHighlightBackColor = c));
+        }
+
+        private MenuItem CreatePlayMenu()
+        {
+            var playback = this.app.Playback;
+            var repeat = new MenuItem() { Header = "リピート(_R)", IsCheckable = true, IsChecked = playback.Setting.RepeatMode == RepeatMode.On };
+            repeat.Click += (s, e) => playback.Setting.RepeatMode = repeat.IsChecked ? RepeatMode.On : RepeatMode.Off;
+            return Menu("再生(_P)",
+                Item("再生(_P)", () => playback.Play()),
+                Item("一時停止(_A)", () => playback.Pause()),
+                Item("停止(_S)", () => playback.Stop()),
+                null,
+                PlayItem("カーソル位置から再生(_C)", () => playback.PlayFromCaret()),
+                PlayItem("選択範囲を再生", () => playback.PlaySelection()),
+                PlayItem("選択範囲を繰り返し再生", () => playback.PlaySelectionRepeat()),
+                PlayItem("表のセルを再生", () =>
+                {
+                    if (this.app.DocumentManager.CurrentDocument.CurrentChapter.IsTableChapter) playback.PlayCell();
+                }),
+                null,
+                Item("前の位置", () => playback.PrevPosition()),
+                Item("次の位置", () => playback.NextPosition()),
+                Item("前のチャプター", () => playback.PrevChapter()),
+                Item("次のチャプター", () => playback.NextChapter()),
+                Item("前のファイル", () => playback.PrevFile()),
+                Item("次のファイル", () => playback.NextFile()),
+                null,
+                repeat);
+
+            // 読み込み済みの現在の文書があるときだけ
+            MenuItem PlayItem(string header, Action run) => Item(header, () => { if (playback.CanStartPlayback) run(); });
+        }
+
+        private MenuItem CreateExportMenu()
+        {
+            var writer = this.app.DaisyWriter;
+            return Menu("出力(_E)",
+                Item("DAISY 2.02 で出力(_D)...", () => this.ExportDaisy()),
+                Item("出力を取り消す", () => writer.Cancel()));
+        }
+
+        /// <summary>
+        /// 現在の文書を、選んだフォルダへ DAISY 2.02 で出力する
+        /// </summary>
+        private Task ExportDaisy()
+        {
+            var file = this.app.DocumentManager.CurrentFile;
+            var folder = file?.Document == null || this.app.DaisyWriter.IsProcessing ? null : this.app.Dialogs.ShowDocumentFolder();
+            if (folder == null) return Task.CompletedTask;
+
+            string Prop(PropertyType type) => file.Document.Properties.FirstOrDefault(p => p.Type == type)?.Value;
+            var info = new DaisyInfo()
+            {
+                Title = file.GetTitle(),
+                Creator = Prop(PropertyType.DcCreator),
+                Description = Prop(PropertyType.DcDescription),
+                Publisher = Prop(PropertyType.DcPublisher),
+                Subject = Prop(PropertyType.DcSubject),
+                Narrator = this.app.VoiceSetting.SAPIName,
+                Date = DateTime.Today.ToString("yyyy-MM-dd"),
+                Identifier = Guid.NewGuid().ToString(),
+                Language = this.app.Voice.SAPI.GetLanguage(this.app.VoiceSetting.SAPIName)?.Code,
+            };
+            return this.app.DaisyWriter.Save(folder, file, info);
         }
 
         private MenuItem CreateHelpMenu()
