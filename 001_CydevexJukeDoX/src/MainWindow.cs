@@ -5,6 +5,7 @@ using Cydevex.JukeDoX.EBookOut.DAISY;
 using Cydevex.JukeDoX.FileList;
 using Cydevex.JukeDoX.Playback;
 using Cydevex.JukeDoX.WindowManaging;
+using Microsoft.VisualBasic;
 using Reactive.Bindings.Extensions;
 using System;
 using System.ComponentModel;
@@ -172,7 +173,14 @@ namespace Cydevex.JukeDoX
                 null,
                 ColorMenu("文字の色", c => viewer.Setting.TextForeColor = c),
                 ColorMenu("背景の色", c => viewer.Setting.TextBackColor = c),
-                ColorMenu("強調の色", c => viewer.Setting.TextHighlightBackColor = c));
+                ColorMenu("強調の色", c => viewer.Setting.TextHighlightBackColor = c),
+                null,
+                Item("タグを挿入(_T)...", () =>
+                {
+                    // キャレットの位置に <タグ値> を挿入する
+                    var tag = Interaction.InputBox("タグ", this.Title);
+                    if (tag.Length > 0) viewer.InputTag(tag, Interaction.InputBox("値", this.Title));
+                }));
         }
 
         private MenuItem CreatePlayMenu()
