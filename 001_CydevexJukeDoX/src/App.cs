@@ -31,23 +31,12 @@ namespace Cydevex.JukeDoX
 
         private readonly CompositeDisposable trash = new CompositeDisposable();
 
-        public IAppFolderService Folder { get; private set; }
-        public ReaderSetting ReaderSetting { get; private set; }
-        public ViewSetting ViewSetting { get; private set; }
         public VoiceSetting VoiceSetting { get; private set; }
-        public PlaybackSetting PlaybackSetting { get; private set; }
-        public EncodeSetting EncodeSetting { get; private set; }
-        public DocumentConfig DocumentConfig { get; private set; }
         public VoiceControl Voice { get; private set; }
         public DocumentNotifier Notifier { get; private set; }
-        public IDocumentReadCacheService ReadCache { get; private set; }
-        public ReaderSelector Readers { get; private set; }
-        public WriterSelector Writers { get; private set; }
-        public AutoRubySaver RubySaver { get; private set; }
         public DocumentDialogService Dialogs { get; private set; }
         public DocumentManager DocumentManager { get; private set; }
         public ViewerService Viewer { get; private set; }
-        public VoiceEncoder Encoder { get; private set; }
         public IUpdateChekerService UpdateCheck { get; private set; }
         public PlaybackService Playback { get; private set; }
         public DaisyWriter DaisyWriter { get; private set; }
@@ -56,31 +45,31 @@ namespace Cydevex.JukeDoX
         {
             base.OnStartup(e);
 
-            this.Folder = new AppFolderService();
+            var folder = new AppFolderService();
             // 設定はすべて既定値から始める
-            this.ReaderSetting = new ReaderSetting();
-            this.ViewSetting = new ViewSetting();
+            var readerSetting = new ReaderSetting();
+            var viewSetting = new ViewSetting();
             this.VoiceSetting = new VoiceSetting();
-            this.PlaybackSetting = new PlaybackSetting();
-            this.EncodeSetting = new EncodeSetting();
-            this.DocumentConfig = new DocumentConfig(this.Folder);
+            var playbackSetting = new PlaybackSetting();
+            var encodeSetting = new EncodeSetting();
+            var documentConfig = new DocumentConfig(folder);
 
-            this.Voice = new VoiceControl(new VoiceControlInitInfo(this.Folder), this.VoiceSetting);
+            this.Voice = new VoiceControl(new VoiceControlInitInfo(folder), this.VoiceSetting);
             this.trash.Add(this.Voice);
             this.Notifier = new DocumentNotifier();
-            this.ReadCache = new DocumentReadCacheService(this.Folder);
-            this.Readers = new ReaderSelector(this.ReaderSetting, this.ReadCache);
-            this.Writers = new WriterSelector();
-            this.RubySaver = new AutoRubySaver(this.ReaderSetting, this.Voice);
-            this.Dialogs = new DocumentDialogService(this.Readers, this.Writers, this.DocumentConfig);
-            this.DocumentManager = new DocumentManager(this.Readers, this.Writers, this.Notifier, this.RubySaver, this.PlaybackSetting,
-                this.Dialogs, this.DocumentConfig, new FileListReader(), new FileListWriter());
-            this.Viewer = new ViewerService(this.DocumentManager, this.ViewSetting);
-            this.Encoder = new VoiceEncoder(this.EncodeSetting);
-            this.Playback = new PlaybackService(this.PlaybackSetting, this.DocumentManager, this.Voice, this.Viewer);
+            var readCache = new DocumentReadCacheService(folder);
+            var readers = new ReaderSelector(readerSetting, readCache);
+            var writers = new WriterSelector();
+            var rubySaver = new AutoRubySaver(readerSetting, this.Voice);
+            this.Dialogs = new DocumentDialogService(readers, writers, documentConfig);
+            this.DocumentManager = new DocumentManager(readers, writers, this.Notifier, rubySaver, playbackSetting,
+                this.Dialogs, documentConfig, new FileListReader(), new FileListWriter());
+            this.Viewer = new ViewerService(this.DocumentManager, viewSetting);
+            var encoder = new VoiceEncoder(encodeSetting);
+            this.Playback = new PlaybackService(playbackSetting, this.DocumentManager, this.Voice, this.Viewer);
             this.trash.Add(this.Playback);
             // UI スレッドで作るので、DaisyWriter の Progress はこのスレッドで報告する
-            this.DaisyWriter = new DaisyWriter(this.Voice, this.Encoder);
+            this.DaisyWriter = new DaisyWriter(this.Voice, encoder);
 
             var url = ConfigurationManager.AppSettings["UpdateCheckUrl"];
             this.UpdateCheck = new UpdateChekerService(new UpdateCheker(url), Assembly.GetExecutingAssembly().GetName().Version);
