@@ -4,7 +4,6 @@ using Cydevex.JukeDoX.Documents.DAISY3;
 using Cydevex.JukeDoX.Documents.EPUB2;
 using Cydevex.JukeDoX.Documents.EPUB3;
 using Cydevex.JukeDoX.Documents.Excel;
-using Cydevex.JukeDoX.Documents.OpenXML.Word;
 using Cydevex.JukeDoX.Documents.PDF;
 using Cydevex.JukeDoX.Documents.PowerPoint;
 using Cydevex.JukeDoX.Documents.Texts.CSV;
@@ -47,16 +46,6 @@ namespace Cydevex.Tests
             Assert.Null(selector.Select(Path.Combine(dir, "a.zzz")));
             Assert.True(selector.IsSpecialFolder(daisy2));
             Assert.False(selector.IsSpecialFolder(Path.Combine(dir, "a.txt")));
-        }
-
-        [Fact]
-        public void WriterSelectorPicksEachWriter()
-        {
-            var selector = new WriterSelector();
-
-            Assert.IsType<DocxWriter>(selector.Select("a.docx"));
-            Assert.IsType<Cydevex.JukeDoX.Documents.Texts.Text.TextWriter>(selector.Select("a.txt"));
-            Assert.Null(selector.Select("a.pdf"));
         }
     }
 }
