@@ -8,9 +8,5 @@ namespace Cydevex.Voices.MS
         IMSVoice[] Voices { get; }
 
         SynthesizedData Synth(string taggedText, IMSVoice v, IMSVoiceSetting setting);
-
-        bool Supports(VoiceLanguage c);
-
-        bool IsInitfailed { get; }
     }
 }
