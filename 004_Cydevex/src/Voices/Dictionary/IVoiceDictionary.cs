@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace Cydevex.Voices.Dictionary
@@ -12,24 +11,10 @@ namespace Cydevex.Voices.Dictionary
 
         void UnRegister(string sWord);
 
-        int IndexOf(string word);
-
         VoiceDictionaryEntry Get(string word);
 
         bool Contains(string word);
 
-        Guid VoiceEngine { get; }
-
-        string DisplayName { get; }
-
-        IDictionaryEntryValidator Validator { get; }
-
         VoiceLanguage Language { get; }
-
-        void Save();
-
-        void Restore();
-
-        bool IsDirty();
     }
 }
