@@ -9,8 +9,6 @@ namespace Cydevex.Voices.MS
     {
         CultureInfo Culture { get; }
 
-        string DisplayName { get; }
-
         /// <summary>
         /// The engine's voice name, which IMSVoiceSetting.SAPIName refers to.
         /// </summary>
