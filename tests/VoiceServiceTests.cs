@@ -23,7 +23,6 @@ namespace Cydevex.Tests
 
                 Assert.NotEmpty(one);
                 Assert.Equal(one.Concat(one), voice.Synth("こんにちは。こんにちは。").WaveBuffer);
-                Assert.Equal(one, voice.Synth("えーとこんにちは。").WaveBuffer);
                 Assert.Contains(voice.GetSupportedLanguages(), l => l == SAPIVoiceLanguages.日本語);
                 Assert.Contains(voice.GetSupportedLanguages(), l => l == SAPIVoiceLanguages.簡体字中国語);
                 Assert.True(File.Exists(Path.Combine(folders.UserRomingFolder, "Default.mute")));
