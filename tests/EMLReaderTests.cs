@@ -27,5 +27,20 @@ namespace Cydevex.Tests
             Assert.Equal(new[] { "明日。", "see you soon" }, chapter.Paragraphs.Select(p => p.Text));
             Assert.Contains(doc.Properties, p => p.Value == "mail.eml");
         }
+
+        // 本文が text/html だけのメールは、その HTML の文字をブロックと改行ごとの段落として読む
+        [Fact]
+        public void ReadsTheTextOfAnHtmlOnlyBody()
+        {
+            var path = Path.Combine(ReaderTestHelper.NewFolder(), "html.eml");
+            File.WriteAllText(path,
+                "From: a@example.com\r\nSubject: html\r\nMIME-Version: 1.0\r\nContent-Type: text/html; charset=utf-8\r\n\r\n" +
+                "<html><head><style>p { color: red; }</style></head><body><div><p>明日は\r\n<b>会議</b>です。</p>" +
+                "<p>場所は<br>本館</p></div></body></html>\r\n", new UTF8Encoding(false));
+
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(path));
+
+            Assert.Equal(new[] { "明日は 会議です。", "場所は", "本館" }, doc.ChapterTree.Children.Single().Paragraphs.Select(p => p.Text));
+        }
     }
 }

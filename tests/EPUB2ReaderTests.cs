@@ -11,7 +11,7 @@ namespace Cydevex.Tests
     {
         /// <summary>
         /// An XHTML document split by the NCX (前書き, holding 詳細), and a DTBook without doctitle
-        /// that no navPoint names, titled only by its head meta.
+        /// that no navPoint names, titled only by its head meta. 詳細's id is not ASCII.
         /// </summary>
         private static string CreateEpub()
         {
@@ -22,9 +22,9 @@ namespace Cydevex.Tests
                 "<spine toc=\"ncx\"><itemref idref=\"c1\"/><itemref idref=\"b\"/></spine></package>";
             var ncx = "<ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\" version=\"2005-1\"><head/><docTitle><text>本</text></docTitle><navMap>" +
                 "<navPoint id=\"n1\" playOrder=\"1\"><navLabel><text>前書き</text></navLabel><content src=\"c1.xhtml#s1\"/>" +
-                "<navPoint id=\"n2\" playOrder=\"2\"><navLabel><text>詳細</text></navLabel><content src=\"c1.xhtml#s2\"/></navPoint></navPoint></navMap></ncx>";
+                "<navPoint id=\"n2\" playOrder=\"2\"><navLabel><text>詳細</text></navLabel><content src=\"c1.xhtml#詳細-1\"/></navPoint></navPoint></navMap></ncx>";
             var c1 = "<html><head><title>前</title></head><body><h1 id=\"s1\">前書き</h1><p id=\"p1\">はじめ。</p>" +
-                "<h2 id=\"s2\">詳細</h2><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p></body></html>";
+                "<h2 id=\"詳細-1\">詳細</h2><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p></body></html>";
             var book = "<dtbook xmlns=\"http://www.daisy.org/z3986/2005/dtbook/\" version=\"2005-3\"><head><meta name=\"dc:Title\" content=\"本編\"/></head>" +
                 "<book><bodymatter><level1 id=\"l1\"><p>本文です。</p></level1></bodymatter></book></dtbook>";
             return ReaderTestHelper.WriteZip(Path.Combine(ReaderTestHelper.NewFolder(), "本.epub"),
@@ -45,7 +45,7 @@ namespace Cydevex.Tests
             Assert.Equal(new[] { "前書き", "はじめ。" }, chapters[0].Paragraphs.Select(p => p.Text));
             var section = chapters[0].Children.Single();
             Assert.Equal("詳細", section.Name);
-            Assert.True(section.Level > chapters[0].Level);
+            Assert.Equal(chapters[0].Level + 1, section.Level);
             Assert.Equal(new[] { "詳細", "漢字です。" }, section.Paragraphs.Select(p => p.Text));
             Assert.Equal(new[] { "本文です。" }, chapters[1].Paragraphs.Select(p => p.Text));
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcLanguage && p.Value == "ja");

@@ -14,11 +14,11 @@ namespace Cydevex.Tests
             "<rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>";
 
         /// <summary>
-        /// 第一部 (c1) holds 第一章 (c2#a), which holds 第一節 (c2#b): a nested table of contents,
-        /// unless another toc is given.
+        /// 第一部 (c1) holds 第一章 (c2#a), which holds 第一節 (c2#第一節-はじめ, an id that is not ASCII,
+        /// as pandoc makes from Japanese headings): a nested table of contents, unless another toc is given.
         /// </summary>
         private static string CreateEpub(string toc = "<li><a href=\"c1.xhtml\">第一部</a><ol><li><a href=\"c2.xhtml#a\">第一章</a>" +
-            "<ol><li><a href=\"c2.xhtml#b\">第一節</a></li></ol></li></ol></li>")
+            "<ol><li><a href=\"c2.xhtml#第一節-はじめ\">第一節</a></li></ol></li></ol></li>")
         {
             var opf = "<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"3.0\" unique-identifier=\"id\">" +
                 "<metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>本</dc:title><dc:creator>著者</dc:creator></metadata>" +
@@ -29,7 +29,7 @@ namespace Cydevex.Tests
                 "<nav epub:type=\"toc\"><ol>" + toc + "</ol></nav></body></html>";
             var c1 = "<html><head><title>扉</title></head><body><h1 id=\"p\">第一部</h1></body></html>";
             var c2 = "<html><head><title>本文</title></head><body><h2 id=\"a\">第一章</h2><p id=\"p1\">はじめ。</p>" +
-                "<h3 id=\"b\">第一節</h3><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p></body></html>";
+                "<h3 id=\"第一節-はじめ\">第一節</h3><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p></body></html>";
             return ReaderTestHelper.WriteZip(Path.Combine(ReaderTestHelper.NewFolder(), "本.epub"),
                 ("mimetype", "application/epub+zip"), ("META-INF/container.xml", Container), ("OEBPS/content.opf", opf),
                 ("OEBPS/nav.xhtml", nav), ("OEBPS/c1.xhtml", c1), ("OEBPS/c2.xhtml", c2));
@@ -49,9 +49,9 @@ namespace Cydevex.Tests
             Assert.Equal(new[] { "第一章", "はじめ。" }, chapters[1].Paragraphs.Select(p => p.Text));
             var section = chapters[1].Children.Single();
             Assert.Equal(new[] { "第一節", "かんじです。" }, section.Paragraphs.Select(p => p.Text));
-            // a nested entry stays below its parent's level
+            // a nested entry is one level below its parent
             Assert.Equal(0, chapters[0].Level);
-            Assert.True(chapters[1].Level > chapters[0].Level && section.Level > chapters[1].Level);
+            Assert.Equal(chapters[1].Level + 1, section.Level);
             Assert.Equal(("漢字", "かんじ"), (doc.Rubies.Single().Word, doc.Rubies.Single().Reading));
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcCreator && p.Value == "著者");
         }
@@ -59,7 +59,7 @@ namespace Cydevex.Tests
         [Fact]
         public void LabelOnlyEntryTakesNoLinkFromTheEntriesItHolds()
         {
-            var toc = "<li><span>第一部</span><ol><li><a href=\"c2.xhtml#a\">第一章</a></li><li><a href=\"c2.xhtml#b\">第一節</a></li></ol></li>";
+            var toc = "<li><span>第一部</span><ol><li><a href=\"c2.xhtml#a\">第一章</a></li><li><a href=\"c2.xhtml#第一節-はじめ\">第一節</a></li></ol></li>";
 
             var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(CreateEpub(toc)));
 

@@ -16,21 +16,23 @@ namespace Cydevex.Tests
                 File.WriteAllText(Path.Combine(dir, name), "本文");
                 return new DocumentFile(Path.Combine(dir, name));
             }
-            var files = new[] { Create("a.txt"), Create("新規文書1.txt"), Create("b.docx") };
+            // a DAISY book opened by its folder is kept as a folder
+            var daisy = new DocumentFile(Directory.CreateDirectory(Path.Combine(dir, "daisy")).FullName);
+            var files = new[] { Create("a.txt"), Create("新規文書1.txt"), daisy, Create("b.docx") };
             files[1].IsTemp = true;
-            files[2].IsEditting = true;
+            files[3].IsEditting = true;
             var list = Path.Combine(dir, "list", "Default.jpl");
 
-            new FileListWriter().Write(list, files, 1);
+            new FileListWriter().Write(list, files, 2);
             var data = new FileListReader().GetItems(list);
 
-            Assert.Equal(new[] { files[0].FilePath, files[2].FilePath }, data.Entries.Select(e => e.Path));
-            Assert.Equal(new[] { false, true }, data.Entries.Select(e => e.SaveFlag));
-            Assert.Equal(1, data.LastIndex);
+            Assert.Equal(new[] { files[0].FilePath, daisy.FilePath, files[3].FilePath }, data.Entries.Select(e => e.Path));
+            Assert.Equal(new[] { false, false, true }, data.Entries.Select(e => e.SaveFlag));
+            Assert.Equal(2, data.LastIndex);
             // a file gone since the list was saved is left out, and the last index still names b.docx
             File.Delete(files[0].FilePath);
             data = new FileListReader().GetItems(list);
-            Assert.Equal(files[2].FilePath, data.Entries[data.LastIndex].Path);
+            Assert.Equal(files[3].FilePath, data.Entries[data.LastIndex].Path);
         }
     }
 }

@@ -33,6 +33,12 @@ namespace Cydevex.Tests
             d.Restore();
             Assert.Equal(new[] { "橋（１）", "橋" }, d.Select(e => e.Word));
             Assert.Equal("きょう", NewDictionary(init).Get("橋（１）").Reading);
+
+            // every word removed and saved: the file is emptied, so the next start loads none
+            foreach (var w in d.Select(e => e.Word).ToArray()) d.UnRegister(w);
+            d.Save();
+            Assert.False(d.IsDirty());
+            Assert.Empty(NewDictionary(init));
         }
 
         [Fact]

@@ -95,6 +95,8 @@ namespace Cydevex.JukeDoX.Documents
     /// <param name="chapter"></param>
     public void SetChapter(JDXChapter chapter)
     {
+      // The view's edits go back into the chapters before the view changes.
+      this.FlowDocumentSync.Save();
       // Both null and the dummy root mean "show every chapter", which the sync layer expects as
       // null.
       if (chapter == null)

@@ -30,13 +30,15 @@ namespace Cydevex.JukeDoX.FileList
     {
         public PlaylistData GetItems(string playlistFile)
         {
-            // Lines whose file no longer exists are dropped, and the last index counts only those kept.
+            // Lines whose file or (DAISY) folder no longer exists are dropped, and the last index
+            // counts only those kept.
             var entries = GetEntries(playlistFile).ToArray();
             var lastIndex = GetLastIndex(playlistFile);
+            Func<FileListEntry, bool> exists = e => File.Exists(e.Path) || Directory.Exists(e.Path);
             return new PlaylistData
             {
-                Entries = entries.Where(e => File.Exists(e.Path)).ToArray(),
-                LastIndex = lastIndex - entries.Take(lastIndex).Count(e => !File.Exists(e.Path))
+                Entries = entries.Where(exists).ToArray(),
+                LastIndex = lastIndex - entries.Take(lastIndex).Count(e => !exists(e))
             };
         }
 

@@ -32,14 +32,14 @@ namespace Cydevex.JukeDoX.Playback
         /// </summary>
         public bool MoveNext()
         {
-            if (this.ParagraphData.MoveNext())
+            if (this.ParagraphData?.MoveNext() == true)
             {
                 return true;
             }
 
             if (this.ChapterData.MoveNext())
             {
-                return this.ParagraphData.MoveStart();
+                return this.ParagraphData?.MoveStart() == true;
             }
 
             return false;
@@ -50,14 +50,14 @@ namespace Cydevex.JukeDoX.Playback
         /// </summary>
         public bool MovePrev()
         {
-            if (this.ParagraphData.MovePrev())
+            if (this.ParagraphData?.MovePrev() == true)
             {
                 return true;
             }
 
             if (this.ChapterData.MovePrev())
             {
-                return this.ParagraphData.MoveEnd();
+                return this.ParagraphData?.MoveEnd() == true;
             }
 
             return false;
@@ -70,13 +70,13 @@ namespace Cydevex.JukeDoX.Playback
         public bool MoveToEnd()
         {
             return this.ChapterData.MoveEnd()
-                && this.ParagraphData.MoveEnd();
+                && this.ParagraphData?.MoveEnd() == true;
         }
 
         public bool MoveToStart()
         {
             return this.ChapterData.MoveStart()
-                && ParagraphData.MoveStart();
+                && ParagraphData?.MoveStart() == true;
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Cydevex.JukeDoX.Playback
         public void Seek(ParagraphOffset po)
         {
             this.ChapterData.Seek(po.Paragraph);
-            this.ParagraphData.Seek(po);
+            this.ParagraphData?.Seek(po);
         }
     }
 }

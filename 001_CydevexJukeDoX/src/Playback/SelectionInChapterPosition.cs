@@ -34,14 +34,14 @@ namespace Cydevex.JukeDoX.Playback
         /// </summary>
         public bool MoveNext()
         {
-            if (this.ParagraphData.MoveNext())
+            if (this.ParagraphData?.MoveNext() == true)
             {
                 return true;
             }
 
             if (this.SelectionData.MoveNext())
             {
-                return this.ParagraphData.MoveStart();
+                return this.ParagraphData?.MoveStart() == true;
             }
 
             return false;
@@ -53,14 +53,14 @@ namespace Cydevex.JukeDoX.Playback
         /// </summary>
         public bool MovePrev()
         {
-            if (this.ParagraphData.MovePrev())
+            if (this.ParagraphData?.MovePrev() == true)
             {
                 return true;
             }
 
             if (this.SelectionData.MovePrev())
             {
-                return this.ParagraphData.MoveEnd();
+                return this.ParagraphData?.MoveEnd() == true;
             }
 
             return false;
@@ -72,13 +72,13 @@ namespace Cydevex.JukeDoX.Playback
         public bool MoveToEnd()
         {
             return this.SelectionData.MoveEnd()
-                && this.ParagraphData.MoveEnd();
+                && this.ParagraphData?.MoveEnd() == true;
         }
 
         public bool MoveToStart()
         {
             return this.SelectionData.MoveStart()
-                && ParagraphData.MoveStart();
+                && ParagraphData?.MoveStart() == true;
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Cydevex.JukeDoX.Playback
         public void Seek(ParagraphOffset po)
         {
             this.SelectionData.Seek(po.Paragraph);
-            this.ParagraphData.Seek(po);
+            this.ParagraphData?.Seek(po);
         }
     }
 }

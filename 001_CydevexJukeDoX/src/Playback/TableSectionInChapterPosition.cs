@@ -30,14 +30,14 @@ namespace Cydevex.JukeDoX.Playback
         /// </summary>
         public bool MoveNext()
         {
-            if (this.ParagraphData.MoveNext())
+            if (this.ParagraphData?.MoveNext() == true)
             {
                 return true;
             }
 
             if (this.TableData.MoveNext())
             {
-                return this.ParagraphData.MoveStart();
+                return this.ParagraphData?.MoveStart() == true;
             }
 
             return false;
@@ -48,14 +48,14 @@ namespace Cydevex.JukeDoX.Playback
         /// </summary>
         public bool MovePrev()
         {
-            if (this.ParagraphData.MovePrev())
+            if (this.ParagraphData?.MovePrev() == true)
             {
                 return true;
             }
 
             if (this.TableData.MovePrev())
             {
-                return this.ParagraphData.MoveEnd();
+                return this.ParagraphData?.MoveEnd() == true;
             }
 
             return false;
@@ -67,13 +67,13 @@ namespace Cydevex.JukeDoX.Playback
         public bool MoveToEnd()
         {
             return this.TableData.MoveEnd()
-                && this.ParagraphData.MoveEnd();
+                && this.ParagraphData?.MoveEnd() == true;
         }
 
         public bool MoveToStart()
         {
             return this.TableData.MoveStart()
-                && ParagraphData.MoveStart();
+                && ParagraphData?.MoveStart() == true;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Cydevex.JukeDoX.Playback
         public void Seek(ParagraphOffset po)
         {
             this.TableData.Seek(po.Paragraph);
-            this.ParagraphData.Seek(po);
+            this.ParagraphData?.Seek(po);
         }
     }
 }

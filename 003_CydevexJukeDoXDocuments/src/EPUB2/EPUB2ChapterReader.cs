@@ -140,7 +140,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 			{
 				if (t.IsPointing(content.Uri))
 				{
-					yield return CreateChapterSourceR(content, t, level + 1);
+					yield return CreateChapterSourceR(content, t, level);
 				}
 				else if (t.GetDescendants().Any(n => n.IsPointing(content.Uri)))
 				{
@@ -163,7 +163,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 				Level = level,
 				Content = content,
 				Uri = item.ContentSource,
-				Hash = item.ContentSource.Fragment,
+				Hash = Uri.UnescapeDataString(item.ContentSource.Fragment),
 				Children = CreateChapterSourceR(content, item.Children, level + 1).ToList()
 			};
 		}

@@ -182,7 +182,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
             {
                 if (c.IsPointing(content.Uri))
                 {
-                    yield return CreateChapterSourceR(content, c, level + 1);
+                    yield return CreateChapterSourceR(content, c, level);
                 }
                 else if (c.GetDescendants().Any(n => n.IsPointing(content.Uri)))
                 {
@@ -202,7 +202,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 Level = level,
                 Content = content,
                 Uri = item.Ref,
-                Hash = item.Ref.Fragment,
+                Hash = Uri.UnescapeDataString(item.Ref.Fragment),
                 Children = CreateChapterSourceR(content, item.Children, level + 1).ToList()
             };
             return result;

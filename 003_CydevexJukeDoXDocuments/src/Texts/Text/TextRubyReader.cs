@@ -36,7 +36,7 @@ namespace Cydevex.JukeDoX.Documents.Texts.Text
 
             // The w group captures the run of characters immediately before the ruby, which
             // becomes the base word.
-            var fullReg = string.Format(@"(?<w>[\u3100-\uFF00\uFFFF-\uFFFFFFFF]+){0}", aozoraReg);
+            var fullReg = string.Format(@"(?<w>[\u3100-\uFF00\uD800-\uDFFF]+){0}", aozoraReg);
             this.rubyInfoReg = new Regex(fullReg);
         }
 

@@ -26,11 +26,11 @@ namespace Cydevex.Voices.SAPI.UserDictionary
         }
         public void Write(IVoiceDictionary d)
         {
-            // 空の辞書は無視しよーぜ
-            if (!d.Any())
+            var path = GetPath();
+            // 空の辞書はファイルがなければ作らない（あれば空にして書く）
+            if (!d.Any() && !File.Exists(path))
                 return;
 
-            var path = GetPath();
             // Creates the folder if it is missing and does nothing if it already exists.
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             // false means overwrite, so the file holds exactly the current entries. Encoding.UTF8
