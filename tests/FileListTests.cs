@@ -33,6 +33,10 @@ namespace Cydevex.Tests
             File.Delete(files[0].FilePath);
             data = new FileListReader().GetItems(list);
             Assert.Equal(files[3].FilePath, data.Entries[data.LastIndex].Path);
+            // a comma in the folder or the file name stays in the path
+            var comma = Create(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "x,y")).Name, "c,d.txt"));
+            new FileListWriter().Write(list, new[] { comma }, 0);
+            Assert.Equal(comma.FilePath, new FileListReader().GetItems(list).Entries.Single().Path);
         }
     }
 }

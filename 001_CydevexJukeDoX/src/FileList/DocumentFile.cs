@@ -48,7 +48,14 @@ namespace Cydevex.JukeDoX.FileList
         public bool IsTemp
         {
             get => _IsTemp;
-            set => SetField(ref _IsTemp, value);
+            set
+            {
+                // Info shows this flag too.
+                if (SetField(ref this._IsTemp, value))
+                {
+                    RaisePropertyChanged(nameof(Info));
+                }
+            }
         }
 
         private bool _Editting;

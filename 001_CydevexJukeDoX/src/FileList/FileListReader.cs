@@ -84,7 +84,8 @@ namespace Cydevex.JukeDoX.FileList
             // Only the platform newline splits lines, and blank lines are dropped.
             return reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
         }
-        private static readonly char delimiter = ',';
+        // A comma outside double quotes.
+        private static readonly string delimiter = ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)";
 
         private FileListEntry CreateEntry(string s)
         {
@@ -95,7 +96,7 @@ namespace Cydevex.JukeDoX.FileList
                     return null;
                 }
                 // A header line such as "#3" has no comma, so it yields no entry.
-                var spl = s.Split(delimiter);
+                var spl = Regex.Split(s, delimiter);
                 if (spl.Length < 2)
                 {
                     return null;
@@ -103,7 +104,7 @@ namespace Cydevex.JukeDoX.FileList
                 var path = GetPath(spl[1]);
                 return new FileListEntry
                 {
-                    Title = spl[0],
+                    Title = spl[0].Trim('"'),
                     Path = path,
                     SaveFlag = GetSaveFlag(spl)
                 };

@@ -20,7 +20,7 @@ namespace Cydevex.JukeDoX.FileList
         public void Write(string path, IEnumerable<DocumentFile> fl, int index)
         {
             var di = Path.GetDirectoryName(path);
-            if (di == null)
+            if (string.IsNullOrEmpty(di))
             {
                 return;
             }
@@ -49,8 +49,9 @@ namespace Cydevex.JukeDoX.FileList
     {
         public string Compose(DocumentFile f)
         {
-            // The field order matches what FileListReader splits: name, path, flag.
-            return string.Format("{0},{1},{2}", f.FileName, f.FilePath, f.IsEditting.ToString());
+            // The field order matches what FileListReader splits: name, path, flag. Name and path
+            // are quoted, so a comma in them stays in the field.
+            return string.Format("\"{0}\",\"{1}\",{2}", f.FileName, f.FilePath, f.IsEditting.ToString());
         }
     }
 }
