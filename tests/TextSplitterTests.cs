@@ -26,6 +26,12 @@ namespace Cydevex.Tests
             while (walker.MoveNext()) forward.Add(walker.Current.Text);
             Assert.Equal(pieces, back);
             Assert.Equal(pieces, forward);
+            // Stepping back from the end meets the first piece without reading any of it again.
+            walker = new TextWalker("あいうえおかきくけこさしすせそたちつてと", 0, splitter);
+            walker.MoveEnd();
+            back = new List<string> { walker.Current.Text };
+            while (walker.MovePrev()) back.Insert(0, walker.Current.Text);
+            Assert.Equal(new[] { "あいうえおかきく", "けこさし", "すせそたちつてと" }, back);
         }
     }
 }

@@ -220,8 +220,8 @@ namespace Cydevex.JukeDoX.Playback
         private StringWithPosition CreateBackword(int endIndex)
         {
             // This is the backward counterpart. The splitter may reach back only as far as the
-            // bound it is given, and a node's StartIndex is used for that bound.
-            var slice = this.List.LastOrDefault(e => e.NextStartIndex < endIndex)?.StartIndex ?? 0;
+            // bound it is given, the end of the last known piece before endIndex.
+            var slice = this.List.LastOrDefault(e => e.NextStartIndex < endIndex)?.NextStartIndex ?? 0;
 
             var start = splitter.GetPrevIndex(this.OriginalText, endIndex, endIndex - slice);
             var length = endIndex - start;
