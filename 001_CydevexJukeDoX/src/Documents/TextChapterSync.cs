@@ -144,8 +144,8 @@ namespace Cydevex.JukeDoX.Documents
       public static Paragraph Createparagraph(Contents paragraph)
       {
         Paragraph pg = new Paragraph();
-        // An item whose inline cannot be built is skipped. The paragraph then has fewer inlines
-        // than its Contents, and the next Save writes back only what is shown.
+        // An item whose inline cannot be built, such as an image that fails to load, is shown
+        // as an empty container that holds the item, so the next Save writes it back.
         foreach (var item in paragraph)
         {
           try
@@ -156,7 +156,7 @@ namespace Cydevex.JukeDoX.Documents
           }
           catch (Exception)
           {
-            continue;
+            pg.Inlines.Add(new InlineUIContainer() { Tag = item });
           }
         }
         return pg;
@@ -269,12 +269,12 @@ namespace Cydevex.JukeDoX.Documents
       /// <returns></returns>
       private static Content CreateImageContent(InlineUIContainer ilc)
       {
-        // An image is kept only when it is an Image whose source is a BitmapImage with a URI;
-        // otherwise it is dropped.
+        // An image is kept only when it is an Image whose source is a BitmapImage with a URI, or
+        // the item of an image that failed to load; otherwise it is dropped.
         var img = ilc.Child as Image;
         if (img == null)
         {
-          return null;
+          return ilc.Tag as Content;
         }
         var bimg = img.Source as BitmapImage;
         if (bimg == null)

@@ -36,10 +36,11 @@ namespace Cydevex.JukeDoX.Playback
 
         private IParagraphData Get()
         {
-            // Null for an empty chapter and for a cursor parked past the end.
+            // Null for an empty chapter, for a cursor parked past the end, and after a seek to a
+            // paragraph not in this chapter.
             if (this.Paragraphs.Length < 1) { return null; }
 
-            if (this.Index >= this.Paragraphs.Length)
+            if (this.Index < 0 || this.Index >= this.Paragraphs.Length)
             {
                 return null;
             }

@@ -141,7 +141,8 @@ namespace Cydevex.JukeDoX.Playback
 
         public void Seek(ParagraphOffset po)
         {
-            this.Texts.Seek(po.OffsetText.Length);
+            // The offset counts from the paragraph start and the walker from the selection start.
+            this.Texts.Seek(po.OffsetText.Length - this.SelectionOffset);
         }
     }
 }

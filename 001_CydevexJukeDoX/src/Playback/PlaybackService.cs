@@ -36,13 +36,13 @@ namespace Cydevex.JukeDoX.Playback
             this.player = new VoicePlayer();
             this.player.AudioEnded += this.Player_AudioEnded;
 
-            doc.FileList.ObserveRemoveChanged().Subscribe(r => OnFileRemoved(r));
+            doc.FileList.ObserveRemoveChanged().Subscribe(r => OnFileRemoved(r)).AddTo(this.trash);
             // The true argument pushes the current document at once, so CanStartPlayback is right
             // before any change happens.
             doc.ObserveProperty(dm => dm.CurrentDocument, true).Subscribe(d =>
             {
                 this.CanStartPlayback = d != null;
-            });
+            }).AddTo(this.trash);
         }
 
         private readonly CompositeDisposable trash = new CompositeDisposable();
@@ -512,6 +512,7 @@ namespace Cydevex.JukeDoX.Playback
             {
                 if (disposing)
                 {
+                    trash.Dispose();
                     player.Dispose();
                 }
 

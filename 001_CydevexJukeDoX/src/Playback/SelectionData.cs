@@ -44,13 +44,13 @@ namespace Cydevex.JukeDoX.Playback
         public IParagraphData Current => this.Get();
 
         /// <summary>
-        /// Returns null when there are no paragraphs or the cursor has run past the end, so callers
-        /// must handle a null Current.
+        /// Returns null when there are no paragraphs, the cursor has run past the end or a seek
+        /// missed the selection, so callers must handle a null Current.
         /// </summary>
         IParagraphData Get()
         {
             if (this.Paragraphs.Length < 1) return null;
-            if (this.Index >= this.Paragraphs.Length) return null;
+            if (this.Index < 0 || this.Index >= this.Paragraphs.Length) return null;
 
             var c = this.Paragraphs[this.Index];
 

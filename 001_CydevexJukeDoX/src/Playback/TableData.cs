@@ -53,12 +53,13 @@ namespace Cydevex.JukeDoX.Playback
         public IParagraphData Current => this.Get();
 
         /// <summary>
-        /// Returns null for an empty selection or once MoveNext has stepped past the last cell.
+        /// Returns null for an empty selection, once MoveNext has stepped past the last cell, or
+        /// after a seek to a paragraph outside the selected cells.
         /// </summary>
         IParagraphData Get()
         {
             if (this.Paragraphs.Length < 1) return null;
-            if (this.Index >= this.Paragraphs.Length) return null;
+            if (this.Index < 0 || this.Index >= this.Paragraphs.Length) return null;
 
             var c = this.Paragraphs[this.Index];
 
