@@ -78,7 +78,7 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 			{
 				token.ThrowIfCancellationRequested();
 				var tmp = AddHeadding(Enumerable.Empty<Content>());
-				this.Ncc.AddTitleChapter(chapter.Name, Smil.FileName + "#" + tmp);
+				this.Ncc.AddChapter(chapter.Level ?? 0, chapter.Name, Smil.FileName + "#" + tmp);
 				return;
 			}
 			for (int i = 0; i < s.Length; i++)
