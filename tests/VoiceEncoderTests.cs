@@ -21,6 +21,9 @@ namespace Cydevex.Tests
             for (var i = 0; i < 22050; i++)
                 BitConverter.GetBytes((short)(8000 * Math.Sin(2 * Math.PI * 440 * i / 22050))).CopyTo(pcm, i * 2);
 
+            // a codec that is not offered (AAC is off by default) is refused before anything is written
+            Assert.Throws<InvalidOperationException>(() => new VoiceEncoder(new EncodeSetting { Codec = Codec.AAC }).Save(pcm, Path.Combine(folder, "aac")));
+
             enc.Save(pcm, Path.Combine(folder, "one.txt"));
             var a = enc.SaveWave(pcm, Path.Combine(folder, "a"));
             var b = enc.SaveWave(pcm, Path.Combine(folder, "b"));

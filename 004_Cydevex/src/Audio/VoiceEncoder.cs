@@ -64,9 +64,9 @@ namespace Cydevex.Audio
 
         private byte[] Expand(byte[] wavedata)
         {
-            // 16 bits per sample times 1024 gives 16384 bytes. Shorter buffers are zero-filled,
+            // 2 bytes per sample times 1024 gives 2048 bytes. Shorter buffers are zero-filled,
             // which means padded with silence, up to that size.
-            var minSize = wf.BitsPerSample * MinumumSampleSize;
+            var minSize = wf.BlockAlign * MinumumSampleSize;
             if (wavedata.Length < minSize)
             {
                 Array.Resize(ref wavedata, minSize);
@@ -83,20 +83,27 @@ namespace Cydevex.Audio
                 var outPath = GetOutPath(path, enc.Extension);
                 // Every reader is opened up front and stays open until the whole concatenation is
                 // saved.
-                var fstreams = wavedata.Select(i => new WaveFileReader(i)).ToArray(); // 作成したストリームを最後に全部Closeする
-                var streams = GetStreams(fstreams).ToArray();
-                // Converted to sample providers for concatenation, then back to 16-bit for the
-                // encoder.
-                var mo = new ConcatenatingSampleProvider(streams.Select(ws => ws.ToSampleProvider())).ToWaveProvider16();
-                enc.Save(mo, outPath, Setting);
-                // streams holds the readers plus any padding stream, so all of them are disposed
-                // here.
-                foreach (var f in streams) f.Dispose();
+                var fstreams = new List<WaveFileReader>(); // 作成したストリームを最後に全部Closeする
+                try
+                {
+                    foreach (var i in wavedata) fstreams.Add(new WaveFileReader(i));
+                    var streams = GetStreams(fstreams.ToArray()).ToArray();
+                    // Converted to sample providers for concatenation, then back to 16-bit for the
+                    // encoder.
+                    var mo = new ConcatenatingSampleProvider(streams.Select(ws => ws.ToSampleProvider())).ToWaveProvider16();
+                    enc.Save(mo, outPath, Setting);
+                }
+                finally
+                {
+                    // The readers opened so far are disposed even when a file cannot be read or
+                    // the encoder throws.
+                    foreach (var f in fstreams) f.Dispose();
+                }
             }
             else
             {
-                // An empty list still produces a file: 16384 bytes of silence in wf format.
-                var wavzero = new byte[wf.BitsPerSample * MinumumSampleSize];
+                // An empty list still produces a file: 2048 bytes of silence in wf format.
+                var wavzero = new byte[wf.BlockAlign * MinumumSampleSize];
                 var enc = SelectEngine();
                 var outPath = GetOutPath(path, enc.Extension);
                 using (var wstream = new RawSourceWaveStream(wavzero, 0, wavzero.Length, wf))
@@ -119,17 +126,17 @@ namespace Cydevex.Audio
                     yield return wr;
                 }
                 // Pads short totals with silence up to 1024 samples. For example, 1000 samples
-                // need 24 more, written as 16 × 24 = 384 zero bytes.
+                // need 24 more, written as 24 zero samples of the first reader's block size.
                 if (samples < MinumumSampleSize) // 余りを付け足し
                 {
                     var remainingSize = MinumumSampleSize - samples;
-                    var wz = new byte[wf.BitsPerSample * remainingSize];
+                    var wz = new byte[waveReaders[0].WaveFormat.BlockAlign * remainingSize];
                     yield return new RawSourceWaveStream(wz, 0, wz.Length, waveReaders[0].WaveFormat);
                 }
             }
             else
             {
-                var wz = new byte[wf.BitsPerSample * MinumumSampleSize];
+                var wz = new byte[wf.BlockAlign * MinumumSampleSize];
                 yield return new RawSourceWaveStream(wz, 0, wz.Length, wf);
             }
         }
@@ -152,7 +159,7 @@ namespace Cydevex.Audio
         {
             // Creates the target folder if it is missing and replaces any extension. For example,
             // out\a.txt with ".mp3" becomes a.mp3 under the full path of out.
-            var info = Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var info = Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             var file = Path.GetFileNameWithoutExtension(path) + ex;
             return Path.Combine(info.FullName, file);
         }
@@ -209,33 +216,38 @@ namespace Cydevex.Audio
         }
 
         /// <summary>
-        /// Returns null when the chosen codec's encoder was disabled or dropped in InitEncoders.
+        /// Throws when the chosen codec's encoder was disabled or dropped in InitEncoders.
         /// </summary>
         private IEncoder SelectEngine()
         {
             switch (Setting.Codec)
             {
                 case Codec.WAV:
-                    return Wave;
+                    return Wave ?? throw NotAvailable();
 
                 case Codec.MP3:
-                    return MP3;
+                    return MP3 ?? throw NotAvailable();
 
                 case Codec.WMA:
-                    return WMA;
+                    return WMA ?? throw NotAvailable();
 
                 case Codec.AAC:
-                    return AAC;
+                    return AAC ?? throw NotAvailable();
 
                 default:
                     throw new InvalidOperationException();
             }
         }
 
+        private InvalidOperationException NotAvailable()
+        {
+            return new InvalidOperationException($"{Setting.Codec} encoder is not available.");
+        }
+
         private static readonly WaveFormat wf = new WaveFormat(22050, 16, 1);
 
         /// <summary>
-        /// Counted in samples. The byte sizes above multiply it by wf.BitsPerSample.
+        /// Counted in samples. The byte sizes above multiply it by the block size (bytes per sample).
         /// </summary>
         private static readonly int MinumumSampleSize = 1024;
     }
