@@ -115,7 +115,7 @@ namespace Cydevex.Voices.SAPI {
         public static VoiceLanguage イヌクティトット語_音節 = CreateLanguage("iu-Cans", "イヌクティトット語 (音節)");
         public static VoiceLanguage イヌクティトット語_ラテン = CreateLanguage("iu-Latn", "イヌクティトット語 (ラテン)");
         public static VoiceLanguage ジャワ語 = CreateLanguage("jv", "ジャワ語");
-        public static VoiceLanguage ジャワ語_ラテン = CreateLanguage("jv-Latn", "ジャワ語");
+        public static VoiceLanguage ジャワ語_ラテン = CreateLanguage("jv-Latn", "ジャワ語 (ラテン)");
         public static VoiceLanguage グルジア語 = CreateLanguage("ka", "グルジア語");
         public static VoiceLanguage カザフ語 = CreateLanguage("kk", "カザフ語");
         public static VoiceLanguage グリーンランド語 = CreateLanguage("kl", "グリーンランド語");
