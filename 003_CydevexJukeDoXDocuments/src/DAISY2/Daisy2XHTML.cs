@@ -152,10 +152,9 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
                     if(nn is IHtmlImageElement)
                     {
                         var img = nn as IHtmlImageElement;
-                        // Throws when the source is empty or not absolute; it relies on the base
-                        // URL set in the constructor.
-                        var uu = new Uri(img.Source);
-                        ct.Add(uu);
+                        // An empty or unresolvable source adds no image; resolving relies on the
+                        // base URL set in the constructor.
+                        if (Uri.TryCreate(img.Source, UriKind.Absolute, out var uu)) ct.Add(uu);
                         if (img.AlternativeText != null) ct.Add(img.AlternativeText);
                     }
                 }
@@ -185,7 +184,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
             private static bool IsContainer(IElement p)
             { 
-                return ContainerTagName.Contains(p.TagName, StringComparer.CurrentCultureIgnoreCase);
+                return ContainerTagName.Contains(p.TagName, StringComparer.OrdinalIgnoreCase);
                 
             }
 

@@ -44,7 +44,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
             // src resolves against this file's URI, so refs are relative to the master file's
             // location.
-            var vvv = item.Attribute(nameSpace.GetName("src")).Value;
+            var vvv = item.Attribute(XNamespace.None.GetName("src")).Value;
             return new Uri(this.Uri, vvv);
         }
     }

@@ -30,7 +30,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             this.nameSpace = xml.Root.GetDefaultNamespace();
 
             var me = nameSpace.GetName("meta");
-            var meta = xml.Root.Element(me);
+            var meta = xml.Root.Element(nameSpace.GetName("head"))?.Elements(me).FirstOrDefault(m => m.GetAttributeValue(XNamespace.None.GetName("name")) == "title");
             Name = GetName(meta);
             var bodye = nameSpace.GetName("body");
             var bo = xml.Root.Element(bodye);
@@ -41,8 +41,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
         {
             if (metaElem == null) return null;
 
-            var metaTitleName = nameSpace.GetName("title");
-            return metaElem.GetAttributeValue(metaTitleName);
+            return metaElem.GetAttributeValue(XNamespace.None.GetName("content"));
         }
 
         private DAISY2SmilElement[] GetSequense(XElement bodyElem)
@@ -180,9 +179,8 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
                 var tm = new System.Text.StringBuilder(timeCode);
                 tm.Replace("npt=", "");
                 tm.Replace("s", "");
-                // Parses with the current culture and throws FormatException on any other text; a
-                // comma decimal culture reads "12.5" differently.
-                var dd = double.Parse(tm.ToString());
+                // Parses with the invariant culture and throws FormatException on any other text.
+                var dd = double.Parse(tm.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                 var lo = (long)(dd * sCoef);
                 return new TimeSpan(lo);
             }

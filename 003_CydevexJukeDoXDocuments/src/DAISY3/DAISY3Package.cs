@@ -89,13 +89,12 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
 
             public DAISY3OPFDocument OpenOpf()
             {
-                // The first .opf found anywhere under the folder is used. Only its file name is
-                // copied, so an OPF in a subfolder is looked for at the copy root.
+                // The first .opf found anywhere under the folder is used. It is copied to the same
+                // path under the copy folder, subfolder included.
                 var opf0 = Directory.EnumerateFiles(origFolder, "*.opf", SearchOption.AllDirectories).FirstOrDefault();
 
-                // If no .opf file exists, opf0 is null, and the failure shows up inside CopyFile
-                // or File.OpenRead.
-                var opfPath = CopyFile(Path.GetFileName(opf0));
+                // If no .opf file exists, opf0 is null, and taking its path below throws.
+                var opfPath = CopyFile(opf0.Substring(origFolder.Length).TrimStart('\\', '/'));
                 var opfURI = new Uri(opfPath);
                 var rootURI = new Uri(copyFolder + "/");
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -260,9 +261,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
                 string[] times = timecode.Split(':');
                 long h = long.Parse(times[0]);
                 long m = long.Parse(times[1]);
-                // double.Parse uses the current culture. Under a culture that uses a comma as the
-                // decimal mark, "03.500" is read differently or throws.
-                double s = double.Parse(times[2]);                               //ミリ秒は0.000と予測される
+                double s = double.Parse(times[2], CultureInfo.InvariantCulture);                               //ミリ秒は0.000と予測される
 
                 // For example, 1:02:03.5 gives 1*36000000000 + 2*600000000 + 3.5*10000000 =
                 // 37235000000 ticks, which is 3723.5 s. The cast truncates any fraction of a tick.
@@ -279,7 +278,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             {
                 string[] times = timecode.Split(':');
                 long m = long.Parse(times[0]);
-                double s = double.Parse(times[1]);                               //ミリ秒は0.000と予測される
+                double s = double.Parse(times[1], CultureInfo.InvariantCulture);                               //ミリ秒は0.000と予測される
 
                 // For example, 02:03.25 gives 2*600000000 + 3.25*10000000 = 1232500000 ticks,
                 // which is 123.25 s.
@@ -323,7 +322,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
 
                 // A value with an unknown suffix or an empty value throws FormatException. The
                 // exception is not caught here.
-                var tick = (long)(double.Parse(timecode) * coef);
+                var tick = (long)(double.Parse(timecode, CultureInfo.InvariantCulture) * coef);
                 return new TimeSpan(tick);
             }
 

@@ -108,10 +108,10 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
 		private ChapterSource CreateChapterSource(IEPUB2ContentDocument content, EPUB2NavPoint[] targets)
 		{
-			// A nav point naming this exact URI, fragment included, becomes the root; otherwise a
-			// level-0 root named after the document gathers the matching nav points found at any
-			// depth.
-			if (targets.Any(t => t.ContentSource == content.Uri))
+			// The only top-level nav point naming this document (Uri equality leaves the fragment
+			// out) becomes the root; otherwise a level-0 root named after the document gathers the
+			// matching nav points found at any depth.
+			if (targets.Count(t => t.ContentSource == content.Uri) == 1)
 			{
 				var e = targets.First(f => f.ContentSource == content.Uri);
 				var cs = CreateChapterSourceR(content, e, 0);

@@ -134,12 +134,14 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
 			/// <summary>
 			/// Each block spans from its id element to the next id element in document order,
-			/// nested nodes included, so the last one runs to the end of the book.
+			/// nested nodes included, so the last one runs to the end of the book; the first one
+			/// starts at the top of the book.
 			/// </summary>
 			private static IEnumerable<DTBookText> GetTexts(XElement book)
 			{
 				var idElements = book.DescendantNodes().Where(n => IsTargetElement(n)).OfType<XElement>().ToArray();
-				// Without any id element, the first child of book becomes the only block.
+				// Without any id element, the first child of book starts the only block, which has no
+				// id.
 				if (!idElements.Any())
 				{
 					idElements = new[] { book.Elements().FirstOrDefault() };
@@ -149,7 +151,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 					var eFrom = idElements[i];
 					int iTo = i + 1;
 					XElement eTo = (iTo >= idElements.Length) ? null : idElements[iTo];
-					var nodes = book.DescendantNodes().SkipWhile(n => n != eFrom).TakeWhile(n => n != eTo).ToArray();
+					var nodes = book.DescendantNodes().SkipWhile(n => i > 0 && n != eFrom).TakeWhile(n => n != eTo).ToArray();
 					yield return GetText(eFrom, nodes);
 				}
 			}
@@ -175,7 +177,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
 			private static string GetId(XElement item)
 			{
-				return item.Attribute(idName).Value;
+				return item?.Attribute(idName)?.Value;
 			}
 		}
 	}

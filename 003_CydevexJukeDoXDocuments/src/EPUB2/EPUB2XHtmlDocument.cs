@@ -24,8 +24,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
             this.html = htmlPatser.ParseDocument(s);
 
             // The base URL is set to the document's own location so relative image sources resolve
-            // to absolute URIs; the `new Uri(img.Source)` call in the parser needs an absolute
-            // value.
+            // to absolute URIs; the parser takes an image's source only as an absolute Uri.
             this.html.BaseUrl.Href = uri.ToString();
 
             this.Uri = uri;
@@ -198,8 +197,9 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
             /// <summary>
             /// Each element with a non-blank id starts a section that runs, in document order, up
-            /// to the next such element. Nodes before the first id element belong to no section.
-            /// Without any id, one section starts at the body's first element child.
+            /// to the next such element. Nodes before the first id element belong to the first
+            /// section. Without any id, one section holds the whole body, and its start element is
+            /// the body's first element child (null when the body holds only text).
             /// </summary>
             static IEnumerable<XHTMLContent> GetTexts(IElement body, Uri uri, IEPUBReaderSetting setting)
             {
@@ -220,7 +220,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
                     // Walks the whole body again for every section, so the cost grows with
                     // sections times nodes.
-                    var nodes = body.Descendents().SkipWhile(n => n != eFrom).TakeWhile(n => n != eTo).ToArray();
+                    var nodes = body.Descendents().SkipWhile(n => i > 0 && n != eFrom).TakeWhile(n => n != eTo).ToArray();
 
                     yield return GetContent(eFrom, nodes, uri, setting);
                 }
@@ -236,7 +236,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
                 return new XHTMLContent()
                 {
                     Elenent = eFrom,
-                    Id = eFrom.Id,
+                    Id = eFrom?.Id,
                     Nodes = nodes,
                     Contents = new EPUB2ContentBlock(GetContents(nodes, uri, setting).ToList())
                 };
@@ -263,8 +263,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
                         else if (item2 is IHtmlImageElement)
                         {
                             var img = item2 as IHtmlImageElement;
-                            var imgUri = new Uri(img.Source);
-                            para.Add(imgUri);
+                            if (Uri.TryCreate(img.Source, UriKind.Absolute, out var imgUri)) para.Add(imgUri);
                             para.Add(img.AlternativeText);
                         }
                     }
@@ -300,7 +299,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
             private static bool IsContainer(IElement p)
             {
-                return ContainerTagName.Contains(p.TagName, StringComparer.CurrentCultureIgnoreCase);
+                return ContainerTagName.Contains(p.TagName, StringComparer.OrdinalIgnoreCase);
             }
 
             static string GetTexts(IText t, IEPUBReaderSetting setting)

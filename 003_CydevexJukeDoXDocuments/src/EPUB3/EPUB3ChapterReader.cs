@@ -151,10 +151,10 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
 
         private ChapterSource CreateChapterSource(EPUB3XHtmlDocument content, IList<EPUB3Navigation> targets)
         {
-            // If a top-level entry points at this document it becomes the root at level 0;
-            // otherwise a synthetic root named from the title holds the matching entries at level
-            // 1 and below.
-            if (targets.Any(t => t.Ref == content.Uri))
+            // If a single top-level entry points at this document (Uri equality leaves the
+            // fragment out) it becomes the root at level 0; otherwise a synthetic root named from
+            // the title holds the matching entries at level 1 and below.
+            if (targets.Count(t => t.Ref == content.Uri) == 1)
             {
                 var target = targets.First(f => f.Ref == content.Uri);
                 return CreateChapterSourceR(content, target, 0);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace Cydevex.JukeDoX.Documents.EPUB3
@@ -42,9 +43,8 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 }
                 else
                 {
-                    // Matches only when the whole properties value is "nav"; a list such as "nav
-                    // scripted" gives false.
-                    return value.Equals("nav", StringComparison.OrdinalIgnoreCase);
+                    // properties is a space-separated list, such as "nav scripted".
+                    return value.Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Contains("nav", StringComparer.OrdinalIgnoreCase);
                 }
             }
         }

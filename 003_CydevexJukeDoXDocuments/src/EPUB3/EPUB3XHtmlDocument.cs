@@ -80,7 +80,8 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                     .OfType<IHtmlElement>()
                     .ToArray();
 
-                // A body with no ids becomes one section starting at its first child element.
+                // A body with no ids becomes one section with its first child element (null when
+                // that is not HTML or the body holds only text) as the start element.
                 if (!idElements.Any())
                 {
                     idElements = new IHtmlElement[]
@@ -96,9 +97,10 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                     var eTo = (j >= idElements.Length) ? null : idElements[j];
 
                     // Each section runs from its start element up to, but not including, the next
-                    // start element; for the last one, eTo is null and the rest of the body is
+                    // start element; the first one starts at the top of the body, so text before
+                    // it is kept, and for the last one, eTo is null and the rest of the body is
                     // taken.
-                    var nodes = SliceNode(body, n => n != eFrom, n => n != eTo);
+                    var nodes = SliceNode(body, n => i > 0 && n != eFrom, n => n != eTo);
                     yield return GetContent(eFrom, nodes, uri, setting);
                 }
             }
@@ -122,7 +124,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 var result = new XHTMLContent()
                 {
                     Elenent = eFrom,
-                    Id = eFrom.Id,
+                    Id = eFrom?.Id,
                     Nodes = nodes,
                     Contents = new EPUB3ContentBlock(GetContents(nodes, uri, setting).ToList()),
                 };
@@ -150,8 +152,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                         {
                             var t = e as IHtmlImageElement;
 
-                            var img = new Uri(t.Source);
-                            content.Add(img);
+                            if (Uri.TryCreate(t.Source, UriKind.Absolute, out var img)) content.Add(img);
                             // The alternative text follows the image so a text-only view still
                             // shows something for it.
                             content.Add(t.AlternativeText);
@@ -181,7 +182,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
 
             private static bool IsContainer(IElement p)
             {
-                return ContainerTagName.Contains(p.TagName, StringComparer.CurrentCultureIgnoreCase);
+                return ContainerTagName.Contains(p.TagName, StringComparer.OrdinalIgnoreCase);
             }
 
             private static string GetTexts(IText t, IEPUBReaderSetting setting)

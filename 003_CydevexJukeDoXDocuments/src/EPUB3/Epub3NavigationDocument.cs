@@ -56,16 +56,15 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
             {
                 var anchor = li.Children.OfType<IHtmlAnchorElement>().FirstOrDefault();
                 // Entries with a link become anchors. Entries without one take their label from
-                // the first child element, usually a heading or span.
+                // the first child element, usually a heading or span, or from their own text when
+                // they hold no element.
                 if (anchor != null)
                 {
                     return CreateNav(li, anchor as IHtmlAnchorElement, docUri);
                 }
                 else
                 {
-                    // FirstElementChild is null for an li holding only text, and reading
-                    // TextContent on it then throws.
-                    var span = li.FirstElementChild;
+                    var span = li.FirstElementChild ?? li;
                     return CreateNav(li, span, docUri);
                 }
             }

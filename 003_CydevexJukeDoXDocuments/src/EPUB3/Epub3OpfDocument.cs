@@ -111,8 +111,9 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 }
                 else if (item.Name == metaName)
                 {
-                    return new Property(item.GetAttributeValue(name),
-                        PropertyType.EpubOption, item.GetAttributeValue(content));
+                    // EPUB 3 meta carries property and its text; the older form carries name and content.
+                    return new Property(item.GetAttributeValue(name) ?? item.GetAttributeValue(property),
+                        PropertyType.EpubOption, item.GetAttributeValue(content) ?? item.Value);
                 }
                 return null;
             }
