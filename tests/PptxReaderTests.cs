@@ -23,9 +23,10 @@ namespace Cydevex.Tests
             TextShape(text)));
 
         /// <summary>
-        /// Slide 1 has its text and a picture; slide 2 has its text and speaker notes.
+        /// Slide 1 has its text and a picture; slide 2 has its text and speaker notes; the core
+        /// properties name the author unless they are left out.
         /// </summary>
-        private static string CreatePptx()
+        private static string CreatePptx(bool coreProperties = true)
         {
             var path = Path.Combine(ReaderTestHelper.NewFolder(), "発表.pptx");
             using (var doc = PresentationDocument.Create(path, DocumentFormat.OpenXml.PresentationDocumentType.Presentation))
@@ -51,6 +52,10 @@ namespace Cydevex.Tests
                     ids.Append(new SlideId { Id = id++, RelationshipId = pp.GetIdOfPart(sp) });
                 }
                 pp.Presentation = new Presentation(ids);
+                if (!coreProperties)
+                {
+                    return path;
+                }
                 using (var w = new StreamWriter(doc.AddCoreFilePropertiesPart().GetStream(), new UTF8Encoding(false)))
                 {
                     w.Write("<cp:coreProperties xmlns:cp=\"http://schemas.openxmlformats.org/package/2006/metadata/core-properties\" " +
@@ -63,7 +68,8 @@ namespace Cydevex.Tests
         [Fact]
         public void ReadsEachSlideWithItsShapesAndNotesNumberedFromOne()
         {
-            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(CreatePptx()));
+            var path = CreatePptx();
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(path));
 
             var slides = doc.ChapterTree.Children;
             Assert.Equal(new[] { "スライド 1", "スライド 2" }, slides.Select(s => s.Name));
@@ -72,6 +78,17 @@ namespace Cydevex.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(picture.LocalPath));
             Assert.Equal(new[] { "本文", "メモ" }, slides[1].Paragraphs.Select(p => p.Text));
             Assert.Contains(doc.Properties, p => p.Type == PropertyType.DcCreator && p.Value == "著者");
+            // the presentation is released once read: it opens for exclusive writing
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
+        [Fact]
+        public void ReadsAPresentationWithoutCoreProperties()
+        {
+            var doc = ReaderTestHelper.Read(new ReaderSelector(new ReaderSetting(), ReaderTestHelper.Cache()).Select(CreatePptx(false)));
+
+            Assert.Equal(2, doc.ChapterTree.Children.Count);
+            Assert.DoesNotContain(doc.Properties, p => p.Type == PropertyType.DcCreator);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using DocumentFormat.OpenXml.Spreadsheet;
 
 namespace Cydevex.JukeDoX.Documents.Excel
@@ -80,7 +81,7 @@ namespace Cydevex.JukeDoX.Documents.Excel
 
         private static string GetInlineStringCellValue(Cell c)
         {
-            return c.InlineString.Text.Text ?? string.Empty;
+            return string.Concat(c.InlineString.Elements().Where(e => e is Text || e is Run).Select(e => e.InnerText));
         }
 
         private static string GetNumberCellValue(Cell c)

@@ -79,11 +79,12 @@ namespace Cydevex.JukeDoX.Documents.Excel
                 var r = int.Parse(fm.RowId.Text);
                 var tc = int.Parse(tm.ColumnId.Text);
                 var tr = int.Parse(tm.RowId.Text);
-                // Width and height are counted in cells. For example, from (1,2) to (4,6) gives a
-                // width of 3 and a height of 4, which covers columns 1 to 3 and rows 2 to 5 for
-                // Contains.
-                var w = tc - c;
-                var h = tr - r;
+                // Width and height are counted in cells, the end cell included when the image
+                // reaches into it (a non-zero end offset). For example, from (1,2) to (4,6) with such
+                // offsets gives a width of 4 and a height of 5, which covers columns 1 to 4 and rows
+                // 2 to 6 for Contains.
+                var w = tc - c + (long.Parse(tm.ColumnOffset.Text) > 0 ? 1 : 0);
+                var h = tr - r + (long.Parse(tm.RowOffset.Text) > 0 ? 1 : 0);
                 var rect = new Rectangle(c, r, w, h);
                 return new XlsxImageSource(uri, rect);
             }

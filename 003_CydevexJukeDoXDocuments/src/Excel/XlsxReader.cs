@@ -33,7 +33,7 @@ namespace Cydevex.JukeDoX.Documents.Excel
                 var path = readcache.CopyFile(origPath);
 
                 var fileMetaData = new FileMetaDataReader(origPath);
-                var doc = SpreadsheetDocument.Open(path, false);
+                using var doc = SpreadsheetDocument.Open(path, false);
                 var sst = new XlsxSharedStringTable(doc);
                 var wspDic = GetWorkSheetDictionary(doc);
                 var chapter = GetChapter(doc, sst, wspDic, fileMetaData, token);

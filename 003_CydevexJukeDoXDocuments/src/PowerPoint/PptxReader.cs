@@ -36,9 +36,9 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint
 				// original path below.
 				this.readcache.CopyFile(origPath);
 				var file = new FileMetaDataReader(origPath);
-				// Opened read-only and never disposed, so the file handle stays open after Read
-				// returns.
-				var doc = PresentationDocument.Open(origPath, false);
+				// Opened read-only and disposed when the read ends, so the file is not held open
+				// after Read returns.
+				using var doc = PresentationDocument.Open(origPath, false);
 				var chapters = this.GetChapter(doc, file, token);
 				var property = this.GetProeprty(doc, file, token);
 				// Slides carry no ruby data, so an empty list is returned rather than null.

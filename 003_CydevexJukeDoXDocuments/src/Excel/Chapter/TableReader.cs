@@ -40,6 +40,12 @@ namespace Cydevex.JukeDoX.Documents.Excel.Chapter
         // 矩形を取得する
         private static Point GetDemension(WorksheetPart wspart)
         {
+            // 範囲の要素がなければセルの位置から求める
+            if (wspart.Worksheet.SheetDimension == null)
+            {
+                var ps = wspart.Worksheet.Descendants<Cell>().Select(c => c.GetPosition()).ToList();
+                return new Point(ps.Select(p => p.X).DefaultIfEmpty(0).Max(), ps.Select(p => p.Y).DefaultIfEmpty(0).Max());
+            }
             return ExcelUtil.ToExcelPosition(wspart.Worksheet.SheetDimension.Reference.Value.Split(':').Last());
         }
 

@@ -27,6 +27,10 @@ namespace Cydevex.JukeDoX.Documents.Excel.Property
         /// </summary>
         public IEnumerable<MetaData.Property> Read(CancellationToken token)
         {
+            if (document.CoreFilePropertiesPart == null)
+            {
+                yield break;
+            }
             var doc = OpenCorePropertyXml(document);
             foreach (var element in doc.Root.Elements())
             {

@@ -28,6 +28,9 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Property
 		/// </summary>
 		public IEnumerable<Cydevex.JukeDoX.Documents.MetaData.Property> Read(CancellationToken token)
 		{
+			// A package without a core-properties part gives no properties.
+			if (this.document.CoreFilePropertiesPart == null)
+				yield break;
 			var cpxml = OpenCorePropertyXml(this.document);
 
 			foreach (var item in cpxml.Root.Elements())
@@ -42,8 +45,7 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Property
 		}
 		private static XDocument OpenCorePropertyXml(PresentationDocument document)
 		{
-			// Throws if the package has no core-properties part, because CoreFilePropertiesPart is
-			// then null.
+			// Read calls this only when the package has a core-properties part.
 			using (var s = document.CoreFilePropertiesPart.GetStream())
 				return XDocument.Load(s);
 		}
