@@ -132,11 +132,16 @@ namespace java.io
 		}
 	}
 
-	/// <summary>Decodes with the platform's default charset, as Java's InputStreamReader does.</summary>
+	/// <summary>Decodes with the platform's default charset, or the named one, as Java's InputStreamReader does.</summary>
 	public class InputStreamReader : Reader
 	{
 		public InputStreamReader(InputStream input)
 			: base(new StreamReader(input.stream, Encoding.Default))
+		{
+		}
+
+		public InputStreamReader(InputStream input, string charsetName)
+			: base(new StreamReader(input.stream, Encoding.GetEncoding(charsetName)))
 		{
 		}
 	}

@@ -31,7 +31,7 @@ namespace org.apache.pdfbox.cos
 
 namespace org.apache.pdfbox.pdmodel
 {
-	public class PDDocument
+	public class PDDocument : IDisposable
 	{
 		internal readonly PdfDocument document;
 		private readonly Dictionary<int, PDPage> pages = new Dictionary<int, PDPage>();
@@ -66,6 +66,12 @@ namespace org.apache.pdfbox.pdmodel
 		}
 
 		public PDPageTree getPages() => new PDPageTree(this);
+
+		/// <summary>Closes the document; the PDF reader disposes it as it does the Java streams.</summary>
+		public void Dispose()
+		{
+			this.document.Dispose();
+		}
 	}
 
 	public class PDDocumentCatalog

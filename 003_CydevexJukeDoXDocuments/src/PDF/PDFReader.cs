@@ -33,7 +33,7 @@ namespace Cydevex.JukeDoX.Documents.PDF
 					// original path.
 					var copy = this.readcache.CopyFile(origPath);
 					var file = new FileMetaDataReader(origPath);
-					var doc = this.OpenPdf(copy);
+					using var doc = this.OpenPdf(copy);
 					var chapters = this.GetChapter(doc, token);
 					var property = this.GetProeprty(doc, file, token);
 					var rubyies = Enumerable.Empty<Ruby.RubyInfo>().ToList();

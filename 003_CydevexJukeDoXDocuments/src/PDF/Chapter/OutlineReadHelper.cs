@@ -29,7 +29,7 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 		/// </summary>
 		private readonly Dictionary<PDOutlineItem,PDOutlineItem> parentCache = new Dictionary<PDOutlineItem, PDOutlineItem>();
 		private readonly Dictionary<int,string> pageCache = new Dictionary<int, string>();
-		private readonly Dictionary<PDOutlineItem, string> fullCache = new Dictionary<PDOutlineItem, string>();
+		private readonly Dictionary<(PDOutlineItem, PDOutlineItem), string> fullCache = new Dictionary<(PDOutlineItem, PDOutlineItem), string>();
 		private readonly Dictionary<PDOutlineItem, string> belowCache = new Dictionary<PDOutlineItem, string>();
 		public OutlineReadHelper(PDDocument pdf, IPDFReaderSetting setting, IDocumentReadCacheService readcache)
 		{
@@ -204,17 +204,16 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 					return ts.getText(pdf);
 				}
 
-				// Cached by the start bookmark only, so a later call with the same from and a
-				// different to returns the first result.
-				if (fullCache.ContainsKey(from))
-					return fullCache[from];
+				// Cached by the start and end bookmarks together.
+				if (fullCache.ContainsKey((from, to)))
+					return fullCache[(from, to)];
 
 				var _ts = GetPDFTextStripper();
 				_ts.setStartBookmark(from);
 				_ts.setEndBookmark(to);
 
-				fullCache[from] = _ts.getText(pdf);
-				return fullCache[from];
+				fullCache[(from, to)] = _ts.getText(pdf);
+				return fullCache[(from, to)];
 			}
 			catch (Exception ex)
 			{
@@ -301,8 +300,10 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 					// Keeps ImageIO working in memory instead of creating a temporary cache file
 					// on disk.
 					javax.imageio.ImageIO.setUseCache(false);
-					// Every image is re-encoded as JPEG, whatever its source format.
-					javax.imageio.ImageIO.write(bimage, "jpg", stream);
+					// Every image is re-encoded as JPEG, whatever its source format; one that no
+					// JPEG writer takes is not written and is dropped.
+					if (!javax.imageio.ImageIO.write(bimage, "jpg", stream))
+						return null;
 					using (var istream = new MemoryStream(stream.toByteArray()))
 					{
 						return this.readcache.WriteImageCache(istream);

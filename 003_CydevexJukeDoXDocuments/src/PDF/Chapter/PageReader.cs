@@ -107,9 +107,10 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 				using (var stream = new java.io.ByteArrayOutputStream())
 				{
 					// Keeps ImageIO working in memory instead of creating a temporary cache file,
-					// and re-encodes every image as JPEG.
+					// and re-encodes every image as JPEG; one that no JPEG writer takes is dropped.
 					javax.imageio.ImageIO.setUseCache(false);
-					javax.imageio.ImageIO.write(bimage, "jpg", stream);
+					if (!javax.imageio.ImageIO.write(bimage, "jpg", stream))
+						return null;
 					using (var istream = new MemoryStream(stream.toByteArray()))
 					{
 						return this.readcache.WriteImageCache(istream);

@@ -69,10 +69,10 @@ namespace Cydevex.JukeDoX.Documents.PDF.Property
 			var m = pdf.getDocumentCatalog().getMetadata();
 			if (m == null)
 				return null;
-			// Uses the default charset of InputStreamReader; line endings are normalised to
+			// XMP is decoded as UTF-8, as it is written; line endings are normalised to
 			// Environment.NewLine by AppendLine.
 			using (var s = m.createInputStream())
-			using (var sr = new java.io.InputStreamReader(s))
+			using (var sr = new java.io.InputStreamReader(s, "UTF-8"))
 			using (var b = new java.io.BufferedReader(sr))
 			{
 				var sb = new StringBuilder();
