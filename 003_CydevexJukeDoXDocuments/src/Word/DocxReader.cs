@@ -35,9 +35,8 @@ namespace Cydevex.JukeDoX.Documents.Word
                     // come from the original path.
                     var path = readcache.CopyFile(this.origPath);
                     var file = new FileMetaDataReader(this.origPath);
-                    // Opened read-only; the package is never disposed here, so the copy stays open
-                    // after Read returns.
-                    var doc = WordprocessingDocument.Open(path, false);
+                    // Opened read-only and disposed once read, which closes the copy.
+                    using var doc = WordprocessingDocument.Open(path, false);
                     var chapter = GetChapter(doc, file, token);
                     // Document properties come first, then file properties are appended after
                     // them.
