@@ -157,6 +157,28 @@ namespace Cydevex.Tests
             var c2 = Assert.Single(c1.Children);
             Assert.Equal(("第一節", (int?)1, "第一節節の本文。"), (c2.Name, c2.Level, c2.Paragraphs.ToString()));
             Assert.Equal(new[] { "A", "B", "C", "D" }, tree.Children[1].Table.SelectMany(r => r).Select(c => c.Text));
+            // 2x2 ピクセル（96 dpi）は 1.5 pt
+            using (var doc = WordprocessingDocument.Open(path, false))
+            {
+                Assert.Equal(19050L, doc.MainDocumentPart.Document.Descendants<WP.Extent>().Single().Cx.Value);
+            }
+        }
+
+        [Fact]
+        public async Task W1_FirstParagraphKeepsWhatFollowsTheHeading()
+        {
+            var folder = NewFolder();
+            var image = new Uri(Path.Combine(folder, "画像 1.png"));
+            File.WriteAllBytes(image.LocalPath, Png);
+            var tree = new ChapterTree() { Name = "本" };
+            // 複数行の見出しの後の画像と、画像だけの最初の段落
+            tree.Children.Add(new DocumentChapter() { Name = "第一章", Level = 0, HasParagraphs = true, Paragraphs = new Paragraphs(new[] { Line("第一章\n本文", image), Line("続き") }) });
+            tree.Children.Add(new DocumentChapter() { Name = "", Level = 0, HasParagraphs = true, Paragraphs = new Paragraphs(new[] { Line("", image), Line("二章") }) });
+            var path = await Save(tree, Path.Combine(folder, "保存.docx"));
+
+            var read = (await ReadDocx(path, false, false)).ChapterTree;
+            Assert.Equal("第一章本文続き二章", string.Concat(read.GetAllChapters().Select(c => c.Paragraphs.ToString())));
+            Assert.Equal(2, read.GetAllChapters().SelectMany(c => c.Paragraphs).SelectMany(p => p).Count(c => c.ContentType == ContentType.Image));
         }
 
         [Fact]

@@ -97,9 +97,10 @@ namespace Cydevex.JukeDoX.Documents.Word
             int mxw = 5486400;
             var pu = System.Drawing.GraphicsUnit.Point;
             var rect = img.GetBounds(ref pu);
-            // The bounds are in points; 20 twips per point × 635 EMU per twip gives 12700 EMU per
-            // point. For example, 500 pt becomes 6,350,000 EMU.
-            double x = rect.Width * 20f * 635f;
+            // The bounds come back in pixels, turned into points at the image's resolution; 20
+            // twips per point × 635 EMU per twip gives 12700 EMU per point. For example, 500 pt
+            // becomes 6,350,000 EMU.
+            double x = rect.Width * 72f / img.HorizontalResolution * 20f * 635f;
             var ns = 1.0;
             // Shrinks in 10% steps until the width fits, so the result can fall up to 10% short of
             // the limit. Example: 6,350,000 → 5,715,000 → 5,143,500, with ns = 0.81. A zero-width
@@ -112,7 +113,7 @@ namespace Cydevex.JukeDoX.Documents.Word
             this.X = (int)x;
             // The same factor is applied to the height to keep the aspect ratio. Example: 300 pt ×
             // 12700 × 0.81 = 3,086,100 EMU.
-            var y = rect.Height * 20f * 635f * ns;
+            var y = rect.Height * 72f / img.VerticalResolution * 20f * 635f * ns;
             this.Y = (int)y;
         }
 
@@ -136,7 +137,8 @@ namespace Cydevex.JukeDoX.Documents.Word
 
         private DocProperties GetDocProperty()
         {
-            return new DocProperties() { Id = 1U, Name = "画像", Description = "画像" };
+            // AddImage has added this image's part, so the count gives each drawing its own id.
+            return new DocProperties() { Id = (uint)this.mdp.ImageParts.Count(), Name = "画像", Description = "画像" };
         }
         private DocumentFormat.OpenXml.Wordprocessing.Drawing GetDrawing()
         {

@@ -127,9 +127,8 @@ namespace Cydevex.JukeDoX.Documents.Texts.Text
 
         private Contents CreateRubyReplacesContent(string src)
         {
-            // RubyStart and RubyEnd are inserted into the pattern unescaped, so regex
-            // metacharacters in them must be escaped in the settings.
-            var regs = this.setting.TextAozoraRubyStyle.Select(t => $@"(?:{t.RubyStart}.+?{t.RubyEnd})");
+            // RubyStart and RubyEnd are matched literally.
+            var regs = this.setting.TextAozoraRubyStyle.Select(t => $@"(?:{Regex.Escape(t.RubyStart)}.+?{Regex.Escape(t.RubyEnd)})");
 
             var reg = string.Join("|", regs);
 
@@ -150,7 +149,7 @@ namespace Cydevex.JukeDoX.Documents.Texts.Text
 
         private Contents CreateRubyDeletedContent(string src)
         {
-            var regs = this.setting.TextAozoraRubyStyle.Select(t => $@"(?:{t.RubyStart}.+?{t.RubyEnd})");
+            var regs = this.setting.TextAozoraRubyStyle.Select(t => $@"(?:{Regex.Escape(t.RubyStart)}.+?{Regex.Escape(t.RubyEnd)})");
 
             var reg = string.Join("|", regs);
 

@@ -27,9 +27,9 @@ namespace Cydevex.JukeDoX.Documents.Texts.Text
             this.text = text;
             this.setting = setting;
 
-            // One alternative per enclosure pair. The lazy match stops at the first end marker, so
-            // adjacent rubies are not merged.
-            var regs = setting.TextAozoraRubyStyle.Select(s => string.Format("({0}.+?{1})", s.RubyStart, s.RubyEnd));
+            // One alternative per enclosure pair, its markers matched literally. The lazy match
+            // stops at the first end marker, so adjacent rubies are not merged.
+            var regs = setting.TextAozoraRubyStyle.Select(s => string.Format("({0}.+?{1})", Regex.Escape(s.RubyStart), Regex.Escape(s.RubyEnd)));
             var reg = string.Join("|", regs);
             var aozoraReg = string.Format(@"(?<r>{0})", reg);
             this.rubyReg = new Regex(aozoraReg);

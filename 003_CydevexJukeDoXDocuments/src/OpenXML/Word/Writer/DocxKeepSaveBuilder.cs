@@ -89,9 +89,8 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word.Writer
 
         DOOXML.Packaging.WordprocessingDocument CopyOriginal()
         {
-            // path must include a directory part. For a bare file name, GetDirectoryName gives ""
-            // and CreateDirectory throws.
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            // A bare file name is taken in the current folder.
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             File.Copy(origpath, path, true);
             return DOOXML.Packaging.WordprocessingDocument.Open(path, true);
         }
@@ -134,8 +133,8 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word.Writer
 
         void InsertParagraphs(ChapterSource cs, IList<IChapter> chaps, WORD.Paragraph insertPos, DPKG.WordprocessingDocument doc)
         {
-            // パラグラフペアを作成する
-            foreach (var pair in GetPairs(cs, chaps))
+            // パラグラフペアを作成する（対応するコンテンツのないパラグラフ、たとえば削除された段落は書き出さない）
+            foreach (var pair in GetPairs(cs, chaps).Where(t => t.Item2 != null))
             {
                 var par = pair.Item1;
                 var con = pair.Item2;
@@ -201,7 +200,7 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word.Writer
 
         void AddImage(WORD.Paragraph p, Content content, DPKG.WordprocessingDocument doc)
         {
-            using (var s = File.OpenRead(content.Image.AbsolutePath))
+            using (var s = File.OpenRead(content.Image.LocalPath))
             using (var setter = new ImageWriter(s, doc))
             {
                 p.AppendChild(setter.GetImage());

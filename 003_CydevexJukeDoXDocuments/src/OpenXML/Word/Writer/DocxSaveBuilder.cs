@@ -51,10 +51,9 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word.Writer
         private static async Task<WordprocessingDocument> CopyTemplate(string path)
         {
             byte[] template = Resources.template;
-            // This creates the output folder if it is missing. A bare file name with no directory
-            // part makes GetDirectoryName return an empty string, and CreateDirectory throws on
-            // that.
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            // This creates the output folder if it is missing. A bare file name is taken in the
+            // current folder.
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             using (var fs = File.Create(path))
             {
                 await fs.WriteAsync(template, 0, template.Length);
@@ -120,12 +119,20 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word.Writer
             var para = chap.Paragraphs[0];
             Content ft = para.FirstOrDefault(c => c.ContentType == ContentType.Text);
             // A blank or missing first text still emits a heading paragraph with empty text, so
-            // the chapter keeps its place in the heading sequence.
+            // the chapter keeps its place in the heading sequence; the paragraph's other contents
+            // follow in a normal paragraph.
             if (string.IsNullOrWhiteSpace(ft?.Text))
             {
                 var p = new Paragraph(new Run(new Text(ft?.Text ?? "")));
                 SetStyle(p, chap.Level);
                 yield return p;
+
+                Paragraph remain = CreateRemainPara(doc, para, ft, new string[0]);
+                SetNormalStyle(remain);
+                if (remain.HasChildren)
+                {
+                    yield return remain;
+                }
             }
             else
             {
@@ -163,14 +170,13 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word.Writer
                 {
                     var enumerable = fLine.Skip(1);
                     string s = string.Join(Environment.NewLine, enumerable);
-                    // If the heading text had no further lines, the loop keeps going, so contents
-                    // after the heading text are still written.
+                    // The loop keeps going, so contents after the heading text are still written.
                     if (string.IsNullOrWhiteSpace(s))
                     {
                         continue;
                     }
                     p.Append(new Run(new Text(s)));
-                    break;
+                    continue;
                 }
 
                 // Content types other than text and image are skipped without output.
