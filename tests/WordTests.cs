@@ -142,6 +142,20 @@ namespace Cydevex.Tests
         }
 
         [Fact]
+        public async Task R4_DocxWithoutCorePropertiesIsRead()
+        {
+            var path = Path.Combine(NewFolder(), "本文だけ.docx");
+            using (var doc = WordprocessingDocument.Create(path, WordprocessingDocumentType.Document))
+            {
+                doc.AddMainDocumentPart().Document = new W.Document(new W.Body(new W.Paragraph(Run("本文"))));
+            }
+
+            var flow = await ReadDocx(path, false, false);
+            Assert.Equal("本文", Assert.Single(flow.ChapterTree.Children).Paragraphs.ToString());
+            Assert.Contains(flow.Properties, p => p.Value == "本文だけ.docx");
+        }
+
+        [Fact]
         public async Task W1_TreeIsSavedAsDocxAndReadBack()
         {
             var folder = NewFolder();

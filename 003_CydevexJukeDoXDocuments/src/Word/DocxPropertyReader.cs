@@ -32,7 +32,12 @@ namespace Cydevex.JukeDoX.Documents.Word
         public System.Collections.Generic.IEnumerable<Property> Read(CancellationToken token)
         {
             // Because this is an iterator, the XML is loaded only when enumeration starts, not
-            // when Read is called. Each enumeration reloads it.
+            // when Read is called. Each enumeration reloads it. A document without a core
+            // properties part has none of these properties.
+            if (document.CoreFilePropertiesPart == null)
+            {
+                yield break;
+            }
             XDocument x = OpenCorePropertyXml(document);
             foreach (System.Xml.Linq.XElement e in x.Root.Elements())
             {
