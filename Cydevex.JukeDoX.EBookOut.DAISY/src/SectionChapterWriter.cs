@@ -24,13 +24,13 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 		/// </summary>
 		private string Synthed { get; set; } = "";
 
-		public SectionChapterWriter(JDXChapter chapter, DaisyNcc ncc, DaisyXHtml xhtml, DaisySmil smil, IDaisyPackage rp)
+		public SectionChapterWriter(JDXChapter chapter, DaisyNcc ncc, DaisyXHtml xhtml, DaisySmil smil, IDaisyPackage package)
 		{
 			this.chapter = chapter;
 			this.Ncc = ncc;
 			this.XHtml = xhtml;
 			this.Smil = smil;
-			this.packager = rp;
+			this.packager = package;
 			Div = XHtml.AddDiv();
 		}
 

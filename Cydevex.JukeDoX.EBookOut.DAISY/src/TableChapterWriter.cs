@@ -19,13 +19,13 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 		private readonly IDaisyPackage packager;
 		private string Synthed { get; set; } = "";
 
-		public TableChapterWriter(JDXChapter chapter, DaisyNcc ncc, DaisyXHtml xhtml, DaisySmil smil, IDaisyPackage rp)
+		public TableChapterWriter(JDXChapter chapter, DaisyNcc ncc, DaisyXHtml xhtml, DaisySmil smil, IDaisyPackage package)
 		{
 			this.chapter = chapter;
 			this.Ncc = ncc;
 			this.XHtml = xhtml;
 			this.Smil = smil;
-			this.packager = rp;
+			this.packager = package;
 			TableId = XHtml.AddTable();
 		}
 
