@@ -43,58 +43,58 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 		{
 			// Paragraphs with no content are dropped, so the heading is the first paragraph that
 			// has any.
-			var s = chapter.Section.GetParagraphs().Where(a => a.Any()).ToArray();
+			var paragraphs = chapter.Section.GetParagraphs().Where(p => p.Any()).ToArray();
 			// A chapter with no content still gets a heading holding one empty text piece, so the
 			// NCC entry has a SMIL par to point at.
-			if (s.Length < 1)
+			if (paragraphs.Length < 1)
 			{
 				token.ThrowIfCancellationRequested();
-				var tmp = AddHeadding(Enumerable.Empty<Content>());
-				this.Ncc.AddTitleChapter(chapter.Name, Smil.FileName + "#" + tmp);
+				var parId = AddHeadding(Enumerable.Empty<Content>());
+				this.Ncc.AddTitleChapter(chapter.Name, Smil.FileName + "#" + parId);
 				return;
 			}
-			for (int i = 0; i < s.Length; i++)
+			for (int i = 0; i < paragraphs.Length; i++)
 			{
 				if (i == 0)
 				{
 					token.ThrowIfCancellationRequested();
-					var a = s[0];
-					var tmp = AddHeadding(a);
-					Ncc.AddTitleChapter(chapter.Name, Smil.FileName + "#" + tmp);
+					var paragraph = paragraphs[0];
+					var parId = AddHeadding(paragraph);
+					Ncc.AddTitleChapter(chapter.Name, Smil.FileName + "#" + parId);
 				}
 				else
 				{
 					token.ThrowIfCancellationRequested();
-					var a = s[i];
-					AddParagraph(a);
+					var paragraph = paragraphs[i];
+					AddParagraph(paragraph);
 				}
 			}
 		}
 
 		public void Save(CancellationToken token)
 		{
-			var s = chapter.Section.GetParagraphs().Where(a => a.Any()).ToArray();
-			if (s.Length < 1)
+			var paragraphs = chapter.Section.GetParagraphs().Where(p => p.Any()).ToArray();
+			if (paragraphs.Length < 1)
 			{
 				token.ThrowIfCancellationRequested();
-				var tmp = AddHeadding(Enumerable.Empty<Content>());
-				this.Ncc.AddChapter(chapter.Level ?? 0, chapter.Name, Smil.FileName + "#" + tmp);
+				var parId = AddHeadding(Enumerable.Empty<Content>());
+				this.Ncc.AddChapter(chapter.Level ?? 0, chapter.Name, Smil.FileName + "#" + parId);
 				return;
 			}
-			for (int i = 0; i < s.Length; i++)
+			for (int i = 0; i < paragraphs.Length; i++)
 			{
 				if (i == 0)
 				{
 					token.ThrowIfCancellationRequested();
-					var a = s[0];
-					var tmp = AddHeadding(a);
-					this.Ncc.AddChapter(chapter.Level ?? 0, chapter.Name, Smil.FileName + "#" + tmp);
+					var paragraph = paragraphs[0];
+					var parId = AddHeadding(paragraph);
+					this.Ncc.AddChapter(chapter.Level ?? 0, chapter.Name, Smil.FileName + "#" + parId);
 				}
 				else
 				{
 					token.ThrowIfCancellationRequested();
-					var a = s[i];
-					AddParagraph(a);
+					var paragraph = paragraphs[i];
+					AddParagraph(paragraph);
 				}
 			}
 		}
