@@ -40,17 +40,17 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 			// ToArray forces every row and cell to be written. SelectMany is lazy, so
 			// FirstOrDefault alone would create only the first row and cell. The first cell's par
 			// id is the NCC link target.
-			var firstTableitemsrc=chapter.Table.Cells.SelectMany(r => CreateTableRow(r, TableId)).ToArray().FirstOrDefault();
-			Ncc.AddTitleChapter(chapter.Name, Smil.FileName + "#" + firstTableitemsrc);
+			var firstParId=chapter.Table.Cells.SelectMany(r => CreateTableRow(r, TableId)).ToArray().FirstOrDefault();
+			Ncc.AddTitleChapter(chapter.Name, Smil.FileName + "#" + firstParId);
 		}
 
 		public void Save(CancellationToken token)
 		{
 			token.ThrowIfCancellationRequested();
-			var firstTableitemsrc = chapter.Table.Cells.SelectMany(r => CreateTableRow(r, TableId)).ToArray().FirstOrDefault();
+			var firstParId = chapter.Table.Cells.SelectMany(r => CreateTableRow(r, TableId)).ToArray().FirstOrDefault();
 			// Table chapters are always entered at NCC level 0, which is h1, whatever the
 			// chapter's own level.
-			Ncc.AddChapter(0, chapter.Name, Smil.FileName + "#" + firstTableitemsrc);
+			Ncc.AddChapter(0, chapter.Name, Smil.FileName + "#" + firstParId);
 		}
 
 		private IEnumerable<string> CreateTableRow(IList<JDXTableCell> tablerow, string table)
