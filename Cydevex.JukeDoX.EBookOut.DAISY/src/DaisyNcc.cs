@@ -32,8 +32,7 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 				, "http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd"
 				, null);
 			var root = new XElement(ns.GetName("html"));
-			var doc = new XDocument(decla, doctype, root);
-			return doc;
+			return new XDocument(decla, doctype, root);
 		}
 
 		private XElement CreateHead()
@@ -42,8 +41,7 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 			meta.SetAttributeValue(XNamespace.None.GetName("http-equiv"), "Content-Type");
 			meta.SetAttributeValue(XNamespace.None.GetName("content"), "text/html; charset=UTF-8");
 
-			var head = new XElement(ns.GetName("head"), meta);
-			return head;
+			return new XElement(ns.GetName("head"), meta);
 		}
 
 		public XDocument Document { get; }

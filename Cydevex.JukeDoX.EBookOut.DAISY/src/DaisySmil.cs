@@ -25,8 +25,7 @@ namespace Cydevex.JukeDoX.EBookOut.DAISY
 					, "http://www.w3.org/TR/REC-smil/SMIL10.dtd"
 					, null);
 				var root = new XElement(ns.GetName("smil"));
-				var doc = new XDocument(decla, doctype, root);
-				Document = doc;
+				Document = new XDocument(decla, doctype, root);
 			}
 
 			{
