@@ -7,7 +7,7 @@ namespace Cydevex.Tests
 {
     public class CSVReaderTests
     {
-        // R2: 引用符の中の区切り文字は項目を分けない。区切り文字は設定のもの
+        // 引用符の中の区切り文字は項目を分けない。区切り文字は設定のもの
         [Theory]
         [InlineData(",", "名前,\"東京,大阪\"\r\n一,二,三\r\n", "名前/東京,大阪|一/二/三")]
         [InlineData("\t", "名前\t\"東京\t大阪\"\r\n一,二\t三\r\n", "名前/東京\t大阪|一,二/三")]

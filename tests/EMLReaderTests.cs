@@ -9,7 +9,7 @@ namespace Cydevex.Tests
 {
     public class EMLReaderTests
     {
-        // R3: ISO-2022-JP の件名が章の名前に、quoted-printable の本文が行ごとの段落になる
+        // ISO-2022-JP の件名が章の名前に、quoted-printable の本文が行ごとの段落になる
         [Fact]
         public void ReadsSubjectAsChapterAndBodyAsParagraphs()
         {

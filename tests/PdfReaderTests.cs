@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Cydevex.Tests
 {
-    /// <summary>R7: a PDF read by its bookmarks or by its pages.</summary>
+    /// <summary>A PDF read by its bookmarks or by its pages.</summary>
     public class PdfReaderTests
     {
         /// <summary>

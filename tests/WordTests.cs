@@ -21,7 +21,7 @@ using WP = DocumentFormat.OpenXml.Drawing.Wordprocessing;
 namespace Cydevex.Tests
 {
     /// <summary>
-    /// R4 (docx reading), W1 (docx writing) and W2 (txt writing).
+    /// Docx reading, docx writing and txt writing.
     /// </summary>
     public class WordTests
     {
@@ -114,7 +114,7 @@ namespace Cydevex.Tests
         }
 
         [Fact]
-        public async Task R4_DocxIsReadIntoNestedChapters()
+        public async Task DocxIsReadIntoNestedChapters()
         {
             var path = CreateDocx();
 
@@ -142,7 +142,7 @@ namespace Cydevex.Tests
         }
 
         [Fact]
-        public async Task R4_DocxWithoutCorePropertiesIsRead()
+        public async Task DocxWithoutCorePropertiesIsRead()
         {
             var path = Path.Combine(NewFolder(), "本文だけ.docx");
             using (var doc = WordprocessingDocument.Create(path, WordprocessingDocumentType.Document))
@@ -156,7 +156,7 @@ namespace Cydevex.Tests
         }
 
         [Fact]
-        public async Task W1_TreeIsSavedAsDocxAndReadBack()
+        public async Task TreeIsSavedAsDocxAndReadBack()
         {
             var folder = NewFolder();
             var path = await Save(CreateTree(folder), Path.Combine(folder, "保存.docx"));
@@ -179,7 +179,7 @@ namespace Cydevex.Tests
         }
 
         [Fact]
-        public async Task W1_FirstParagraphKeepsWhatFollowsTheHeading()
+        public async Task FirstParagraphKeepsWhatFollowsTheHeading()
         {
             var folder = NewFolder();
             var image = new Uri(Path.Combine(folder, "画像 1.png"));
@@ -196,7 +196,7 @@ namespace Cydevex.Tests
         }
 
         [Fact]
-        public async Task W2_TreeIsSavedAsTextAndReadBack()
+        public async Task TreeIsSavedAsTextAndReadBack()
         {
             var folder = NewFolder();
             var path = await Save(CreateTree(folder), Path.Combine(folder, "保存.txt"));

@@ -8,7 +8,7 @@ namespace Cydevex.Tests
 {
     public class Xdoc2txtReaderTests
     {
-        // R12: xdoc2txt で読む形式（ここでは RTF）は、その本文を持つ一つの章になる
+        // xdoc2txt で読む形式（ここでは RTF）は、その本文を持つ一つの章になる
         [Fact]
         public void ReadsRtfTextIntoOneChapter()
         {
