@@ -97,23 +97,23 @@ namespace Cydevex.JukeDoX.Playback
             var start = swp.StartIndex + this.SelectionOffset;
             var next = swp.NextStartIndex + this.SelectionOffset;
 
-            var start2 = text.Substring(0, start);
-            var start3 = text.Substring(0, next);
+            var beforeStart = text.Substring(0, start);
+            var beforeNext = text.Substring(0, next);
 
             // The contexts use the full paragraph text before the piece, including any text before
             // the selection.
-            var context1 = chapterContext + start2;
-            var context2 = fileContext + start2;
+            var chapterCon = chapterContext + beforeStart;
+            var fileCon = fileContext + beforeStart;
 
-            var po1 = new ParagraphOffset(this.paragraph, start2);
-            var po2 = new ParagraphOffset(this.paragraph, start3);
+            var from = new ParagraphOffset(this.paragraph, beforeStart);
+            var to = new ParagraphOffset(this.paragraph, beforeNext);
 
-            var dr = new DocumentRange(po1, po2);
+            var dr = new DocumentRange(from, to);
 
             var value = new TextToRead(
                 swp.Text,
-                context1,
-                context2,
+                chapterCon,
+                fileCon,
                 dr);
 
             this.Dictionary.Add(swp, value);

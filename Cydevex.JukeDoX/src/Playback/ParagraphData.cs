@@ -68,18 +68,18 @@ namespace Cydevex.JukeDoX.Playback
             var start = swp.StartIndex;
             var next = swp.NextStartIndex;
 
-            var start2 = chapterContext + text.Substring(0, start);
-            var start3 = fileContext + text.Substring(0, start);
+            var chapterCon = chapterContext + text.Substring(0, start);
+            var fileCon = fileContext + text.Substring(0, start);
 
-            var po1 = new ParagraphOffset(this.paragraph, text.Substring(0, start));
-            var po2 = new ParagraphOffset(this.paragraph, text.Substring(0, next));
+            var from = new ParagraphOffset(this.paragraph, text.Substring(0, start));
+            var to = new ParagraphOffset(this.paragraph, text.Substring(0, next));
 
-            var dr = new DocumentRange(po1, po2);
+            var dr = new DocumentRange(from, to);
 
             var value = new TextToRead(
                 swp.Text,
-                start2,
-                start3,
+                chapterCon,
+                fileCon,
                 dr);
 
             this.Dictionary.Add(swp, value);
