@@ -81,16 +81,16 @@ namespace Cydevex.JukeDoX.Playback
 
         public bool MovePrev()
         {
-            var next = this.Index - 1;
+            var prev = this.Index - 1;
 
-            if (next < 0)
+            if (prev < 0)
             {
                 this.Index = 0;
                 return false;
             }
             else
             {
-                this.Index = next;
+                this.Index = prev;
                 return true;
             }
         }
@@ -112,8 +112,8 @@ namespace Cydevex.JukeDoX.Playback
         public void Seek(Paragraph p)
         {
             // Matches by reference; a paragraph not in this chapter sets the index to -1.
-            var pp = this.Paragraphs.FirstOrDefault(t => t == p);
-            this.Index = Array.IndexOf(this.Paragraphs, pp);
+            var match = this.Paragraphs.FirstOrDefault(t => t == p);
+            this.Index = Array.IndexOf(this.Paragraphs, match);
         }
     }
 }

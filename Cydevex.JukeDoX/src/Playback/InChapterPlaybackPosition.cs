@@ -92,9 +92,9 @@ namespace Cydevex.JukeDoX.Playback
         /// Takes the last text containing the offset, so later entries win when texts overlap. An
         /// offset that no text contains leaves the index unchanged.
         /// </summary>
-        public void Seek(ParagraphOffset tp)
+        public void Seek(ParagraphOffset po)
         {
-            var target = this.texts.LastOrDefault(t => t.Contains(tp));
+            var target = this.texts.LastOrDefault(t => t.Contains(po));
             var newIndex = this.texts.IndexOf(target);
 
             if (newIndex != -1)

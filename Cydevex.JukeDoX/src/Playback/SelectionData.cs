@@ -124,8 +124,8 @@ namespace Cydevex.JukeDoX.Playback
         /// </summary>
         public void Seek(Paragraph p)
         {
-            var n = this.Paragraphs.FirstOrDefault(t => t == p);
-            this.Index = Array.IndexOf(this.Paragraphs, n);
+            var match = this.Paragraphs.FirstOrDefault(t => t == p);
+            this.Index = Array.IndexOf(this.Paragraphs, match);
         }
     }
 }
