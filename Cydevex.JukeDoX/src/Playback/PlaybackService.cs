@@ -52,18 +52,18 @@ namespace Cydevex.JukeDoX.Playback
         /// sets Stop, so the final state is Unloaded and later navigation returns early instead of
         /// touching the cleared context.
         /// </summary>
-        private void OnFileRemoved(DocumentFile r)
+        private void OnFileRemoved(DocumentFile removed)
         {
             if (this.PlaybackContext == null)
             {
                 return;
             }
-            if (r == null)
+            if (removed == null)
             {
                 return;
             }
 
-            if (PlaybackContext.TargetDocument == r)
+            if (PlaybackContext.TargetDocument == removed)
             {
                 this.StopPlay();
                 this.PlaybackContext = null;
@@ -132,9 +132,9 @@ namespace Cydevex.JukeDoX.Playback
             this.StopPlay();
 
             this.view.SyncDoc();
-            var d = this.doc.CurrentFile;
-            var p = this.view.GetCaret();
-            this.PlaybackContext = factory.CreateFromCaret(d, p);
+            var file = this.doc.CurrentFile;
+            var caret = this.view.GetCaret();
+            this.PlaybackContext = factory.CreateFromCaret(file, caret);
             StartPlay();
         }
 
