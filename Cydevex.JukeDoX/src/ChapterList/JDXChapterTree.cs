@@ -16,10 +16,10 @@ namespace Cydevex.JukeDoX.ChapterList
     {
         private readonly ChapterTree src;
 
-        public JDXChapterTree(ChapterTree ct1, ITableSetting tblSetting)
+        public JDXChapterTree(ChapterTree chapterTree, ITableSetting tblSetting)
         {
-            this.src = ct1;
-            this._Name = ct1.Name;
+            this.src = chapterTree;
+            this._Name = chapterTree.Name;
             this._Children = new JDXChapterCollection(
                 src.Children.Select(c => new JDXChapter(c, tblSetting)).ToList());
         }

@@ -35,13 +35,13 @@ namespace Cydevex.JukeDoX.Documents {
         private void UpdateContents() {
             // ToArray snapshots the non-text items before Clear. A lazy query would be empty by
             // then.
-            var removes = this.Contents.Where(c => c.ContentType != ContentType.Text).ToArray();
+            var nonTextItems = this.Contents.Where(c => c.ContentType != ContentType.Text).ToArray();
             this.Contents.Clear();
             // The text goes first and the kept non-text items after it, so their original
             // positions among the text are lost.
             this.Contents.AppendText(this._Text);
-            foreach (var rm in removes) {
-                this.Contents.Add(rm);
+            foreach (var item in nonTextItems) {
+                this.Contents.Add(item);
             }
         }
 

@@ -294,9 +294,9 @@ namespace Cydevex.JukeDoX.Documents
     /// <returns></returns>
     public static DocumentRange GetDocumentRange(this TextRange tr)
     {
-      var p1 = tr.Start.GetParagraphOffset();
-      var p2 = tr.End.GetParagraphOffset();
-      return new DocumentRange(p1, p2);
+      var start = tr.Start.GetParagraphOffset();
+      var end = tr.End.GetParagraphOffset();
+      return new DocumentRange(start, end);
     }
   }
 }
