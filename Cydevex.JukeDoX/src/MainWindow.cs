@@ -159,7 +159,7 @@ namespace Cydevex.JukeDoX
                 }),
                 Item("一覧を保存(_S)...", () =>
                 {
-                    var path = dialogs.ShowSaveLoadPlaylistDialog();
+                    var path = dialogs.ShowSavePlaylistDialog();
                     if (path != null) docman.SaveFileList(path);
                 }));
         }

@@ -47,7 +47,7 @@ namespace Cydevex.JukeDoX.Dialog
             return dlg.ShowDialog() == true ? dlg.FileName : null;
         }
 
-        public string ShowSaveLoadPlaylistDialog()
+        public string ShowSavePlaylistDialog()
         {
             var dlg = new SaveFileDialog() { Filter = this.config.PlayListFilter, FileName = this.config.DefaultPlayListName };
             return dlg.ShowDialog() == true ? dlg.FileName : null;

@@ -7,6 +7,6 @@ namespace Cydevex.JukeDoX.Documents
         string ShowDocumentFile();
         string ShowDocumentFolder();
         string ShowLoadPlaylistDialog();
-        string ShowSaveLoadPlaylistDialog();
+        string ShowSavePlaylistDialog();
     }
 }
