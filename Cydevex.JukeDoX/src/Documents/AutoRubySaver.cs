@@ -57,8 +57,7 @@ namespace Cydevex.JukeDoX.Documents
                     Word = ri.Word,
                     Reading = ri.Reading
                 };
-                var register = dict.Register(entry);
-                list.Add(register);
+                list.Add(dict.Register(entry));
             }
             // Saved once after the loop, even when nothing was added.
             dict.Save();

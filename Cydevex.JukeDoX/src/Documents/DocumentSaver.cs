@@ -80,8 +80,7 @@ namespace Cydevex.JukeDoX.Documents
       ChapterTree root = new ChapterTree() { Name = chapterTree.Name };
       foreach (var item in chapterTree.Children)
       {
-        var chp = ConvertChapter(item);
-        root.Children.Add(chp);
+        root.Children.Add(ConvertChapter(item));
       }
       return root;
     }

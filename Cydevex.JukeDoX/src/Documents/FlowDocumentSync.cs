@@ -95,9 +95,7 @@ namespace Cydevex.JukeDoX.Documents
     public IEnumerable<Paragraph> GetParagraphs()
     {
       // Paragraphs are ordered by chapter, then by block order within each section.
-      var allparagraph = this.ChapterTree.GetAllChapters().Select(c => c.ChapterSync).SelectMany(s => s.Paragraphs);
-
-      return allparagraph;
+      return this.ChapterTree.GetAllChapters().Select(c => c.ChapterSync).SelectMany(s => s.Paragraphs);
     }
 
 

@@ -103,8 +103,7 @@ namespace Cydevex.JukeDoX.Documents {
                 // If the Run cannot be built, the paragraph stays empty and is left out of the
                 // section.
                 try {
-                    Inline src = new Run(cell.Text);
-                    para.Inlines.Add(src);
+                    para.Inlines.Add(new Run(cell.Text));
                 } catch (Exception) {
                 }
                 return para;

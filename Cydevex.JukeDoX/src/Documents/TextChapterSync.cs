@@ -150,9 +150,7 @@ namespace Cydevex.JukeDoX.Documents
         {
           try
           {
-            Inline obj = CreateContent(item);
-
-            pg.Inlines.Add(obj);
+            pg.Inlines.Add(CreateContent(item));
           }
           catch (Exception)
           {
@@ -167,8 +165,7 @@ namespace Cydevex.JukeDoX.Documents
         // Any type other than Text is treated as an image.
         if (content.ContentType == Cydevex.JukeDoX.Documents.Chapter.ContentType.Text)
         {
-          Run run = new Run(content.Text) { };
-          return run;
+          return new Run(content.Text);
         }
         else
         {

@@ -158,7 +158,6 @@ namespace Cydevex.JukeDoX.Documents
             var inserttext = $"<{tag}{value}>";
             var pos = this.rtb.CaretPosition;
             pos.InsertTextInRun(inserttext);
-            var pos_para = pos.Paragraph;
         }
         public ParagraphOffset GetCaret()
         {
