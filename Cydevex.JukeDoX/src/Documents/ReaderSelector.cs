@@ -89,40 +89,38 @@ namespace Cydevex.JukeDoX.Documents {
         /// </summary>
         public IDocumentReader Select(string path) {
             if (this.docx.IsSupported(path)) {
-                // Each cast throws InvalidCastException if ReaderSetting does not implement that
-                // interface.
-                return new DocxReader(path, (IDocxReaderSetting)this.setting, this.readcache);
+                return new DocxReader(path, this.setting, this.readcache);
             }
             if (this.xlsx.IsSupported(path)) {
-                return new XlsxReader(path, (IXlsxReaderSetting)this.setting, this.readcache);
+                return new XlsxReader(path, this.setting, this.readcache);
             }
             if (this.pptx.IsSupported(path)) {
-                return new PptxReader(path, (IPptxReaderSetting)this.setting, this.readcache);
+                return new PptxReader(path, this.setting, this.readcache);
             }
             if (this.pdf.IsSupported(path)) {
-                return new PDFReader(path, (IPDFReaderSetting)this.setting, this.readcache);
+                return new PDFReader(path, this.setting, this.readcache);
             }
             if (this.epub3.IsSupported(path)) {
-                return new EPUB3Reader(path, (IEPUBReaderSetting)this.setting, this.readcache);
+                return new EPUB3Reader(path, this.setting, this.readcache);
             }
             if (this.epub2.IsSupported(path)) {
-                return new EPUB2Reader(path, (IEPUBReaderSetting)this.setting, this.readcache);
+                return new EPUB2Reader(path, this.setting, this.readcache);
             }
             if (this.daisy2.IsSupported(path)) {
                 // The DAISY readers take the setting as a plain object.
-                return new DAISY2Reader(path, this.setting as object, this.readcache);
+                return new DAISY2Reader(path, this.setting, this.readcache);
             }
             if (this.daisy3.IsSupported(path)) {
-                return new DAISY3Reader(path, this.setting as object, this.readcache);
+                return new DAISY3Reader(path, this.setting, this.readcache);
             }
             if (this.eml.IsSupported(path)) {
-                return new EMLReader(path, (IEMLReaderSetting)this.setting, this.readcache);
+                return new EMLReader(path, this.setting, this.readcache);
             }
             if (this.csv.IsSupported(path)) {
-                return new CSVReader(path, (ICSVReaderSetting)this.setting, this.readcache);
+                return new CSVReader(path, this.setting, this.readcache);
             }
             if (this.text.IsSupported(path)) {
-                return new TextReader(path, (ITextReaderSetting)this.setting, this.readcache);
+                return new TextReader(path, this.setting, this.readcache);
             }
             if (this.xdoc2txt.IsSupported(path)) {
                 return new Xdoc2txtReader(path, this.readcache);
