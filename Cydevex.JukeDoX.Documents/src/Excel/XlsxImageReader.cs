@@ -43,7 +43,7 @@ namespace Cydevex.JukeDoX.Documents.Excel
         /// Gives the URIs of all images whose rectangle contains the cell. Rectangle.Contains
         /// includes the left and top edges but excludes Right and Bottom.
         /// </summary>
-        public IEnumerable<Uri> GetStream(int col, int row) => this.ImageSources.Where(s => s.Check(col, row)).Select(s => s.GetUri());
+        public IEnumerable<Uri> GetImages(int col, int row) => this.ImageSources.Where(s => s.Check(col, row)).Select(s => s.GetUri());
 
         private XlsxImageSource CreateImageSource(_Drawing.Spreadsheet.OneCellAnchor a, DrawingsPart dp)
         {

@@ -113,7 +113,7 @@ namespace Cydevex.JukeDoX.Documents.xdoc2txt
             internal static extern IntPtr GetProcAddress(IntPtr hModule, string lpProcName);
         }
         [return: MarshalAs(UnmanagedType.I4)]
-        public delegate int ExtractTextDelegate([MarshalAs(UnmanagedType.LPWStr)] string path, [MarshalAs(UnmanagedType.U1)]bool flag, [MarshalAs(UnmanagedType.BStr)] ref string text);
+        public delegate int ExtractTextDelegate([MarshalAs(UnmanagedType.LPWStr)] string path, [MarshalAs(UnmanagedType.U1)]bool bProp, [MarshalAs(UnmanagedType.BStr)] ref string text);
         #endregion source
     }
 }

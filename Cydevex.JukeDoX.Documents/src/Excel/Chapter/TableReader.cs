@@ -68,19 +68,19 @@ namespace Cydevex.JukeDoX.Documents.Excel.Chapter
         // シートデータのテーブル取得
         private IEnumerable<TableRow> GetTable()
         {
-            var temp = wspart.Worksheet.GetFirstChild<SheetData>().Elements<Row>()
+            var rows = wspart.Worksheet.GetFirstChild<SheetData>().Elements<Row>()
                 .ToDictionary(r => (int)r.RowIndex.Value - 1);
             for (int i = 0; i < this.rcount; i++)
             {
-                yield return GetRow(i, temp);
+                yield return GetRow(i, rows);
             }
         }
 
         // 行取得
-        private TableRow GetRow(int y, Dictionary<int, Row> temp)
+        private TableRow GetRow(int y, Dictionary<int, Row> rows)
         {
             Row row = null;
-            if (temp.TryGetValue(y, out row))
+            if (rows.TryGetValue(y, out row))
             {
                 return new TableRow(CreateRow(y, row).ToList(), y);
             }
@@ -93,10 +93,10 @@ namespace Cydevex.JukeDoX.Documents.Excel.Chapter
         // 行作成
         private IEnumerable<Contents> CreateRow(int y, Row row)
         {
-            var temp = row.Elements<Cell>().ToDictionary(c => c.GetPosition().X);
+            var cells = row.Elements<Cell>().ToDictionary(c => c.GetPosition().X);
             for (int i = 0; i < this.ccount; i++)
             {
-                yield return GetCell(i, y, temp);
+                yield return GetCell(i, y, cells);
             }
         }
 
@@ -109,12 +109,12 @@ namespace Cydevex.JukeDoX.Documents.Excel.Chapter
         }
 
         // セル取得
-        private Contents GetCell(int col, int row, Dictionary<int, Cell> temp)
+        private Contents GetCell(int col, int row, Dictionary<int, Cell> cells)
         {
             Cell cell = null;
-            if (temp.TryGetValue(col, out cell))
+            if (cells.TryGetValue(col, out cell))
             {
-                return CreateCell(col, row, temp[col]);
+                return CreateCell(col, row, cells[col]);
             }
             else
             {
@@ -127,7 +127,7 @@ namespace Cydevex.JukeDoX.Documents.Excel.Chapter
         {
             var content = new Contents();
             var text = cell.GetValue(this.sst, this.setting.XlsxReplaceRuby);
-            var images = this.image.GetStream(col, row);
+            var images = this.image.GetImages(col, row);
             content.AppendText(new[] { text });
             content.AppendImage(images.ToArray());
             return content;
@@ -137,7 +137,7 @@ namespace Cydevex.JukeDoX.Documents.Excel.Chapter
         private Contents CreateEmptyCell(int col, int row)
         {
             var content = new Contents();
-            content.AppendImage(this.image.GetStream(col, row).ToArray());
+            content.AppendImage(this.image.GetImages(col, row).ToArray());
             return content;
         }
     }

@@ -24,8 +24,8 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word
         public async Task Save(string path, ChapterTree chapters, IList<Property> props, IList<RubyInfo> rubies, string origpath)
         {
             // The output is built from chapters, props and rubies and written to path.
-            var cp = new DocxSaveBuilder(path, chapters, props, rubies);
-            await cp.Save();
+            var builder = new DocxSaveBuilder(path, chapters, props, rubies);
+            await builder.Save();
         }
 
         bool IsDocx(string origpath)

@@ -157,9 +157,9 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 			if (c == null)
 				return null;
 
-			var child = c.getNextSibling();
-			if (child != null)
-				return child;
+			var sibling = c.getNextSibling();
+			if (sibling != null)
+				return sibling;
 
 			if (!parentCache.ContainsKey(c))
 				return null;
@@ -265,10 +265,10 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 
 			return GetImages(d.getPage());
 		}
-		private IEnumerable<Uri> GetImages(PDDocument pdf, int pageIndex)
+		private IEnumerable<Uri> GetImages(PDDocument pdf, int pageNum)
 		{
 			// Callers pass 1-based page numbers, and getPage takes a 0-based index.
-			int zeroOrigin = (pageIndex - 1);
+			int zeroOrigin = (pageNum - 1);
 			PDPage page = pdf.getPage(zeroOrigin);
 
 			return GetImages(page);
@@ -281,11 +281,11 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 			// sequence is lazy, so images are written to the cache only when it is enumerated.
 			return new IterableWrapper(r.getXObjectNames())
 											.OfType<org.apache.pdfbox.cos.COSName>()
-											.Select(n => GetStream(n, r))
+											.Select(n => GetImage(n, r))
 											.Where(s => s != null);
 		}
 
-		private Uri GetStream(org.apache.pdfbox.cos.COSName n, org.apache.pdfbox.pdmodel.PDResources r)
+		private Uri GetImage(org.apache.pdfbox.cos.COSName n, org.apache.pdfbox.pdmodel.PDResources r)
 		{
 			if (!r.isImageXObject(n))
 				return null;

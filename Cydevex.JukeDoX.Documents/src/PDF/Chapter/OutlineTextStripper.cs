@@ -69,15 +69,13 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 			PDRectangle mediabox = xyz.getPage().getMediaBox();
 
 			float x = 0;
-			int y = xyz.getTop();
-			float w = mediabox.getHeight() - y;
-			float h = mediabox.getWidth();
+			int top = xyz.getTop();
+			float y = mediabox.getHeight() - top;
+			float w = mediabox.getWidth();
 
-			float t = xyz.getTop();
+			float h = xyz.getTop();
 
-			Rectangle2D b = new Rectangle2D.Float(x, w, h, t);
-
-			return b;
+			return new Rectangle2D.Float(x, y, w, h);
 		}
 
 		private string OnPDPageFitRectangleDestination(PDPageFitRectangleDestination fitR)

@@ -110,9 +110,9 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 
 			var text = h.GetFullTextOfOutline(null, f);
 			var btext = h.GetTextBelowOutline(f);
-			var btext2 = text.Subtract(btext);
+			var textBefore = text.Subtract(btext);
 			var su = new Contents();
-			su.AppendText(btext2);
+			su.AppendText(textBefore);
 
 			sc.Paragraphs = new Paragraphs() { su };
 			return sc;
@@ -167,22 +167,22 @@ namespace Cydevex.JukeDoX.Documents.PDF.Chapter
 
 		public override string getText(PDDocument doc)
 		{
-			var p = base.getText(doc);
+			var text = base.getText(doc);
 			try
 			{
-				var p2 = p.Replace("\r\n", "");
+				var joined = text.Replace("\r\n", "");
 
-				// Line breaks are removed only when they make up a large share: kept if p2 < p ×
-				// 10/17, i.e. more than about 41% of characters removed. E.g. 170 → 90 chars gives
-				// 1700 > 1530, so p2 is returned.
-				if (p.Length * 10 > p2.Length * 17)
-					return p2;
+				// Line breaks are removed only when they make up a large share: kept if joined <
+				// text × 10/17, i.e. more than about 41% of characters removed. E.g. 170 → 90 chars
+				// gives 1700 > 1530, so joined is returned.
+				if (text.Length * 10 > joined.Length * 17)
+					return joined;
 			}
 			catch (System.Exception)
 			{
 
 			}
-			return p;
+			return text;
 		}
 	}
 

@@ -27,17 +27,17 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 		/// Yields the cached image URI of the element when it is a picture that has a blip embed
 		/// relationship id.
 		/// </summary>
-		public IEnumerable<Uri> GetPP(OpenXmlElement shape)
+		public IEnumerable<Uri> GetImages(OpenXmlElement shape)
 		{
 			var pics = new[] { shape }.OfType<Picture>();
 			foreach (var pic in pics)
 			{
-				var imgRefPart = pic.BlipFill?.Blip?.Embed?.Value;
-				if (string.IsNullOrWhiteSpace(imgRefPart))
+				var embedId = pic.BlipFill?.Blip?.Embed?.Value;
+				if (string.IsNullOrWhiteSpace(embedId))
 					continue;
 				// GetImage returns null for non-image or unresolvable ids, and that null is passed
 				// on to WriteImageCache.
-				using (var sr = this.GetImage(imgRefPart))
+				using (var sr = this.GetImage(embedId))
 				{
 					yield return this.readcache.WriteImageCache(sr);
 				}

@@ -88,7 +88,7 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 		{
 			var con = new Contents();
 			con.AppendText(GetText(item).ToArray());
-			con.AppendImage(this.img.GetPP(item).ToArray());
+			con.AppendImage(this.img.GetImages(item).ToArray());
 			return con;
 		}
 

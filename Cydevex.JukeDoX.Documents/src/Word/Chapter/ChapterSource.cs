@@ -57,10 +57,10 @@ namespace Cydevex.JukeDoX.Documents.Word.Chapter
         //</summary>
         public bool IsParagraphsEmpty()
         {
-            var p = string.IsNullOrWhiteSpace(this.Headding?.InnerText);
+            var headingEmpty = string.IsNullOrWhiteSpace(this.Headding?.InnerText);
             // Requires Texts to be set; table chapters from DocxSplitter leave it null.
-            var p2 = this.Texts.All(tp => string.IsNullOrWhiteSpace(tp.InnerText));
-            return p && p2;
+            var textsEmpty = this.Texts.All(tp => string.IsNullOrWhiteSpace(tp.InnerText));
+            return headingEmpty && textsEmpty;
         }
 
         //<summary>
