@@ -57,8 +57,8 @@ namespace Cydevex.JukeDoX.Documents
             foreach (var c in Enumerable.Reverse(cs))
             {
                 // "AB" is 1*26 + 2 = 28, and less one gives 27, the inverse of ToExcelColumn.
-                int first = ((int)c - (int)'A' + 1) * (int)Math.Pow(26, multiple);
-                result += first;
+                int digit = (c - 'A' + 1) * (int)Math.Pow(26, multiple);
+                result += digit;
                 multiple++;
             }
             return result - 1;

@@ -25,7 +25,7 @@ namespace Cydevex.JukeDoX.Documents.MetaData
 			this.Name = name;
 			this.Type = t;
 			// The description is taken from the type once, at construction.
-			this.Description = (t.GetDescription());
+			this.Description = t.GetDescription();
 		}
 
 		public string Name { get;}

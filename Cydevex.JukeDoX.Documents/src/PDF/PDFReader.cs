@@ -70,8 +70,7 @@ namespace Cydevex.JukeDoX.Documents.PDF
 			// they are evaluated inside ToList below.
 			token.ThrowIfCancellationRequested();
 			var props2 = file.GetProperties();
-			var q = props1.Concat(props2).ToList();
-			return q;
+			return props1.Concat(props2).ToList();
 		}
 	}
 }

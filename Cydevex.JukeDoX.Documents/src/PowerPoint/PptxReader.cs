@@ -81,8 +81,7 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint
 			var props1 = r.Read(token);
 			var props2 = file.GetProperties();
 
-			var q = props1.Concat(props2).ToList();
-			return q;
+			return props1.Concat(props2).ToList();
 		}
 	}
 }

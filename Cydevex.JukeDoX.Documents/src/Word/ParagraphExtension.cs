@@ -43,13 +43,12 @@ namespace Cydevex.JukeDoX.Documents.Word
             if (mdp == null) return null;
             // Only paragraph-type styles are matched, so a character or table style sharing the id
             // is ignored; the first match wins.
-            var style = mdp.GetStyles()
+            return mdp.GetStyles()
                 .Where(s => s.Type?.HasValue == true)
                 .Where(s => s.Type.Value == StyleValues.Paragraph)
                 .Where(s => s.StyleId?.HasValue == true)
                 .Where(s => s.StyleId.Value == id)
                 .FirstOrDefault();
-            return style;
         }
 
         /// <summary>

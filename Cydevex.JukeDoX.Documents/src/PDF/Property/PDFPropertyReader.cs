@@ -50,10 +50,9 @@ namespace Cydevex.JukeDoX.Documents.PDF.Property
 			foreach (var key in GetKeys(keys))
 			{
 				token.ThrowIfCancellationRequested();
-				var key2 = key;
 				// A missing value becomes "" so every key still yields a property.
-				var value = info.getPropertyStringValue(key2)?.ToString() ?? "";
-				yield return new Cydevex.JukeDoX.Documents.MetaData.Property(key2, PropertyType.PdfInfo, value);
+				var value = info.getPropertyStringValue(key)?.ToString() ?? "";
+				yield return new Cydevex.JukeDoX.Documents.MetaData.Property(key, PropertyType.PdfInfo, value);
 			}
 		}
 

@@ -36,8 +36,7 @@ namespace Cydevex.JukeDoX.Documents.PowerPoint.Chapter
 
 			// Slides come in SlideIdList order, which is the presentation order, not the part
 			// storage order; ids that resolve to other part types are dropped.
-			var id = slideIds.Select(i => i.RelationshipId).Select(r => this.document.PresentationPart.GetPartById(r)).OfType<SlidePart>();
-			return id;
+			return slideIds.Select(i => i.RelationshipId).Select(r => this.document.PresentationPart.GetPartById(r)).OfType<SlidePart>();
 		}
 	}
 }

@@ -44,13 +44,11 @@ namespace Cydevex.JukeDoX.Documents.Texts.Text
 
                 var property = file.GetProperties().ToList();
 
-                var documentRuby = rubies;
-
                 return new DocumentPackage()
                 {
                     ChapterTree = tree,
                     Properties = property,
-                    Rubies = documentRuby
+                    Rubies = rubies
                 };
             });
         }

@@ -168,8 +168,7 @@ namespace Cydevex.JukeDoX.Documents.OpenXML.Word.Writer
                 // 見出しで残ったテキストの再処理
                 if (c == ft)
                 {
-                    var enumerable = fLine.Skip(1);
-                    string s = string.Join(Environment.NewLine, enumerable);
+                    string s = string.Join(Environment.NewLine, fLine.Skip(1));
                     // The loop keeps going, so contents after the heading text are still written.
                     if (string.IsNullOrWhiteSpace(s))
                     {
