@@ -19,14 +19,12 @@ namespace Cydevex.Voices.SAPI {
                 // ToArray runs inside the using block so the whole query is evaluated before the
                 // synthesizer is disposed.
                 using (var s = new SpeechSynthesizer()) {
-                    var voices =
-                        s.GetInstalledVoices()
+                    return s.GetInstalledVoices()
                         .Where(v => v.Enabled)
                         .Select(CreateVoice)
                         .OrderBy(v => v.Vendor)
                         .ThenBy(a => a.InstalledVoice.VoiceInfo.Culture.EnglishName)
                         .ToArray();
-                    return voices;
                 }
             } catch (Exception) {
                 return new SAPIVoice[0];
@@ -40,8 +38,7 @@ namespace Cydevex.Voices.SAPI {
 
         private SAPIVoice CreateVoice(InstalledVoice arg) {
             var lang = GetLanguage(arg);
-            var voice = new SAPIVoice(arg, lang);
-            return voice;
+            return new SAPIVoice(arg, lang);
         }
 
         private VoiceLanguage GetLanguage(InstalledVoice arg) {

@@ -15,14 +15,13 @@ namespace Cydevex.Voices.SAPI {
         /// </summary>
         private static VoiceLanguage CreateLanguage(string code, string display) {
             var c = GetCulture(code);
-            VoiceLanguage lang = new VoiceLanguage {
+            return new VoiceLanguage {
                 DisplayName = display,
                 Code = code,
                 ThreeLetterCode = c != null ? c.ThreeLetterWindowsLanguageName : null,
                 Culture = c,
                 PinyinSupported = false
             };
-            return lang;
         }
 
         /// <summary>
