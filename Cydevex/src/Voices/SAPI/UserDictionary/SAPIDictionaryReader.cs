@@ -49,8 +49,7 @@ namespace Cydevex.Voices.SAPI.UserDictionary
             // writer builds the same path, so the two must stay in step.
             var lang = language.Code.ToLower();
             var filename = setting.DictPrefix + lang + setting.DictExtension;
-            var path = Path.Combine(setting.DictFolder, filename);
-            return path;
+            return Path.Combine(setting.DictFolder, filename);
         }
     }
 }

@@ -51,8 +51,7 @@ namespace Cydevex.Voices.SAPI.UserDictionary
         {
             var lang = language.Code.ToLower();
             var filename = setting.DictPrefix + lang + setting.DictExtension;
-            var path = Path.Combine(setting.DictFolder, filename);
-            return path;
+            return Path.Combine(setting.DictFolder, filename);
         }
 
         /// <summary>
