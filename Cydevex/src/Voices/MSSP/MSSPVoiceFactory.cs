@@ -47,17 +47,17 @@ namespace Cydevex.Voices.MSSP
             }
         }
 
-        private MSSPVoice CreateVoice(InstalledVoice arg)
+        private MSSPVoice CreateVoice(InstalledVoice installedVoice)
         {
-            var lang = GetLanguage(arg);
-            return new MSSPVoice(arg, lang);
+            var lang = GetLanguage(installedVoice);
+            return new MSSPVoice(installedVoice, lang);
         }
 
-        private VoiceLanguage GetLanguage(InstalledVoice arg)
+        private VoiceLanguage GetLanguage(InstalledVoice installedVoice)
         {
             // Takes the first known language that matches the voice's culture. If none matches,
             // the default VoiceLanguage is used.
-            return languages.FirstOrDefault(l => l.IsSame(arg.VoiceInfo.Culture));
+            return languages.FirstOrDefault(l => l.IsSame(installedVoice.VoiceInfo.Culture));
         }
 
         /// <summary>

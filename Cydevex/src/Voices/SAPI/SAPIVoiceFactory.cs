@@ -36,15 +36,15 @@ namespace Cydevex.Voices.SAPI {
         /// </summary>
         private static readonly SAPIVoiceLanguages languages = new SAPIVoiceLanguages();
 
-        private SAPIVoice CreateVoice(InstalledVoice arg) {
-            var lang = GetLanguage(arg);
-            return new SAPIVoice(arg, lang);
+        private SAPIVoice CreateVoice(InstalledVoice installedVoice) {
+            var lang = GetLanguage(installedVoice);
+            return new SAPIVoice(installedVoice, lang);
         }
 
-        private VoiceLanguage GetLanguage(InstalledVoice arg) {
+        private VoiceLanguage GetLanguage(InstalledVoice installedVoice) {
             // The first catalogue entry in list order that matches wins. The result is null when
             // nothing matches.
-            return languages.FirstOrDefault(l => l.IsSame(arg.VoiceInfo.Culture));
+            return languages.FirstOrDefault(l => l.IsSame(installedVoice.VoiceInfo.Culture));
         }
     }
 }
