@@ -2,11 +2,11 @@ namespace Cydevex.Voices.SAPI.UserDictionary
 {
     public class ReadingValidator
     {
-        private string arg;
+        private string reading;
 
-        public ReadingValidator(string arg)
+        public ReadingValidator(string reading)
         {
-            this.arg = arg;
+            this.reading = reading;
         }
 
         /// <summary>
@@ -14,7 +14,7 @@ namespace Cydevex.Voices.SAPI.UserDictionary
         /// </summary>
         public string Validate()
         {
-            if (arg == null)
+            if (reading == null)
             {
                 return "読みをNullにすることはできません。";
             }

@@ -79,15 +79,15 @@ namespace Cydevex.Voices.SAPI.UserDictionary
             };
         }
 
-        public string ValidateWord(string arg)
+        public string ValidateWord(string word)
         {
-            var v = new WordValidator(arg);
+            var v = new WordValidator(word);
             return v.Validate();
         }
 
-        public string ValidateReading(string arg)
+        public string ValidateReading(string reading)
         {
-            var v = new ReadingValidator(arg);
+            var v = new ReadingValidator(reading);
             return v.Validate();
         }
 
@@ -110,10 +110,10 @@ namespace Cydevex.Voices.SAPI.UserDictionary
             if (!dic.Contains(this.Word))
                 return true;
 
-            var val1 = dic.Get(this.Word);
-            var val2 = CreateEntry();
+            var stored = dic.Get(this.Word);
+            var edited = CreateEntry();
 
-            return !comparer.Equals(val1, val2);
+            return !comparer.Equals(stored, edited);
         }
 
         /// <summary>

@@ -2,11 +2,11 @@ namespace Cydevex.Voices.SAPI.UserDictionary
 {
     public class WordValidator
     {
-        private string arg;
+        private string word;
 
-        public WordValidator(string arg)
+        public WordValidator(string word)
         {
-            this.arg = arg;
+            this.word = word;
         }
 
         /// <summary>
@@ -14,7 +14,7 @@ namespace Cydevex.Voices.SAPI.UserDictionary
         /// </summary>
         public string Validate()
         {
-            if (string.IsNullOrEmpty(arg))
+            if (string.IsNullOrEmpty(word))
             {
                 return "単語を空にすることはできません。";
             }
