@@ -2,8 +2,8 @@ namespace Cydevex.Voices.Phonetic
 {
     /// <summary>
     /// 日本語の発音記号 1 つの、ローマ字（Hitachi）表記と Land-H+ 表記の対です。
-    /// The planes hold the table row by row. No public reference for the table was found, so the
-    /// planes are empty and the converter finds no symbol. A Hitachi symbol must never be empty.
+    /// The planes hold the table row by row. They are empty, so the converter finds no symbol. A
+    /// Hitachi symbol must never be empty.
     /// </summary>
     public class JapanesePhoneticNotation
     {
