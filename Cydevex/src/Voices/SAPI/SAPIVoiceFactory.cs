@@ -19,14 +19,12 @@ namespace Cydevex.Voices.SAPI {
                 // ToArray runs inside the using block so the whole query is evaluated before the
                 // synthesizer is disposed.
                 using (var s = new SpeechSynthesizer()) {
-                    var voices =
-                        s.GetInstalledVoices()
+                    return s.GetInstalledVoices()
                         .Where(v => v.Enabled)
                         .Select(CreateVoice)
                         .OrderBy(v => v.Vendor)
                         .ThenBy(a => a.InstalledVoice.VoiceInfo.Culture.EnglishName)
                         .ToArray();
-                    return voices;
                 }
             } catch (Exception) {
                 return new SAPIVoice[0];
@@ -38,16 +36,15 @@ namespace Cydevex.Voices.SAPI {
         /// </summary>
         private static readonly SAPIVoiceLanguages languages = new SAPIVoiceLanguages();
 
-        private SAPIVoice CreateVoice(InstalledVoice arg) {
-            var lang = GetLanguage(arg);
-            var voice = new SAPIVoice(arg, lang);
-            return voice;
+        private SAPIVoice CreateVoice(InstalledVoice installedVoice) {
+            var lang = GetLanguage(installedVoice);
+            return new SAPIVoice(installedVoice, lang);
         }
 
-        private VoiceLanguage GetLanguage(InstalledVoice arg) {
+        private VoiceLanguage GetLanguage(InstalledVoice installedVoice) {
             // The first catalogue entry in list order that matches wins. The result is null when
             // nothing matches.
-            return languages.FirstOrDefault(l => l.IsSame(arg.VoiceInfo.Culture));
+            return languages.FirstOrDefault(l => l.IsSame(installedVoice.VoiceInfo.Culture));
         }
     }
 }
