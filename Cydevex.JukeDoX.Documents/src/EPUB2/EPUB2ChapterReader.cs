@@ -114,8 +114,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 			if (targets.Count(t => t.ContentSource == content.Uri) == 1)
 			{
 				var e = targets.First(f => f.ContentSource == content.Uri);
-				var cs = CreateChapterSourceR(content, e, 0);
-				return cs;
+				return CreateChapterSourceR(content, e, 0);
 			}
 			else
 			{
@@ -197,8 +196,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 			var hashP = cs.Hash;
 			var next = GetNext(csList, cs);
 			var hashN = next?.Hash;
-			var paragraphs = CreateParagraphs(content.GetContentsBetween(hashP, hashN).ToArray());
-			return paragraphs;
+			return CreateParagraphs(content.GetContentsBetween(hashP, hashN).ToArray());
 		}
 
 		private Paragraphs CreateParagraphs(params EPUB2ContentBlock[] a)

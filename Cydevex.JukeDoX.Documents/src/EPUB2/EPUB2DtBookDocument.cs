@@ -21,7 +21,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 			doc = XDocument.Parse(src);
 			// Falls back to the book's doctitle, then a head meta title, then a fixed default
 			// name.
-			Name = Parser.GetName(doc) ?? Parser.GetName2(doc) ?? "チャプター";
+			Name = Parser.GetName(doc) ?? Parser.GetMetaTitle(doc) ?? "チャプター";
 			Data = Parser.Parse(doc);
 		}
 		public string Name { get; }
@@ -57,18 +57,18 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 		{
 			string idFrom = hashFrom?.Trim('#');
 			string idTo = hashTo?.Trim('#');
-			IEnumerable<DTBookText> array = Data;
+			IEnumerable<DTBookText> texts = Data;
 			// SkipWhile drops every block before the one whose id matches; if no id matches,
 			// nothing is left.
 			if (!string.IsNullOrWhiteSpace(idFrom))
 			{
-				array = array.SkipWhile(e => e.Id != idFrom);
+				texts = texts.SkipWhile(e => e.Id != idFrom);
 			}
 			if (!string.IsNullOrWhiteSpace(idTo))
 			{
-				array = array.TakeWhile(e => e.Id != idTo);
+				texts = texts.TakeWhile(e => e.Id != idTo);
 			}
-			foreach (var e in array)
+			foreach (var e in texts)
 			{
 				if (!e.IsAlreadyUsed)
 				{
@@ -96,11 +96,11 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
 			public static string GetName(XDocument doc)
 			{
-				XElement headElement = GetBookElement(doc);
+				XElement bookElement = GetBookElement(doc);
 				XName epubName = doc.Root.Name.Namespace.GetName(doctitleName);
-				return headElement.Descendants(epubName).FirstOrDefault()?.Value;
+				return bookElement.Descendants(epubName).FirstOrDefault()?.Value;
 			}
-			public static string GetName2(XDocument doc)
+			public static string GetMetaTitle(XDocument doc)
 			{
 				XElement headElement = GetHeadElement(doc);
 				XName epubName = doc.Root.Name.Namespace.GetName(metaName);
@@ -121,15 +121,13 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 			private static XElement GetHeadElement(XDocument doc)
 			{
 				XName epubName = doc.Root.Name.Namespace.GetName(headName);
-				var headElement = doc.Root.Element(epubName);
-				return headElement;
+				return doc.Root.Element(epubName);
 			}
 
 			private static XElement GetBookElement(XDocument doc)
 			{
 				XName epubName = doc.Root.Name.Namespace.GetName(bookName);
-				var bookElement = doc.Root.Element(epubName);
-				return bookElement;
+				return doc.Root.Element(epubName);
 			}
 
 			/// <summary>

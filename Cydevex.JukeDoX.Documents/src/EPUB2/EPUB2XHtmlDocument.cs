@@ -247,22 +247,22 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
                 // Groups text and image nodes by nearest container ancestor, and the groups keep
                 // their first-appearance order. Nodes with no container ancestor all share the null key
                 // and form one paragraph.
-                var enumrable = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(SelectNodeParent);
+                var groups = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(SelectNodeParent);
 
-                foreach (var item in enumrable)
+                foreach (var group in groups)
                 {
                     var para = new EPUB2ContentParagraph();
 
-                    foreach (var item2 in item)
+                    foreach (var node in group)
                     {
-                        if (item2 is IText)
+                        if (node is IText)
                         {
-                            var iText = item2 as IText;
+                            var iText = node as IText;
                             para.Add(GetTexts(iText, setting));
                         }
-                        else if (item2 is IHtmlImageElement)
+                        else if (node is IHtmlImageElement)
                         {
-                            var img = item2 as IHtmlImageElement;
+                            var img = node as IHtmlImageElement;
                             if (Uri.TryCreate(img.Source, UriKind.Absolute, out var imgUri)) para.Add(imgUri);
                             para.Add(img.AlternativeText);
                         }
