@@ -107,16 +107,15 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
 
             private static bool IsTargetElement(INode item)
             {
-                return (!(item is IHtmlElement) || ((item as IHtmlElement).Id.IsNullOrWhiteSpace())) ? false : true;
+                return item is IHtmlElement && !(item as IHtmlElement).Id.IsNullOrWhiteSpace();
             }
 
             private static INode[] SliceNode(IElement body, Func<INode, bool> condFrom, Func<INode, bool> condTo)
             {
-                var a = body.Descendents()
+                return body.Descendents()
                     .SkipWhile(n => condFrom(n))
                     .TakeWhile(n => condTo(n))
                     .ToArray();
-                return a;
             }
 
             private static XHTMLContent GetContent(IHtmlElement eFrom, INode[] nodes, Uri uri, IEPUBReaderSetting setting)
@@ -135,12 +134,12 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
             {
                 // Groups text and image nodes by nearest container, so a container's text becomes
                 // one paragraph, with nodes outside any container grouped under null.
-                var a = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(t => SelectNodeParent(t));
+                var groups = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(t => SelectNodeParent(t));
 
-                foreach (var o in a)
+                foreach (var group in groups)
                 {
                     var content = new EPUB3ContentParagraph();
-                    foreach (var e in o)
+                    foreach (var e in group)
                     {
                         if (e is IText)
                         {
@@ -411,8 +410,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
 
         private string GetTextNodeValue(IElement e)
         {
-            var tx = string.Join("", e.ChildNodes.OfType<IText>().Select(t => t.Text));
-            return tx;
+            return string.Join("", e.ChildNodes.OfType<IText>().Select(t => t.Text));
         }
     }
 }
