@@ -32,11 +32,11 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             this.readcache = readcache;
             this.origFolder = origFolder;
             this.copyFolder = readcache.GetCopyFolder();
-            var date = new Initializer(origFolder, copyFolder, readcache);
-            NCC = date.OpenNcc();
-            MasterSmil = date.OpenMasterSmil();
-            Smils = date.OpenSmils(NCC, MasterSmil);
-            XHtmls = date.OpenXHtmls(Smils);
+            var initializer = new Initializer(origFolder, copyFolder, readcache);
+            NCC = initializer.OpenNcc();
+            MasterSmil = initializer.OpenMasterSmil();
+            Smils = initializer.OpenSmils(NCC, MasterSmil);
+            XHtmls = initializer.OpenXHtmls(Smils);
 
         }
 
@@ -65,8 +65,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
         {
             var re = uri.LocalPath;
             re = re.TrimStart('/');
-            var path = Path.Combine(this.origFolder, re);
-            return path;
+            return Path.Combine(this.origFolder, re);
         }
 
         class Initializer
@@ -91,38 +90,37 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             {
                 var re = uri.LocalPath;
                 re = re.TrimStart('/');
-                var ccc = this.CopyFile(re);
-                return ccc;
+                return this.CopyFile(re);
             }
 
             public NccDocument OpenNcc()
             {
                 var ncc = this.CopyFile("ncc.html");
-                var nccc = new Uri(ncc);
+                var nccFileUri = new Uri(ncc);
                 // The trailing slash makes MakeRelativeUri treat the copy folder as a directory,
                 // giving e.g. "ncc.html" rather than a path starting with the folder name.
-                var cop= new Uri(copyFolder + "/");
-                var r = cop.MakeRelativeUri(nccc);
-                var dnc = new Uri(root, r);
+                var copyFolderUri = new Uri(copyFolder + "/");
+                var relativeUri = copyFolderUri.MakeRelativeUri(nccFileUri);
+                var nccUri = new Uri(root, relativeUri);
                 using (var st = File.OpenRead(ncc))
                 {
-                    return new Documents.DAISY2.NccDocument(st.ReadAsText(), dnc);
+                    return new NccDocument(st.ReadAsText(), nccUri);
                 }
             }
 
             public MasterSmilDocument OpenMasterSmil()
             {
-                var msfn = this.CopyFile("master.smil");
+                var masterSmilPath = this.CopyFile("master.smil");
                 // A book may have no master sync file; a null copy result is taken to mean the
                 // file was not copied.
-                if (msfn == null) return null;
-                var msff = new Uri(msfn);
-                var cop = new Uri(copyFolder + "/");
-                var r = cop.MakeRelativeUri(msff);
-                var dnc = new Uri(root, r);
-                using (var st = File.OpenRead(msfn))
+                if (masterSmilPath == null) return null;
+                var masterSmilFileUri = new Uri(masterSmilPath);
+                var copyFolderUri = new Uri(copyFolder + "/");
+                var relativeUri = copyFolderUri.MakeRelativeUri(masterSmilFileUri);
+                var masterSmilUri = new Uri(root, relativeUri);
+                using (var st = File.OpenRead(masterSmilPath))
                 {
-                    return new MasterSmilDocument(st.ReadAsText(), dnc);
+                    return new MasterSmilDocument(st.ReadAsText(), masterSmilUri);
                 }
             }
 
@@ -132,8 +130,8 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
                 var uris = GetSmilUris(ncc, masterSmil);
                 foreach (var u in uris)
                 {
-                    var sf = GetCopiedPath(u);
-                    using (var st = File.OpenRead(sf))
+                    var path = GetCopiedPath(u);
+                    using (var st = File.OpenRead(path))
                     {
                         var smil = new DAISY2SmilDocument(st.ReadAsText(), u);
                         result.Add(smil);

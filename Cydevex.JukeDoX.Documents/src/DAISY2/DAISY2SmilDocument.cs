@@ -29,12 +29,12 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             this.xml = XDocument.Parse(source);
             this.nameSpace = xml.Root.GetDefaultNamespace();
 
-            var me = nameSpace.GetName("meta");
-            var meta = xml.Root.Element(nameSpace.GetName("head"))?.Elements(me).FirstOrDefault(m => m.GetAttributeValue(XNamespace.None.GetName("name")) == "title");
+            var metaName = nameSpace.GetName("meta");
+            var meta = xml.Root.Element(nameSpace.GetName("head"))?.Elements(metaName).FirstOrDefault(m => m.GetAttributeValue(XNamespace.None.GetName("name")) == "title");
             Name = GetName(meta);
-            var bodye = nameSpace.GetName("body");
-            var bo = xml.Root.Element(bodye);
-            this.Sequense = GetSequense(bo);
+            var bodyName = nameSpace.GetName("body");
+            var body = xml.Root.Element(bodyName);
+            this.Sequense = GetSequense(body);
         }
 
         private string GetName(XElement metaElem)
@@ -47,8 +47,8 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
         private DAISY2SmilElement[] GetSequense(XElement bodyElem)
         {
 
-            var sq = bodyElem.Element(nameSpace.GetName(seq));
-            return ParseSeq(sq).ToArray();
+            var seqElement = bodyElem.Element(nameSpace.GetName(seq));
+            return ParseSeq(seqElement).ToArray();
         }
 
         public string Name { get; }
@@ -170,19 +170,19 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             /// <summary>
             /// TimeSpan ticks per second (100 ns each).
             /// </summary>
-            static readonly long sCoef = 10000000L;
+            static readonly long sCoef = TimeSpan.TicksPerSecond;
             public static TimeSpan GetDaisy2TimeSpan(string timeCode)
             {
                 if (string.IsNullOrWhiteSpace(timeCode)) return new TimeSpan();
                 // Accepts forms like "npt=12.5s": the prefix and every "s" are stripped, leaving
                 // 12.5, which becomes 125,000,000 ticks.
-                var tm = new System.Text.StringBuilder(timeCode);
-                tm.Replace("npt=", "");
-                tm.Replace("s", "");
+                var sb = new System.Text.StringBuilder(timeCode);
+                sb.Replace("npt=", "");
+                sb.Replace("s", "");
                 // Parses with the invariant culture and throws FormatException on any other text.
-                var dd = double.Parse(tm.ToString(), System.Globalization.CultureInfo.InvariantCulture);
-                var lo = (long)(dd * sCoef);
-                return new TimeSpan(lo);
+                var seconds = double.Parse(sb.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                var ticks = (long)(seconds * sCoef);
+                return new TimeSpan(ticks);
             }
         }
 

@@ -28,14 +28,13 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
         /// </summary>
         public IEnumerable<Uri> GetSmilRefs()
         {
-            var body = nameSpace.GetName("body");
-            var bodyElem = Document.Root.Element(body);
-            var reff = nameSpace.GetName("ref");
-            var conts = bodyElem.Elements(reff);
-            foreach (var xe in conts)
+            var bodyName = nameSpace.GetName("body");
+            var bodyElem = Document.Root.Element(bodyName);
+            var refName = nameSpace.GetName("ref");
+            var refs = bodyElem.Elements(refName);
+            foreach (var refElem in refs)
             {
-                var r = Parse(xe);
-                yield return r;
+                yield return Parse(refElem);
             }
         }
 
@@ -44,8 +43,8 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
             // src resolves against this file's URI, so refs are relative to the master file's
             // location.
-            var vvv = item.Attribute(XNamespace.None.GetName("src")).Value;
-            return new Uri(this.Uri, vvv);
+            var src = item.Attribute(XNamespace.None.GetName("src")).Value;
+            return new Uri(this.Uri, src);
         }
     }
 }
