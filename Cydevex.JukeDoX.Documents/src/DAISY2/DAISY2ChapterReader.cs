@@ -74,17 +74,17 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             {
                 // Both SMIL files must be in package.Smils, otherwise the dictionary throws
                 // KeyNotFoundException.
-                var smilFile0 = package.Smils[navi.Ref.ToDocumentUri()];
-                var smilFile1 = package.Smils[nNext.Ref.ToDocumentUri()];
+                var smilFile = package.Smils[navi.Ref.ToDocumentUri()];
+                var nextSmilFile = package.Smils[nNext.Ref.ToDocumentUri()];
 
                 // 同じファイル内の要素
-                if (ReferenceEquals(smilFile0, smilFile1))
+                if (ReferenceEquals(smilFile, nextSmilFile))
                 {
-                    // First throws if no element matches the fragment. If item1 comes before
-                    // item0, the TakeWhile runs to the end of the file.
-                    var item0 = smilFile0.Sequense.First(e => e.IsMatch(navi.Ref.Fragment));
-                    var item1 = smilFile0.Sequense.First(e => e.IsMatch(nNext.Ref.Fragment));
-                    var smils = smilFile0.Sequense.SkipWhile(e => !ReferenceEquals(e, item0)).TakeWhile(e => !ReferenceEquals(e, item1)).ToArray();
+                    // First throws if no element matches the fragment. If endItem comes before
+                    // startItem, the TakeWhile runs to the end of the file.
+                    var startItem = smilFile.Sequense.First(e => e.IsMatch(navi.Ref.Fragment));
+                    var endItem = smilFile.Sequense.First(e => e.IsMatch(nNext.Ref.Fragment));
+                    var smils = smilFile.Sequense.SkipWhile(e => !ReferenceEquals(e, startItem)).TakeWhile(e => !ReferenceEquals(e, endItem)).ToArray();
                     // SMILの読み取り。
                     return GetParagraphsBetween(smils);
                 }
@@ -93,10 +93,10 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             {
                 // When the next entry is in another SMIL file, this chapter takes everything from
                 // its start to the end of its own file.
-                var smilFile0 = package.Smils[navi.Ref.ToDocumentUri()];
+                var smilFile = package.Smils[navi.Ref.ToDocumentUri()];
 
-                var item0 = smilFile0.Sequense.First(e => e.IsMatch(navi.Ref.Fragment));
-                var smils = smilFile0.Sequense.SkipWhile(e => !ReferenceEquals(e, item0)).ToArray();
+                var startItem = smilFile.Sequense.First(e => e.IsMatch(navi.Ref.Fragment));
+                var smils = smilFile.Sequense.SkipWhile(e => !ReferenceEquals(e, startItem)).ToArray();
 
                 // SMILの読み取り。
                 return GetParagraphsBetween(smils);
@@ -105,9 +105,9 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
         private Paragraphs GetParagraphsFrom(NccElement navi)
         {
-            var smilFile0 = package.Smils[navi.Ref.ToDocumentUri()];
-            var item0 = smilFile0.Sequense.First(e => e.IsMatch(navi.Ref.Fragment));
-            var smils = smilFile0.Sequense.SkipWhile(e => !ReferenceEquals(e, item0)).ToArray();
+            var smilFile = package.Smils[navi.Ref.ToDocumentUri()];
+            var startItem = smilFile.Sequense.First(e => e.IsMatch(navi.Ref.Fragment));
+            var smils = smilFile.Sequense.SkipWhile(e => !ReferenceEquals(e, startItem)).ToArray();
 
             // SMILの読み取り。
             return GetParagraphsBetween(smils);

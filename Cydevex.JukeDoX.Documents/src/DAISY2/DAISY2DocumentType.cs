@@ -16,8 +16,8 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
         {
             if (File.Exists(path))
             {
-                var fi = Path.GetFileName(path);
-                if (fi.Equals(ncc, StringComparison.InvariantCultureIgnoreCase))
+                var fileName = Path.GetFileName(path);
+                if (fileName.Equals(ncc, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return true;
                 }

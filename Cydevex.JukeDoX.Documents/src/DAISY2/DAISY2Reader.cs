@@ -62,8 +62,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             token.ThrowIfCancellationRequested();
 
             DAISY2ChapterReader reader = new DAISY2ChapterReader(package);
-            var chapters = reader.Read(token);
-            return chapters;
+            return reader.Read(token);
         }
 
         private IList<Property> GetProeprty(DAISY2Package package, CancellationToken token)
@@ -71,8 +70,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             //プロパティ読み取り
             token.ThrowIfCancellationRequested();
 
-            var props = package.NCC.MetaData;
-            return props;
+            return package.NCC.MetaData;
         }
 
         private readonly string origFilePath;

@@ -137,24 +137,24 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
             // paragraph holds the text and images under one block element. Nodes with no container
             // ancestor share the null group.
             var query = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(SelectNodeParent);
-            foreach (var n in query )
+            foreach (var group in query )
             {
                 var ct = new DAISY2ContentParagraph();
-                foreach (var nn in n)
+                foreach (var node in group)
                 {
                     // A paragraph mixes strings and image URIs: text nodes add a string, images
                     // add their URI followed by their alt text.
-                    if (nn is IText)
+                    if (node is IText)
                     {
-                        var t = nn as IText;
+                        var t = node as IText;
                         ct.Add(GetTexts(t));
                     }
-                    if(nn is IHtmlImageElement)
+                    if(node is IHtmlImageElement)
                     {
-                        var img = nn as IHtmlImageElement;
+                        var img = node as IHtmlImageElement;
                         // An empty or unresolvable source adds no image; resolving relies on the
                         // base URL set in the constructor.
-                        if (Uri.TryCreate(img.Source, UriKind.Absolute, out var uu)) ct.Add(uu);
+                        if (Uri.TryCreate(img.Source, UriKind.Absolute, out var imgUri)) ct.Add(imgUri);
                         if (img.AlternativeText != null) ct.Add(img.AlternativeText);
                     }
                 }
@@ -190,8 +190,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
 
             static string GetTexts(IText t)
             {
-                var sb = t.TextContent;
-                return FixText(sb);
+                return FixText(t.TextContent);
             }
             private static bool IsInRuby(IText it)
             {
