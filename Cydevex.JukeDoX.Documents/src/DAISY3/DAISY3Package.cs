@@ -49,16 +49,14 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             var surl = uri.LocalPath;                       //スラッシュ付で返ってくる
             surl = surl.TrimStart('/');                     //foreachの  "/" + kv.Key で上書きできないのでスラッシュを消す
 
-            var src = CopyFile(surl);
-            return src;
+            return CopyFile(surl);
         }
 
         public Uri GetImage(Uri uri)
         {
             using (var src = System.IO.File.OpenRead(GetCopiedPath(uri)))
             {
-                var img = readcache.WriteImageCache(src);
-                return img;
+                return readcache.WriteImageCache(src);
             }
         }
 
@@ -83,31 +81,29 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
                 surl = surl.TrimStart('/');                     //foreachの  "/" + kv.Key で上書きできないのでスラッシュを消す
 
 
-                var src = CopyFile(surl);
-                return src;
+                return CopyFile(surl);
             }
 
             public DAISY3OPFDocument OpenOpf()
             {
                 // The first .opf found anywhere under the folder is used. It is copied to the same
                 // path under the copy folder, subfolder included.
-                var opf0 = Directory.EnumerateFiles(origFolder, "*.opf", SearchOption.AllDirectories).FirstOrDefault();
+                var origOpfPath = Directory.EnumerateFiles(origFolder, "*.opf", SearchOption.AllDirectories).FirstOrDefault();
 
-                // If no .opf file exists, opf0 is null, and taking its path below throws.
-                var opfPath = CopyFile(opf0.Substring(origFolder.Length).TrimStart('\\', '/'));
+                // If no .opf file exists, origOpfPath is null, and taking its path below throws.
+                var opfPath = CopyFile(origOpfPath.Substring(origFolder.Length).TrimStart('\\', '/'));
                 var opfURI = new Uri(opfPath);
                 var rootURI = new Uri(copyFolder + "/");
 
                 // The OPF path is rebased onto a fixed root so that every package URI has the same
                 // base. GetCopiedPath later maps these URIs back to relative paths through
                 // LocalPath.
-                var uri = rootURI.MakeRelativeUri(opfURI);
-                var uri2 = new Uri(root, uri);
+                var relativeUri = rootURI.MakeRelativeUri(opfURI);
+                var packageUri = new Uri(root, relativeUri);
 
                 using (var src = File.OpenRead(opfPath))
                 {
-                    var opf = new DAISY3OPFDocument(src.ReadAsText(), uri2);
-                    return opf;
+                    return new DAISY3OPFDocument(src.ReadAsText(), packageUri);
                 }
             }
 
@@ -115,8 +111,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             {
                 using (var src = File.OpenRead(GetCopiedPath(uri)))
                 {
-                    var ncx = new DAISY3NCXDocument(src.ReadAsText(), uri);
-                    return ncx;
+                    return new DAISY3NCXDocument(src.ReadAsText(), uri);
                 }
             }
 
@@ -134,8 +129,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             {
                 using (var src = File.OpenRead(GetCopiedPath(m.Ref)))
                 {
-                    var smil = new DAISY3SmilDocument(src.ReadAsText(), m.Ref);
-                    return smil;
+                    return new DAISY3SmilDocument(src.ReadAsText(), m.Ref);
                 }
             }
 
@@ -151,8 +145,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             {
                 using (var src = File.OpenRead(GetCopiedPath(m.Ref)))
                 {
-                    var dtb = new DAISY3DTBookDocument(src.ReadAsText(), m.Ref);
-                    return dtb;
+                    return new DAISY3DTBookDocument(src.ReadAsText(), m.Ref);
                 }
             }
 
