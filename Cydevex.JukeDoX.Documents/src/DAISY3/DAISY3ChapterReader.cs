@@ -100,9 +100,9 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             // スマートではないが
             if (to == null)
             {
-                var smilEnd = smils[from.ToDocumentUri()];
-                var hashEnd = from.Fragment;
-                return GetParagraphsFrom(smilEnd, hashEnd);
+                var smil = smils[from.ToDocumentUri()];
+                var hash = from.Fragment;
+                return GetParagraphsFrom(smil, hash);
             }
             else
             {
@@ -111,18 +111,18 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
                 // Same SMIL file: the content lies between the two fragments.
                 if (smilStart == smilEnd)// ファイルが同じ=開始終了eタグ
                 {
-                    var smilStartEnd = smils[smilStart];
-                    var hashs = from.Fragment;
-                    var hashe = to.Fragment;
-                    return GetParagraphsBetween(smilStartEnd, hashs, hashe);
+                    var smil = smils[smilStart];
+                    var hashFrom = from.Fragment;
+                    var hashTo = to.Fragment;
+                    return GetParagraphsBetween(smil, hashFrom, hashTo);
                 }
                 else//ここに入るとはかなり珍しいはず
                 {
                     // When the next nav point is in another SMIL file, this chapter runs to the
                     // end of its own file and the rest is not read.
-                    var smilStart1 = smils[smilStart];
-                    var hash11 = from.Fragment;
-                    return GetParagraphsFrom(smilStart1, hash11);
+                    var smil = smils[smilStart];
+                    var hash = from.Fragment;
+                    return GetParagraphsFrom(smil, hash);
                 }
             }
         }
@@ -176,9 +176,9 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
                 }
                 else if (m is DAISY3Text)
                 {
-                    foreach (var p2 in CreateTextParagraph(m as DAISY3Text))
+                    foreach (var textParagraph in CreateTextParagraph(m as DAISY3Text))
                     {
-                        yield return p2;
+                        yield return textParagraph;
                     }
                 }
             }

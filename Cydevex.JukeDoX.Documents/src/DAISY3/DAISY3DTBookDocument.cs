@@ -30,8 +30,8 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
         /// </summary>
         internal DAISY3ContentBlock GetText(string hash)
         {
-            var h = hash.Trim(new char[] { '#' });
-            var text = Data[h];
+            var id = hash.Trim(new char[] { '#' });
+            var text = Data[id];
             // Each run is returned once; later calls get an empty block, so this document carries
             // state between reads.
             if (text.IsAlreadyUsed == false)
@@ -49,20 +49,20 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             public static DTBookTextCollection Parse(XDocument doc)
             {
                 var book = GetBookElement(doc);
-                var t = new DTBookTextCollection();
+                var texts = new DTBookTextCollection();
                 foreach (var text in GetTexts(book))
                 {
-                    t.Add(text);
+                    texts.Add(text);
                 }
-                return t;
+                return texts;
             }
 
             private static XElement GetBookElement(XDocument doc)
             {
                 // The book element is looked up in the root's own namespace, so a root in another
                 // namespace still finds its child.
-                var q = doc.Root.Name.Namespace.GetName(bookName);
-                return doc.Root.Element(q);
+                var bookElementName = doc.Root.Name.Namespace.GetName(bookName);
+                return doc.Root.Element(bookElementName);
             }
 
             private static readonly string bookName = "book";

@@ -148,9 +148,9 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
                     }
                 }
             }
-            private static IEnumerable<Property> GetOpfProperties(XElement dcmeta)
+            private static IEnumerable<Property> GetOpfProperties(XElement opfmeta)
             {
-                foreach(var child in dcmeta.Elements())
+                foreach(var child in opfmeta.Elements())
                 {
                     // Both attributes are read without the dtb prefix as plain unqualified names;
                     // the name itself must carry the "dtb:" text to match.

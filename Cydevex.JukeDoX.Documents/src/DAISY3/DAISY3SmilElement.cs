@@ -25,8 +25,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             this.Element = e;
             this.SmilUri = smilUri;
             this.ID = DAISY3SmilElementFactory.GetId(e);
-            var children = DAISY3SmilElementFactory.CreateBodyChildren(e, this.SmilUri);
-            this.Children = children;
+            this.Children = DAISY3SmilElementFactory.CreateBodyChildren(e, this.SmilUri);
             // Both arrays are filtered views of Children and keep their order; a child is in one
             // or the other depending on the interface it implements.
             this.SubTimeContainers = this.Children.OfType<IDAISY3SmilTimeContainer>().ToArray();
@@ -53,8 +52,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             this.Element = e;
             this.SmilUri = smilUri;
             this.ID = DAISY3SmilElementFactory.GetId(e);
-            var children = DAISY3SmilElementFactory.CreateSeqChildren(e, this.SmilUri);
-            this.Children = children;
+            this.Children = DAISY3SmilElementFactory.CreateSeqChildren(e, this.SmilUri);
             this.SubTimeContainers = this.Children.OfType<IDAISY3SmilTimeContainer>().ToArray();
             this.MediaElements = this.Children.OfType<IDAISY3SmilMedia>().ToArray();
         }
@@ -79,8 +77,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             this.Element = e;
             this.SmilUri = smilUri;
             this.ID = DAISY3SmilElementFactory.GetId(e);
-            var children = DAISY3SmilElementFactory.CreateParChildren(e, this.SmilUri);
-            this.Children = children;
+            this.Children = DAISY3SmilElementFactory.CreateParChildren(e, this.SmilUri);
             this.SubTimeContainers = this.Children.OfType<IDAISY3SmilTimeContainer>().ToArray();
             this.MediaElements = this.Children.OfType<IDAISY3SmilMedia>().ToArray();
         }

@@ -221,7 +221,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
                 switch (DetectFormat(timecode))
                 {
                     case Daisy3TimeCodeFormat.FullClockValue:
-                        return ParseFillClockValue(timecode);
+                        return ParseFullClockValue(timecode);
 
                     case Daisy3TimeCodeFormat.PartialClockValue:
                         return ParsePartialClockValue(timecode);
@@ -256,7 +256,7 @@ namespace Cydevex.JukeDoX.Documents.DAISY3
             /// </summary>
             /// <param name="timecode"></param>
             /// <returns></returns>
-            private static TimeSpan ParseFillClockValue(string timecode)
+            private static TimeSpan ParseFullClockValue(string timecode)
             {
                 string[] times = timecode.Split(':');
                 long h = long.Parse(times[0]);
