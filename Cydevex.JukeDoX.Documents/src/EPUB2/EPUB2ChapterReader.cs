@@ -199,9 +199,9 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 			return CreateParagraphs(content.GetContentsBetween(hashP, hashN).ToArray());
 		}
 
-		private Paragraphs CreateParagraphs(params EPUB2ContentBlock[] a)
+		private Paragraphs CreateParagraphs(params EPUB2ContentBlock[] blocks)
 		{
-			return new Paragraphs(a.SelectMany(c => CreateParagraph(c)).ToList());
+			return new Paragraphs(blocks.SelectMany(c => CreateParagraph(c)).ToList());
 		}
 		private IEnumerable<Contents> CreateParagraph(EPUB2ContentBlock block)
 		{

@@ -130,11 +130,11 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
         /// </summary>
         private string GetRubyWord(IHtmlElement item)
         {
-            var r = item.GetElementsByTagName(TagNames.Rb);
+            var rbs = item.GetElementsByTagName(TagNames.Rb);
 
-            if (r.Any())
+            if (rbs.Any())
             {
-                return string.Concat(r.SelectMany(r1 => GetTextNodeValue(r1)));
+                return string.Concat(rbs.SelectMany(rb => GetTextNodeValue(rb)));
             }
 
             return GetTextNodeValue(item);
@@ -142,9 +142,9 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
         private string GetRubyReading(IHtmlElement item)
         {
-            var r = item.GetElementsByTagName(TagNames.Rt);
+            var rts = item.GetElementsByTagName(TagNames.Rt);
 
-            return string.Concat(r.SelectMany(r1 => GetTextNodeValue(r1)));
+            return string.Concat(rts.SelectMany(rt => GetTextNodeValue(rt)));
         }
 
         /// <summary>

@@ -10,8 +10,8 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
         {
             if (self.IsAnchor)
             {
-                var pa = self.Ref.ToDocumentUri();
-                return docUri == pa;
+                var navUri = self.Ref.ToDocumentUri();
+                return docUri == navUri;
             }
             else
             {

@@ -259,13 +259,13 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                 // type is ignored.
                 if (t is string)
                 {
-                    var tt = t as string;
-                    result.AppendText(tt);
+                    var text = t as string;
+                    result.AppendText(text);
                 }
                 else if (t is Uri)
                 {
-                    var tt = t as Uri;
-                    var image = package.GetImage(tt);
+                    var uri = t as Uri;
+                    var image = package.GetImage(uri);
                     result.AppendImage(image);
                 }
             }
