@@ -161,12 +161,12 @@ namespace Cydevex.JukeDoX.Documents.DAISY2
                     // Every referenced text file is copied, but each is parsed only once, keyed by
                     // its URI without fragment.
                     var path = GetCopiedPath(u);
-                    var dnc = u.ToDocumentUri();
-                    if (!xh.ContainsKey(dnc))
+                    var docUri = u.ToDocumentUri();
+                    if (!xh.ContainsKey(docUri))
                     {
                         using (var st = File.OpenRead(path))
                         {
-                            var xhtml = new DAISY2XHTML(st.ReadAsText(), dnc);
+                            var xhtml = new DAISY2XHTML(st.ReadAsText(), docUri);
                             xh.Add(xhtml.Uri, xhtml);
                         }
                     }
