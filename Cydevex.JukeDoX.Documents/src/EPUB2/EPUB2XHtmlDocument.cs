@@ -130,11 +130,11 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
         /// </summary>
         private string GetRubyWord(IHtmlElement item)
         {
-            var r = item.GetElementsByTagName(TagNames.Rb);
+            var rbs = item.GetElementsByTagName(TagNames.Rb);
 
-            if (r.Any())
+            if (rbs.Any())
             {
-                return string.Concat(r.SelectMany(r1 => GetTextNodeValue(r1)));
+                return string.Concat(rbs.SelectMany(rb => GetTextNodeValue(rb)));
             }
 
             return GetTextNodeValue(item);
@@ -142,9 +142,9 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
         private string GetRubyReading(IHtmlElement item)
         {
-            var r = item.GetElementsByTagName(TagNames.Rt);
+            var rts = item.GetElementsByTagName(TagNames.Rt);
 
-            return string.Concat(r.SelectMany(r1 => GetTextNodeValue(r1)));
+            return string.Concat(rts.SelectMany(rt => GetTextNodeValue(rt)));
         }
 
         /// <summary>
@@ -247,22 +247,22 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
                 // Groups text and image nodes by nearest container ancestor, and the groups keep
                 // their first-appearance order. Nodes with no container ancestor all share the null key
                 // and form one paragraph.
-                var enumrable = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(SelectNodeParent);
+                var groups = nodes.Where(n => n is IText || n is IHtmlImageElement).ToLookup(SelectNodeParent);
 
-                foreach (var item in enumrable)
+                foreach (var group in groups)
                 {
                     var para = new EPUB2ContentParagraph();
 
-                    foreach (var item2 in item)
+                    foreach (var node in group)
                     {
-                        if (item2 is IText)
+                        if (node is IText)
                         {
-                            var iText = item2 as IText;
+                            var iText = node as IText;
                             para.Add(GetTexts(iText, setting));
                         }
-                        else if (item2 is IHtmlImageElement)
+                        else if (node is IHtmlImageElement)
                         {
-                            var img = item2 as IHtmlImageElement;
+                            var img = node as IHtmlImageElement;
                             if (Uri.TryCreate(img.Source, UriKind.Absolute, out var imgUri)) para.Add(imgUri);
                             para.Add(img.AlternativeText);
                         }
