@@ -10,14 +10,15 @@ namespace Cydevex.Tests
     public class EPUB2ReaderTests
     {
         /// <summary>
-        /// An XHTML document split by the NCX (前書き, holding 詳細), and a DTBook without doctitle
+        /// An XHTML document split by the NCX (前書き, holding 詳細), its body beginning with a line break
+        /// before its first id element as pandoc writes it, and a DTBook without doctitle
         /// that no navPoint names, titled only by its head meta. 詳細's id is not ASCII. Other
         /// navPoints, body of c1 or book element may be given.
         /// </summary>
         private static string CreateEpub(
             string navPoints = "<navPoint id=\"n1\" playOrder=\"1\"><navLabel><text>前書き</text></navLabel><content src=\"c1.xhtml#s1\"/>" +
                 "<navPoint id=\"n2\" playOrder=\"2\"><navLabel><text>詳細</text></navLabel><content src=\"c1.xhtml#詳細-1\"/></navPoint></navPoint>",
-            string body = "<h1 id=\"s1\">前書き</h1><p id=\"p1\">はじめ。</p><h2 id=\"詳細-1\">詳細</h2><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p>",
+            string body = "\n<div id=\"s1\"><h1>前書き</h1></div><p id=\"p1\">はじめ。</p><h2 id=\"詳細-1\">詳細</h2><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p>",
             string bookElement = "<book><bodymatter><level1 id=\"l1\"><p>本文です。</p></level1></bodymatter></book>")
         {
             var opf = "<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\" unique-identifier=\"id\">" +

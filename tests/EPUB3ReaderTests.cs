@@ -16,11 +16,12 @@ namespace Cydevex.Tests
         /// <summary>
         /// 第一部 (c1) holds 第一章 (c2#a), which holds 第一節 (c2#第一節-はじめ, an id that is not ASCII,
         /// as pandoc makes from Japanese headings): a nested table of contents, unless another toc is given.
+        /// c1's body begins with a line break before its id element, as pandoc writes it.
         /// The bodies of c1 and c2, more metadata and the nav item's properties may be given.
         /// </summary>
         private static string CreateEpub(string toc = "<li><a href=\"c1.xhtml\">第一部</a><ol><li><a href=\"c2.xhtml#a\">第一章</a>" +
             "<ol><li><a href=\"c2.xhtml#第一節-はじめ\">第一節</a></li></ol></li></ol></li>",
-            string c1Body = "<h1 id=\"p\">第一部</h1>",
+            string c1Body = "\n<section id=\"p\"><h1>第一部</h1></section>",
             string c2Body = "<h2 id=\"a\">第一章</h2><p id=\"p1\">はじめ。</p><h3 id=\"第一節-はじめ\">第一節</h3><p><ruby>漢字<rt>かんじ</rt></ruby>です。</p>",
             string meta = "", string navProperties = "nav")
         {

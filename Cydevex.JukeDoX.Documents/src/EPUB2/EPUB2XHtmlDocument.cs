@@ -198,8 +198,9 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
             /// <summary>
             /// Each element with a non-blank id starts a section that runs, in document order, up
             /// to the next such element. Nodes before the first id element belong to the first
-            /// section. Without any id, one section holds the whole body, and its start element is
-            /// the body's first element child (null when the body holds only text).
+            /// section, but for blank text at the top of the body. Without any id, one section holds
+            /// the whole body, and its start element is the body's first element child (null when
+            /// the body holds only text).
             /// </summary>
             static IEnumerable<XHTMLContent> GetTexts(IElement body, Uri uri, IEPUBReaderSetting setting)
             {
@@ -220,7 +221,7 @@ namespace Cydevex.JukeDoX.Documents.EPUB2
 
                     // Walks the whole body again for every section, so the cost grows with
                     // sections times nodes.
-                    var nodes = body.Descendents().SkipWhile(n => i > 0 && n != eFrom).TakeWhile(n => n != eTo).ToArray();
+                    var nodes = body.Descendents().SkipWhile(n => i > 0 ? n != eFrom : n is IText && string.IsNullOrWhiteSpace(n.TextContent)).TakeWhile(n => n != eTo).ToArray();
 
                     yield return GetContent(eFrom, nodes, uri, setting);
                 }

@@ -97,10 +97,10 @@ namespace Cydevex.JukeDoX.Documents.EPUB3
                     var eTo = (j >= idElements.Length) ? null : idElements[j];
 
                     // Each section runs from its start element up to, but not including, the next
-                    // start element; the first one starts at the top of the body, so text before
-                    // it is kept, and for the last one, eTo is null and the rest of the body is
-                    // taken.
-                    var nodes = SliceNode(body, n => i > 0 && n != eFrom, n => n != eTo);
+                    // start element; the first one starts at the top of the body, passing over
+                    // blank text there, so text before it is kept, and for the last one, eTo is
+                    // null and the rest of the body is taken.
+                    var nodes = SliceNode(body, n => i > 0 ? n != eFrom : n is IText && n.TextContent.IsNullOrWhiteSpace(), n => n != eTo);
                     yield return GetContent(eFrom, nodes, uri, setting);
                 }
             }
